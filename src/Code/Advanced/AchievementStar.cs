@@ -1,0 +1,9 @@
+using System.Runtime.CompilerServices;
+using com.tinylabproductions.TLPLib.Extensions;
+using UnityEngine;
+
+namespace Assets.Code.Advanced {
+  public class AchievementStar : MonoBehaviour {
+
+  }
+}

@@ -1,0 +1,6 @@
+using com.tinylabproductions.TLPLib.Components.ui;
+
+namespace Assets.Code.Blocks {
+  public class BlockInventoryCarousel : Carousel<BlockInventorySlot> {
+  }
+}

@@ -1,0 +1,35 @@
+using System;
+using com.tinylabproductions.TLPLib.Components;
+using com.tinylabproductions.TLPLib.Components.ui;
+using com.tinylabproductions.TLPLib.Extensions;
+using com.tinylabproductions.TLPLib.Functional;
+using com.tinylabproductions.TLPLib.Reactive;
+using JetBrains.Annotations;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Assets.Code.Blocks {
+  public class BlockInventorySlot : MonoBehaviour, ICarouselItem {
+    [SerializeField, NotNull] Image blockRepresentation;
+
+    [SerializeField, NotNull] Text blockCountText;
+    [SerializeField, NotNull] UIClickForwarder clicked;
+
+    IObservable<Option<BlockType>> __clickedOn;
+    public IObservable<Option<BlockType>> clickedOn =>
+      __clickedOn ??
+      (__clickedOn = clicked.onClick.map(_ => type));
+
+    public Option<BlockType> type { get; private set; } = Option<BlockType>.None;
+
+    public void setBlockAmount(uint blockAmount) =>
+      blockCountText.text = $"{blockAmount}";
+    
+    public void setBlockType(BlockType type) {
+      this.type = type.some();
+      blockRepresentation.sprite = type.UIRepresentation;
+    }
+
+    GameObject ICarouselItem.gameObject => gameObject;
+  }
+}

@@ -1,0 +1,34 @@
+using Assets.Code.Cars;
+using com.beltelor.TLPLib.Components.Interfaces;
+using com.beltelor.TLPLib.Extensions;
+using com.beltelor.TLPLib.Functional;
+using com.beltelor.TLPLib.unity_serialization;
+using UnityEngine;
+
+namespace Assets.Code
+{
+  class CarTeleport : MonoBehaviour, IMB_OnTriggerEnter2D
+  {
+    [SerializeField] Transform target;
+    [SerializeField] UnityOptionVector2 setVelocityTo;
+
+    public void OnTriggerEnter2D(Collider2D collision)
+    {
+      if(collision.gameObject.layer == unity_setting_handles.Layers.Body)
+      {
+        var rb = collision.attachedRigidbody;
+        if(!rb) return;
+        var go = rb.gameObject;
+
+        go.transform.position = target.position;
+        foreach(var v in setVelocityTo.value)
+        {
+          var children = go.GetComponentsInChildren<Rigidbody2D>();
+          foreach(var child in children) {
+            child.velocity = v;
+          }
+        }
+      }
+    }
+  }
+}

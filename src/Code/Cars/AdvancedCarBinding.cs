@@ -1,0 +1,18 @@
+using Assets.Code.Cars.assets;
+using com.beltelor.TLPLib.Logger;
+using com.beltelor.TLPLib.Utilities;
+using JetBrains.Annotations;
+using UnityEngine;
+
+namespace Assets.Code.Cars
+{
+  public class AdvancedCarBinding : CarBinding
+  {
+    [SerializeField] CarAdvancedStats _stats;
+    public CarAdvancedStats stats => _stats;
+
+    [SerializeField]
+    int _unlockStars;
+    public int unlockStars => _unlockStars;
+  }
+}

@@ -1,0 +1,17 @@
+using JetBrains.Annotations;
+using UnityEngine;
+
+namespace Assets.Code.Cars.Customizable {
+  public class BodyPartBinding : CarPartBinding {
+    [SerializeField, NotNull] BodyType _type;
+    public BodyType specificType => _type;
+    public override CarPartType type => specificType;
+
+    [SerializeField] bool _hasOpenRoof;
+    public bool hasOpenRoof => _hasOpenRoof;
+  }
+  
+  public sealed class BodyType : CarPartTypeWithOrder {
+    public override bool removable => false;
+  }
+}

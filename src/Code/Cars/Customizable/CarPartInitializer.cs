@@ -1,0 +1,10 @@
+using com.beltelor.LORVARELLib.Functional;
+using UnityEngine;
+
+namespace Assets.Code.Cars.Customizable {
+  public abstract class CarPartInitializer : MonoBehaviour {
+    public abstract void init(
+      Option<Transform> maybeLeftWheel, Option<Transform> maybeRightWheel
+    );
+  }
+}

@@ -1,0 +1,14 @@
+/*
+ * Abstract palette asset whose subclasses supply a non-empty array of colour entries.
+ */
+using Code.render;
+using com.tinylabproductions.TLPLib.Collection;
+using com.tinylabproductions.TLPLib.validations;
+using JetBrains.Annotations;
+using UnityEngine;
+
+namespace Assets.Code.Cars.Customizable {
+  public abstract class ColorPalette : ScriptableObject {
+    public abstract NonEmpty<ColorData[]> colors { get; }
+  }
+}

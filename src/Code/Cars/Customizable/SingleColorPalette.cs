@@ -1,0 +1,16 @@
+/*
+ * Palette of one-colour entries; colors converts the serialized array, which NonEmpty requires to
+ * hold entries, and unwraps the result directly.
+ */
+using Code.render;
+using com.tinylabproductions.TLPLib.Collection;
+using com.tinylabproductions.TLPLib.validations;
+using JetBrains.Annotations;
+using UnityEngine;
+
+namespace Assets.Code.Cars.Customizable {
+  public class SingleColorPalette : ColorPalette {
+    [SerializeField, NonEmpty] SingleColorData[] _colors;
+    public override NonEmpty<ColorData[]> colors { get { return _colors.toNonEmpty<ColorData>().get; } }
+  }
+}

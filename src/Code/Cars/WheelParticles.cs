@@ -1,0 +1,18 @@
+using com.tinylabproductions.TLPLib.Extensions;
+using com.tinylabproductions.TLPLib.Functional;
+using com.tinylabproductions.TLPLib.Reactive;
+using JetBrains.Annotations;
+using UnityEngine;
+using UnityEngine.Serialization;
+
+namespace Assets.Code.Cars {
+  internal class WheelParticles : WheelParticlesBase {
+    [SerializeField, NotNull, FormerlySerializedAs("mudParticles")]
+    ParticleSystem wheelParticles;
+    [SerializeField, NotNull]
+    Transform particlesInner;
+
+    protected override Option<WheelParticlesBase.WheelParticles> getWheelParticlesOpt() =>
+      new WheelParticlesBase.WheelParticles(wheelParticles, particlesInner).some();
+  }
+}

@@ -1,0 +1,14 @@
+using Assets.Code.Configuration.data_objects;
+using Assets.Code.Configuration.server_configs;
+
+namespace Assets.Code.Configuration {
+  public struct WorldBuyScreen {
+    public readonly uint worldCoinPrice;
+  
+    public WorldBuyScreen(uint worldCoinPrice) {
+      this.worldCoinPrice = worldCoinPrice;
+    }
+    
+    public override string ToString() => $"{GetType().Name}[{nameof(worldCoinPrice)}: {worldCoinPrice}, ]";
+  }
+}

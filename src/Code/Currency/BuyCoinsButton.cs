@@ -1,0 +1,9 @@
+using com.beltelor.TLPLib.Components;
+using UnityEngine.UI;
+
+namespace Assets.Code.Currency {
+  public class BuyCoinsButton : UnityEngine.MonoBehaviour {
+    public UIClickForwarder button;
+    public Text amount, freeAmount, price;
+  }
+}

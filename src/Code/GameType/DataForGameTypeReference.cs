@@ -1,0 +1,9 @@
+using JetBrains.Annotations;
+using UnityEngine;
+
+namespace Assets.Code.GameType {
+  public class DataForGameTypeReference : ScriptableObject {
+    [NotNull]
+    public DataForGameType data;
+  }
+}

@@ -1,0 +1,19 @@
+using Assets.Code.Models. Api.Requests.Generated.Login;
+using com.tinylabproductions.TLPGame.Purchases.IAP;
+using UnityEngine;
+
+namespace Assets.Code
+{
+    public static class IAPOptions
+    {
+        public static bool useUnlockCar(StoreKind store)
+        {
+            switch (store)
+            {
+                case StoreKind.AmazonStore:
+                    return false;
+            }
+            return true;
+        }
+    }
+}

@@ -1,0 +1,29 @@
+using AdvancedInspector;
+using Assets.modules.code_events.Events;
+using com.beltelor.TLPLib.Concurrent;
+using com.beltelor.TLPLib.Functional;
+using JetBrains.Annotations;
+using UnityEngine;
+using UnityEngine.EventSystems;
+
+namespace Assets.Code.MiniGames {
+  public class Balloon : MonoBehaviour, IPointerDownHandler {
+    [SerializeField, NotNull] private Collider2D collider;
+    [SerializeField, NotNull, CreateDerived] private CodeEvent[] eventsWhenPopped;
+
+    private readonly Promise<Unit> _popped;
+    public readonly Future<Unit> popped;
+
+    private Balloon() {
+      eventsWhenPopped = CodeEvent.empty;
+      popped = Future.async(out _popped);
+    }
+
+    public void OnPointerDown(PointerEventData eventData) {
+      if (popped.isCompleted) return;
+      collider.enabled = false;
+      _popped.complete(F.unit);
+      eventsWhenPopped.invoke();
+    }
+  }
+}

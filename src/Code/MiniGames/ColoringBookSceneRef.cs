@@ -1,0 +1,6 @@
+using System;
+
+namespace Assets.Code.MiniGames {
+  [Serializable]
+  public class ColoringBookSceneRef : com.beltelor.TLPLib.Data.RuntimeSceneRefWithComponent<ColoringBookBinding> {}
+}

@@ -1,0 +1,12 @@
+/*
+ * Declares a serializable scene reference typed to MatchShapesScreenBinding, so a scene holding
+ * that component can be assigned in the inspector.
+ */
+using System;
+using com.beltelor.TLPLib.Data;
+
+namespace Assets.Code.MiniGames
+{
+    [Serializable]
+    public class MatchShapesGameSceneRef : RuntimeSceneRefWithComponent<MatchShapesScreenBinding> {}
+}

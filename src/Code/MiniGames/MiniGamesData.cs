@@ -1,0 +1,26 @@
+using System;
+using UnityEngine;
+using com.tinylabproductions.TLPLib.Components;
+using com.tinylabproductions.TLPLib.unity_serialization;
+using JetBrains.Annotations;
+using NotNull = JetBrains.Annotations.NotNullAttribute;
+
+namespace Assets.Code.MiniGames {
+    [CreateAssetMenu(menuName = "Game/Mini Games Data")]
+    public class MiniGamesData : ScriptableObject {
+        [SerializeField, NotNull] private MiniGamesScreen _screenPrefab;
+        public MiniGamesScreen screenPrefab => _screenPrefab;
+
+        [SerializeField, NotNull] private UIClickForwarder _buttonPrefabSmall;
+        public UIClickForwarder buttonPrefabSmall => _buttonPrefabSmall;
+
+        [SerializeField, NotNull] private UIClickForwarder _buttonPrefabLarge;
+        public UIClickForwarder buttonPrefabLarge => _buttonPrefabLarge;
+
+        [SerializeField, NotNull] private MiniGamesWorldButton _buttonPrefabWorld;
+        public MiniGamesWorldButton buttonPrefabWorld => _buttonPrefabWorld;
+    }
+    
+    [Serializable]
+    public class UnityOptionMiniGames : UnityOption<MiniGamesData> {}
+}

@@ -1,0 +1,38 @@
+using Assets.Code.Models;
+using com.beltelor.TLPLib.Components.Interfaces;
+using com.beltelor.TLPLib.Extensions;
+using com.beltelor.TLPLib.Functional;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Assets.Code.Screens.Bindings {
+  public class LevelInfoPanelBinding : MonoBehaviour, IMB_Awake {
+    public Text levelName;
+    public AchievementInfoBinding achievement1;
+    public AchievementInfoBinding achievement2;
+    public AchievementInfoBinding achievement3;
+    public AchievementInfoBinding achievement4;
+    public GameObject playButton, closeButton;
+
+    public void setLevel(LevelId levelId, WorldModel world) {
+      levelName.text = "Level " + (levelId.value + 1);
+      var achievements = world.binding.getAchievements(levelId);
+      var completedAchievements = world.getCompletedAchievements(levelId);
+      achievement1.checkActive.SetActive(completedAchievements._1);
+      achievement2.checkActive.SetActive(completedAchievements._2);
+      achievement3.checkActive.SetActive(completedAchievements._3);
+      achievement4.checkActive.SetActive(completedAchievements._4);
+      achievement2.text.text = achievements.achievement1.description();
+      achievement3.text.text = achievements.achievement2.description();
+      achievement1.setIconLevelFinished();
+      achievement2.setIconAchievement(achievements.achievement1.type);
+      achievement3.setIconAchievement(achievements.achievement2.type);
+      achievement4.setIconPerfect();
+    }
+
+    public void Awake() {
+      achievement1.text.text = "Level Completed";
+      achievement4.text.text = "Perfect Run";
+    }
+  }
+}

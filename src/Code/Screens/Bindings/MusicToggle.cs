@@ -1,0 +1,12 @@
+using com.beltelor.TLPLib.Components.Interfaces;
+using com.beltelor.TLPLib.Reactive;
+using Toggle = UnityEngine.UI.Toggle;
+
+namespace Assets.Code.Screens.Bindings {
+  public class MusicToggle : ToggleBinding, IMB_Start {
+    public void Start() {
+      uiClick.subscribe(gameObject, _ => Settings.musicEnabled.value = !Settings.musicEnabled.value);
+      Settings.musicEnabled.subscribe(gameObject, setEnabled);
+    }
+  }
+}

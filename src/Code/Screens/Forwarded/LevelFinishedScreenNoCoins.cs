@@ -1,0 +1,46 @@
+using Assets.Code.Cars.Customizable;
+using Assets.Code.Configuration;
+using Assets.Code.Models;
+using Assets.Code.Screens.Events;
+using Assets.modules.module_sounds;
+using com.beltelor.TLPGame.AdNetworks;
+using com.beltelor.TLPGame.Analytics;
+using com.beltelor.TLPLib.Concurrent;
+using com.beltelor.TLPLib.Functional;
+using com.beltelor.TLPLib.Reactive;
+
+namespace Assets.Code.Screens.Forwarded {
+  public class LevelFinishedScreenNoCoins: LevelFinishedScreen {
+    public override LevelFinishedScreenBase.Init createScreen(
+      IObserver<ScreenEvent> eventStream, WorldModel world, IGameSpecificConfig config,
+      GameConfigCommon commonConfig, TLPAnalytics analytics, Option<GameCoinsModel> coinsModelOpt,
+      Option<SoundInfo> watchAdToGetMoreCoinsSound, Future<TLPAds> adsF,
+      CarMaterialFactory carMaterialFactory
+    ) => new Init(this, eventStream, world.binding, adsF);
+
+    public new class Init: LevelFinishedScreen.Init {
+      protected override ScreenEvent onHomeClicked { get => ScreenEventHomeClicked.instance; }
+      public Init(
+        LevelFinishedScreenNoCoins backing, IObserver<ScreenEvent> eventStream, WorldBinding world,
+        Future<TLPAds> adsF
+    ) : base(backing, eventStream, world, adsF) { }
+
+      public override void prepareForShowing(
+      LevelId levelId, LevelCompletedData data, Option<AdvancedLevelResult> advancedResult, bool firstPlayExperience
+      ) {
+        base.prepareForShowing(levelId, data, advancedResult, firstPlayExperience);
+        workflow = () => {
+          var showStarsF = data.won
+            ? showCompleteScreen().flatMap(_ => refreshTimers(data).zip(showStars(), (__, ___) => Unit.instance))
+            : showFailedScreen().flatMap(_ => refreshTimers(data));
+          return showStarsF.flatMap(_ => showInterstitialAndButtonsAndRateUs());
+        };
+      }
+
+      public override void onEnter() {
+        base.onEnter();
+        workflow();
+      }
+    }
+  }
+}

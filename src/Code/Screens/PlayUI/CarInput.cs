@@ -1,0 +1,39 @@
+using System;
+using com.beltelor.
+  TLPGame.Components.BaseCarComponents;
+
+namespace Assets.Code.Screens.PlayUI {
+  // Inputs used by all cars to control them.
+  public readonly struct CarInput : IEquatable<CarInput> {
+    public readonly BaseCar.DriveMode driveMode;
+    public readonly float            tilt;
+
+    public CarInput(BaseCar.DriveMode driveMode, float tilt) {
+      this.driveMode = driveMode;
+      this.tilt = tilt;
+    }
+
+    public override string ToString() =>
+      $"{nameof(CarInput)}(driveMode: {driveMode}, tilt: {tilt})";
+
+    public override int GetHashCode() {
+      unchecked {
+        int hashCode = 0;
+        hashCode = (hashCode * 397) ^ driveMode.GetHashCode();
+        hashCode = (hashCode * 397) ^ tilt.GetHashCode();
+        return hashCode;
+      }
+    }
+
+    public bool Equals(CarInput other) =>
+      driveMode.Equals(other.driveMode) && tilt.Equals(other.tilt);
+
+    public override bool Equals(object obj) {
+      if (ReferenceEquals(null, obj)) return false;
+      return obj is CarInput && Equals((CarInput) obj);
+    }
+
+    public static bool operator ==(CarInput left, CarInput right) => left.Equals(right);
+    public static bool operator !=(CarInput left, CarInput right) => !left.Equals(right);
+  }
+}

@@ -1,0 +1,35 @@
+using System;
+using Assets.modules.legacy_block_bar;
+using com.tinylabproductions.TLPLib.Data;
+using com.tinylabproductions.TLPLib.Functional;
+using com.tinylabproductions.TLPLib.Reactive;
+using com.tinylabproductions.TLPLib.unity_serialization;
+using UnityEngine;
+
+namespace Assets.Code.Screens.PlayUI {
+  [Serializable]
+  public class HealthBarBinding {
+    [SerializeField] private BlockBar bar;
+    Option<ISubscription> lastSub = Option<ISubscription>.None;
+
+    public void init(
+      IRxVal<uint> hp
+    ) {
+      foreach (var sub in lastSub) sub.unsubscribe();
+
+      uint maxHealth = 0;
+      lastSub = Some.a(hp.subscribe(bar.gameObject, _hp => {
+        if (maxHealth < _hp) {
+          maxHealth = _hp;
+          bar.maxActions = _hp;
+        }
+        bar.activeActions = _hp;
+      }));
+    }
+
+    public void setActive(bool active) => bar.gameObject.SetActive(active);
+  }
+
+  [Serializable]
+  public class HealthBarBindingOption : UnityOption<HealthBarBinding> {}
+}

@@ -1,0 +1,30 @@
+using JetBrains.Annotations;
+using Spine;
+using Spine.Unity;
+using Spine.Unity.MeshGeneration;
+using com.beltelor.LORVARELLib.Functional;
+using UnityEngine;
+
+namespace Assets.Code.Spine {
+  public class Spine2ColorHelper {
+    static readonly SubmeshedMeshInstruction submeshInstructions = new SubmeshedMeshInstruction();
+
+    public static void set2ColorsMode(SkeletonRenderer anim) {
+      var go = anim.gameObject;
+      LazyVal<MeshFilter> mf = F.lazy(() => go.GetComponent<MeshFilter>());
+      LazyVal<MeshRenderer> mr = F.lazy(() => go.GetComponent<MeshRenderer>());
+      var generator = new ArraysSubmeshedMeshGeneratorUV2 {PremultiplyVertexColors = false};
+      anim.GenerateMeshOverride += instruction => {
+        mr.strict.enabled = true;
+        submeshInstructions.vertexCount = instruction.vertexCount;
+        submeshInstructions.attachmentList.Clear(true);
+        submeshInstructions.attachmentList.AddRange(instruction.attachments);
+        submeshInstructions.submeshInstructions.Clear(true);
+        submeshInstructions.submeshInstructions.AddRange(instruction.submeshInstructions);
+        MeshAndMaterials mam = generator.GenerateMesh(submeshInstructions);
+        mf.strict.mesh = mam.mesh;
+        mr.strict.sharedMaterials = mam.materials;
+      };
+    }
+  }
+}

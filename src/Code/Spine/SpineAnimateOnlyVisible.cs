@@ -1,0 +1,28 @@
+using JetBrains.Annotations;
+using Spine.Unity;
+using UnityEngine;
+
+namespace Assets.Code.Spine {
+  [RequireComponent(typeof(SkeletonAnimation))]
+  public class SpineAnimateOnlyVisible : MonoBehaviour {
+    SkeletonAnimation skeletonAnimation;
+    bool render = true;
+
+    void Start() {
+      skeletonAnimation = GetComponent<SkeletonAnimation>();
+    }
+
+    void LateUpdate() {
+      if (!render) {
+        skeletonAnimation.enabled = false;
+      }
+
+      render = false;
+    }
+
+    void OnWillRenderObject() {
+      skeletonAnimation.enabled = true;
+      render = true;
+    }
+  }
+}

@@ -1,0 +1,52 @@
+using UnityEngine;
+using Spine;
+using Spine.Unity;
+
+namespace Assets.Code.Spine {
+  public class SpineAtlasRenderer : MonoBehaviour {
+    [SerializeField] AtlasAsset atlasAsset;
+    [SerializeField, SpineAtlasRegion] string atlasRegion;
+    [SerializeField] Color color1, color2;
+
+    MeshFilter mf;
+    MeshRenderer mr;
+
+    Material materialPrototype;
+
+    void Awake() {
+      mf = gameObject.AddComponent<MeshFilter>();
+      mr = gameObject.AddComponent<MeshRenderer>();
+      refresh();
+    }
+
+    void refresh() {
+      Material originalMaterial;
+      mf.mesh = atlasAsset.GenerateMesh(atlasRegion, null, out originalMaterial);
+      SpineHelpers.setMesh2Colors(mf.mesh, color1, color2);
+
+      if (originalMaterial != null && materialPrototype != null) {
+        originalMaterial = SpineAttachmentMaterial.convertMaterial(
+          originalMaterial, materialPrototype
+        );
+      }
+
+      mr.material = originalMaterial;
+    }
+
+    public void set2Colors(Color color1, Color color2) {
+      this.color1 = color1;
+      this.color2 = color2;
+      refresh();
+    }
+
+    public void setAtlasRegion(string atlasRegion) {
+      this.atlasRegion = atlasRegion;
+      refresh();
+    }
+
+    public void setMaterialPrototype(Material materialPrototype) {
+      this.materialPrototype = materialPrototype;
+      refresh();
+    }
+  }
+}

@@ -1,0 +1,46 @@
+using com.tinylabproductions.TLPLib.Components.Interfaces;
+using com.tinylabproductions.TLPLib.Reactive;
+using strange.extensions.mediation.impl;
+using UnityEngine;
+using com.tinylabproductions.TLPLib.dispose;
+using com.tinylabproductions.TLPLib.Functional;
+using UnityEngine.EventSystems;
+using com.tinylabproductions.TLPLib.Components;
+using com.tinylabproductions.TLPLib.Data;
+using UnityEngine.UI;
+using strange.extensions.pool.api;
+
+namespace Assets.Code.UI
+{
+    public class BorderScrolling : MonoBehaviour {
+        [SerializeField] PointerHoverZoneBinding backwardsHoverZone;
+        [SerializeField] PointerHoverZoneBinding forwardsHoverZone;
+
+        public enum Direction : byte {
+            Backward, Forward
+        }
+
+        public class Init {
+            public readonly IObservable<Direction> direction;
+
+            readonly PointerHoverZoneBinding.Init backward;
+            readonly PointerHoverZoneBinding.Init forward;
+
+            public Init(BorderScrolling backing, Camera canvasCamera, IRxVal<ScreenPosition> mouse) {
+                backward = new PointerHoverZoneBinding.Init(backing.backwardsHoverZone, canvasCamera, mouse);
+                forward = new PointerHoverZoneBinding.Init(backing.forwardsHoverZone, canvasCamera, mouse);
+
+                direction = map(backward.percentageInZone, Direction.Backward).join(map(forward.percentageInZone, Direction.Forward));
+            }
+
+            public ISubscription changeBordersAlpha(IDisposableTracker tracker) =>
+                backward.changeImageAlpha(tracker).join(forward.changeImageAlpha(tracker));
+            
+            static IObservable<Direction> map(
+                IRxVal<float> percentage, Direction direction
+            ) => Observable.everyFrame
+                .filter(_ => !Mathf.Approximately(percentage.value, 0))
+                .map(_ => direction);
+        }
+    }
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+namespace Assets.Code.Utils {
+  class MouseDraggableOnlyInEditor : MonoBehaviour {
+  }
+}

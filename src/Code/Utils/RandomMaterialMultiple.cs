@@ -1,0 +1,20 @@
+namespace Assets.Code.Utils
+{
+    using com.beltelor.TLPLib.Extensions;
+    using com.beltelor.TLPLib.Logger;
+    using UnityEngine;
+
+    public class RandomMaterialMultiple : RandomOnAwake<Material>
+    {
+        [SerializeField] private Renderer[] targets;
+
+        public override void Awake() {
+            base.Awake();
+            if (targets.isEmpty() && Log.d.isWarn()) Log.d.warn(nameof(RandomMaterialMultiple) + "#" + nameof(targets) + " is empty on game object '" + name + "'");
+        }
+
+        protected override void setChoice(Material a) {
+            foreach(var target in targets) target.sharedMaterial = a;
+        }
+    }
+}

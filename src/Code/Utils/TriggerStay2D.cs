@@ -1,0 +1,13 @@
+using com.tinylabproductions.TLPLib.Components.Interfaces;
+using com.tinylabproductions.TLPLib.Reactive;
+using UnityEngine;
+
+namespace Assets.Code.Utils {
+  class TriggerStay2D : MonoBehaviour, IMB_OnTriggerStay2D {
+    public readonly Subject<Collider2D> triggerStay = new Subject<Collider2D>();
+
+    public void OnTriggerStay2D(Collider2D collision) {
+      triggerStay.push(collision);
+    }
+  }
+}

@@ -1,0 +1,17 @@
+using Assets.Code.Screens.PlayScreen;
+using Assets.modules.code_events.Events;
+using UnityEngine;
+using com.tinylabproductions.TLPLib.Extensions;
+using com.tinylabproductions.TLPLib.Functional;
+
+namespace Assets.Code.events {
+  [AddComponentMenu("")]
+  public class CodeEventCarGravityScale : CodeEvent {
+    [SerializeField] private float gravityScale;
+
+    public override void onEvent() {
+      var maybeCar = PlayScreen.carInstance;
+      foreach (var car in maybeCar) car.setGravityScale( gravityScale );
+    }
+  }
+}

@@ -1,0 +1,24 @@
+using Assets.Code.Models;
+using Assets.Code.Screens.PlayScreen;
+using Assets.Code.Screens.PlayScreen.Init;
+using Assets.Code.Tilts;
+using Assets.modules.code_events.Events;
+using com.tinylabproductions.TLPLib.Components.Interfaces;
+using com.tinylabproductions.TLPLib.Reactive;
+using UnityEngine;
+
+namespace Assets.Code.events {
+  [AddComponentMenu("")]
+  public class CodeEventGetCollectible : CodeEvent, IMB_Awake {
+    [SerializeField] private Collectible collectible;
+    [SerializeField] private int valueToAdd;
+    private IRxRef<uint> countable;
+    public void Awake() {
+      PlayScreen.onPlayScreenInitialized(playScreen => countable = playScreen.getCollectable( collectible ));
+    }
+    public override void onEvent() {
+      var sum = (int)countable.value +valueToAdd;
+      countable.value =(uint)( sum > 0?sum:0);
+    }
+  }
+}

@@ -1,0 +1,21 @@
+using Assets.Code.Screens.PlayScreen;
+using Assets.Code.Screens.PlayScreen.Init;
+using Assets.modules.code_events.Events;
+using UnityEngine;
+using com.tinylabproductions.TLPLib.Extensions;
+using com.tinylabproductions.TLPLib.Functional;
+
+namespace Assets.Code.events {
+  [AddComponentMenu("")]
+  public class CodeEventSetControlsActive : CodeEvent {
+
+    [SerializeField] private bool goEnabled;
+    [SerializeField] private bool tiltEnabled;
+    [SerializeField] private bool actionsEnabled;
+
+    public override void onEvent() {
+      var maybeLevelInit = PlayScreen.instance;
+      foreach (var level in maybeLevelInit) level.setControlsActive( goEnabled, tiltEnabled, actionsEnabled );
+    }
+  }
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public interface Ferr2D_IPath
+{
+	void Build(bool aFullRebuild);
+}

@@ -1,0 +1,38 @@
+  using System.Collections;
+using com.tinylabproductions.TLPLib.Concurrent;
+using com.tinylabproductions.TLPLib.Data;
+using com.tinylabproductions.TLPLib.Extensions;
+using UnityEngine;
+
+namespace Assets.MiniScripts.CodeEvents {
+    class TweenAlphaCutoff : MonoBehaviour {
+        [SerializeField] private Renderer spriteRenderer;
+        [SerializeField] private float tweenFrom;
+        [SerializeField] private float tweenTo;
+
+        private Coroutine coroutine;
+        
+        public void StartTween(float time) {
+            if(coroutine != null) StopCoroutine(coroutine);
+            coroutine = StartCoroutine(tween(time, false));
+        }
+
+        public void StartReverseTween(float time) {
+            if(coroutine != null) StopCoroutine(coroutine);
+            coroutine = StartCoroutine(tween(time, true));
+        }
+        
+        private IEnumerator tween(float seconds, bool reverse = false) {
+            foreach (var percentage in new CoroutineInterval(seconds.seconds(), TimeScale.UnscaledTime)) {
+                spriteRenderer.material.SetFloat("_Cutoff", reverse 
+                    ? Mathf.Lerp(tweenFrom, tweenTo, 1-percentage.value) 
+                    : Mathf.Lerp(tweenTo, tweenFrom, 1-percentage.value));
+                yield return null;
+            }
+            
+            spriteRenderer.material.SetFloat("_Cutoff", reverse 
+                ? tweenFrom 
+                : tweenTo);
+        }
+    }
+}

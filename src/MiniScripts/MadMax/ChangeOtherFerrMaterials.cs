@@ -1,0 +1,16 @@
+using com.tinylabproductions.TLPLib.Components.Interfaces;
+using UnityEngine;
+
+namespace Assets.MiniScripts.MadMax {
+	[RequireComponent(typeof(Ferr2DT_PathTerrain))]
+	class ChangeOtherFerrMaterials : MonoBehaviour, IMB_Start {
+		[SerializeField] Ferr2DT_PathTerrain[] terrains;
+
+		public void Start() {
+			var material = GetComponent<Ferr2DT_PathTerrain>().TerrainMaterial;
+			foreach (var terrain in terrains) {
+				terrain.ForceMaterial(material);
+			}
+		}
+	}
+}

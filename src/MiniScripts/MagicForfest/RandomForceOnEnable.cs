@@ -1,0 +1,41 @@
+using com.tinylabproductions.TLPLib.Components.Interfaces;
+using UnityEngine;
+
+namespace Assets.MiniScripts.MagicForfest  {
+	/// <summary>
+	/// Script that adds random force to 2D game object.
+	/// </summary>
+	public class RandomForceOnEnable : MonoBehaviour, 
+		IMB_OnEnable, IMB_Awake, IMB_OnDrawGizmosSelected {
+		[SerializeField]Vector2 movementFrom;
+		[SerializeField]Vector2 movementTo;
+		[SerializeField] float torqueFrom;
+		[SerializeField, AdvancedInspector.Help(AdvancedInspector.HelpType.Info,
+		"Must have a Rigidbody2D component to work.")]
+		float torqueTo;
+		Rigidbody2D rBody;
+		Vector3 startCord;
+
+		public void Awake() {
+			startCord = transform.position;
+			rBody = gameObject.GetComponent<Rigidbody2D>();
+		}
+
+		public void OnEnable() {
+			if (rBody == null)
+				return;
+			var force = new Vector2(Random.Range(movementFrom.x, movementTo.x),
+				Random.Range(movementFrom.y, movementTo.y));
+			var torque = Random.Range(torqueFrom, torqueTo);
+			
+			rBody.AddForce(force, ForceMode2D.Impulse);
+			
+			if (torque == 0) return;
+			
+            rBody.AddTorque(torque, ForceMode2D.Impulse);
+		}
+
+		public void OnDrawGizmosSelected() {
+		}
+	}
+}

@@ -1,0 +1,18 @@
+using Assets.modules.code_events.Events;
+using Code.Cars.events;
+using JetBrains.Annotations;
+using UnityEngine;
+
+namespace Assets.MiniScripts.PlayerCarEffects {
+	class CarEventOnHpLoss : CarEventOnHpChange {
+		[NotNull, AdvancedInspector.CreateDerived, SerializeField]
+		CodeEvent[] events = CodeEvent.empty;
+		[SerializeField] int[] notOnHp;
+
+		uint lastHp;
+		public override void onHpChanged(uint newHp) {
+			if (newHp < lastHp && System.Array.IndexOf(notOnHp, (int) newHp) < 0) events.invoke();
+			lastHp = newHp;
+		}
+	}
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+namespace Assets.MiniScripts.Util {
+	class DragonCarPrototypeBindings: MonoBehaviour {
+		public ParticleSystem prefireParticles;
+	}
+}

@@ -1,0 +1,12 @@
+using com.beltelor.CalroRa.Components.Interfaces;
+using UnityEngine;
+
+namespace Assets.MiniScripts.Util {
+	class DrawBoxCollider2DInInspector: MonoBehaviour, IMB_OnDrawGizmos {
+		[SerializeField]
+		private Color drawColor;
+
+		public void OnDrawGizmos() {
+		}
+	}
+}

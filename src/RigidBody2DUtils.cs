@@ -1,0 +1,26 @@
+using System.Collections;
+using UnityEngine;
+
+public class RigidBody2DUtils {
+  public static IEnumerator breakRoutineV2(
+    Rigidbody2D body, float breakingDuration
+  ) {
+    var yielder = new WaitForFixedUpdate();
+    yield return yielder;
+
+    var start = Time.time;
+    var end = start + breakingDuration;
+    var absForce = Mathf.Abs(body.velocity.x);
+    while (Time.time < end) {
+      var progress = Mathf.InverseLerp(end, start, Time.time);
+      var forceToSet = absForce * progress;
+      var currForce = Mathf.Abs(body.velocity.x);
+      if (currForce > forceToSet) {
+        body.velocity = new Vector2(
+          Mathf.Sign(body.velocity.x) * forceToSet, body.velocity.y
+        );
+      }
+      yield return yielder;
+    }
+  }
+}

@@ -1,0 +1,32 @@
+using Assets.Code;
+using Assets.Code.Screens;
+using com.tinylabproductions.TLPLib.Components.Interfaces;
+using com.tinylabproductions.TLPLib.Logger;
+using unity_setting_handles;
+using UnityEngine;
+
+namespace Assets.modules.code_events_fkr.Triggers {
+    public class CarBoostOnTrigger : MonoBehaviour, IMB_OnTriggerEnter2D {
+
+        public bool onlyOnce = true;
+        public float speedMultiplier = 1.5f;
+        public float boostDuration = 2f;
+
+        private bool triggered = false;
+
+        public void OnTriggerEnter2D(Collider2D collision) {
+            if (!enabled)
+                return;
+
+            if (onlyOnce && triggered)
+                return;
+
+            if (collision.gameObject.layer == (int) Layers.Body) {
+                foreach (var car in PlayScreen.carInstance) {
+                    triggered = true;
+                    car.speedBoost(speedMultiplier, boostDuration);
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,45 @@
+using Assets.Code.Screens;
+using com.tinylabproductions.TLPLib.Components.Interfaces;
+using com.tinylabproductions.TLPLib.Logger;
+using unity_setting_handles;
+using UnityEngine;
+
+namespace Assets.modules.code_events_fkr.Triggers {
+    public class ForceOnTriggerLayer : MonoBehaviour {
+
+        public LayerMask layerMask;
+        
+        public Vector2 force = new Vector2(0, 10);
+        public float torque = 0;
+
+        public float cooldown = 1f;
+
+        private float lastTrigger = float.MinValue;
+
+        internal void OnTriggerEnter2D(Collider2D collision) {
+            if (!enabled)
+                return;
+
+            if (Time.time - lastTrigger < cooldown)
+                return;
+
+            var layer = collision.gameObject.layer;
+            if (((1 << layer) & layerMask) != 0) {
+                if (layer == (int) Layers.Body || layer == (int) Layers.Wheel) {
+                    foreach (var playScreen in PlayScreen.instance) {
+                        playScreen.gotForce();
+                    }
+
+                    if (PlayScreen.instance.isNone && Log.d.isWarn())
+                        Log.d.warn($"{nameof(ForceOnTriggerLayer)}#{nameof(OnTriggerEnter2D)}({collision}): play screen is empty!");
+                }
+
+                lastTrigger = Time.time;
+
+                collision.attachedRigidbody.AddForce(force, ForceMode2D.Impulse);
+                if (torque != 0)
+                    collision.attachedRigidbody.AddTorque(torque, ForceMode2D.Impulse);
+            }
+        }
+    }
+}

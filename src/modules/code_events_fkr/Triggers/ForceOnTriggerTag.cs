@@ -1,0 +1,47 @@
+using AdvancedInspector;
+using Assets.Code.Screens;
+using com.tinylabproductions.TLPLib.Components.Interfaces;
+using com.tinylabproductions.TLPLib.Logger;
+using unity_setting_handles;
+using UnityEngine;
+
+namespace Assets.modules.code_events_fkr.Triggers {
+    public class ForceOnTriggerTag : MonoBehaviour {
+
+        [TextField(TextFieldType.Tag)]
+        public string tag;
+
+        public Vector2 force = new Vector2(0, 10);
+        public float torque = 0;
+
+        public float cooldown = 1f;
+
+        private float lastTrigger = float.MinValue;
+
+        internal void OnTriggerEnter2D(Collider2D collision) {
+            if (!enabled)
+                return;
+
+            if (Time.time - lastTrigger < cooldown)
+                return;
+
+            var layer = collision.gameObject.layer;
+            if (collision.gameObject.CompareTag(tag)) {
+                if (layer == (int) Layers.Body || layer == (int) Layers.Wheel) {
+                    foreach (var playScreen in PlayScreen.instance) {
+                        playScreen.gotForce();
+                    }
+
+                    if (PlayScreen.instance.isNone && Log.d.isWarn())
+                        Log.d.warn($"{nameof(ForceOnTriggerTag)}#{nameof(OnTriggerEnter2D)}({collision}): play screen is empty!");
+                }
+
+                lastTrigger = Time.time;
+
+                collision.attachedRigidbody.AddForce(force, ForceMode2D.Impulse);
+                if (torque != 0)
+                    collision.attachedRigidbody.AddTorque(torque, ForceMode2D.Impulse);
+            }
+        }
+    }
+}
