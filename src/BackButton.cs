@@ -1,10 +1,10 @@
-using com.tinylabproductions.TLPLib.Components;
+using com.beltelor.LORVARELLib.Components;
 using AdvancedInspector;
 using Assets.modules.code_events.Events;
-using com.tinylabproductions.TLPLib.Extensions;
+using com.beltelor.LORVARELLib.Extensions;
 using JetBrains.Annotations;
 using UnityEngine;
-using com.tinylabproductions.TLPLib.Functional;
+using com.beltelor.LORVARELLib.Functional;
 
 public class BackButton : MonoBehaviour {
 

@@ -1,5 +1,5 @@
-using com.tinylabproductions.TLPLib.Functional;
-using com.tinylabproductions.TLPLib.Pools;
+using com.beltelor.LORVARELLib.Functional;
+using com.beltelor.LORVARELLib.Pools;
 using UnityEngine;
 
 public class CoinPool : MonoBehaviour {

@@ -2,7 +2,7 @@
  * Spawns objectToSpawn at this object's position, unrotated, when a 2D collision comes from an
  * object tagged tagMask.
  */
-using com.beltelor.TLPLib.Components.Interfaces;
+using com.beltelor.LORVARELLib.Components.Interfaces;
 using UnityEngine;
 using AdvancedInspector;
 

@@ -3,7 +3,7 @@
  * others. RemoveElement drops an entry by GameObject name, so later picks can no longer choose it.
  */
 using System.Linq;
-using com.tinylabproductions.TLPLib.Components.Interfaces;
+using com.beltelor.LORVARELLib.Components.Interfaces;
 using UnityEngine;
 
 public class RandomSelectObject : MonoBehaviour, IMB_OnEnable {

@@ -1,7 +1,7 @@
 /*
  * Each time it is enabled, deactivates its own GameObject unless a random roll passes.
  */
-using com.tinylabproductions.TLPLib.Components.Interfaces;
+using com.beltelor.LORVARELLib.Components.Interfaces;
 using AdvancedInspector;
 using UnityEngine;
 

@@ -2,8 +2,8 @@
  * Each time it is enabled, schedules one flip of gameObj's active state after a random delay.
  */
 using AdvancedInspector;
-using com.tinylabproductions.TLPLib.Components.Interfaces;
-using com.tinylabproductions.TLPLib.Concurrent;
+using com.beltelor.LORVARELLib.Components.Interfaces;
+using com.beltelor.LORVARELLib.Concurrent;
 using UnityEngine;
 using Debug = UnityEngine.Debug;
 

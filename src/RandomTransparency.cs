@@ -2,7 +2,7 @@
  * On Awake, gives the sprite a random alpha between randomFrom and randomTo while keeping its RGB.
  * If there is no SpriteRenderer, it logs a warning instead.
  */
-using com.tinylabproductions.TLPLib.Components.Interfaces;
+using com.beltelor.LORVARELLib.Components.Interfaces;
 using UnityEngine;
 using Debug = UnityEngine.Debug;
 

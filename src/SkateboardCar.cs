@@ -3,14 +3,14 @@ using AdvancedInspector;
 using Assets.Code;
 using Assets.Code.Utils;
 using Assets.Code.WorldBinding;
-using com.tinylabproductions.TLPLib.Extensions;
-using com.tinylabproductions.TLPLib.Functional;
-using com.tinylabproductions.TLPLib.Reactive;
+using com.beltelor.LORVARELLib.Extensions;
+using com.beltelor.LORVARELLib.Functional;
+using com.beltelor.LORVARELLib.Reactive;
 using Assets.modules.module_sounds;
 using JetBrains.Annotations;
 using unity_setting_handles;
 using UnityEngine;
-using static com.tinylabproductions.TLPLib.Extensions.GameObjectExts;
+using static com.beltelor.LORVARELLib.Extensions.GameObjectExts;
 
 public class SkateboardCar : Car {
   [SerializeField] private float maxTiltAngle = 45;

@@ -1,5 +1,5 @@
 using Assets.modules.module_sounds;
-using com.tinylabproductions.TLPLib.Functional;
+using com.beltelor.LORVARELLib.Functional;
 
 using AdvancedInspector;
 using UnityEngine;

@@ -4,7 +4,7 @@
  * tints and fades.
  */
 using JetBrains.Annotations;
-using com.tinylabproductions.TLPLib.Components.Interfaces;
+using com.beltelor.LORVARELLib.Components.Interfaces;
 using Spine.Unity;
 using UnityEngine;
 

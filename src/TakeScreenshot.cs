@@ -3,10 +3,10 @@ using System.Collections.Generic;
 using System.IO;
 using Assets.Code.Screens;
 using Assets.Code.Screens.PlayScreen.Init;
-using com.beltelor.CalroRa.Components.Interfaces;
-using com.beltelor.CalroRa.Concurrent;
-using com.beltelor.CalroRa.Functional;
-using com.beltelor.CalroRa.Logger;
+using com.beltelor.LORVARELLib.Components.Interfaces;
+using com.beltelor.LORVARELLib.Concurrent;
+using com.beltelor.LORVARELLib.Functional;
+using com.beltelor.LORVARELLib.Logger;
 using UnityEngine;
 
 public class TakeScreenshot : MonoBehaviour, IMB_Update, IMB_Start {

@@ -3,7 +3,7 @@
  * collides with this 2D object.
  */
 using JetBrains.Annotations;
-using com.beltelor.TLPLib.Components.Interfaces;
+using com.beltelor.LORVARELLib.Components.Interfaces;
 using UnityEngine;
 using AdvancedInspector;
 using Assets.modules.code_events.Events;

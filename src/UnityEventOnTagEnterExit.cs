@@ -5,7 +5,7 @@
  * object, and the UnityEvent, in that order.
  */
 using JetBrains.Annotations;
-using com.beltelor.TLPLib.Components.Interfaces;
+using com.beltelor.LORVARELLib.Components.Interfaces;
 using UnityEngine;
 using AdvancedInspector;
 using Assets.modules.code_events.Events;

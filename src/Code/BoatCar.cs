@@ -1,7 +1,7 @@
 using AdvancedInspector;
 using Assets.Code.Models;
 using Assets.Code.Utils;
-using com.tinylabproductions.TLPLib.Functional;
+using com.beltelor.LORVARELLib.Functional;
 using DG.Tweening;
 using UnityEngine;
 using WorldBinding;

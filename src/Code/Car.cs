@@ -13,15 +13,15 @@ using System.Linq;
 using AdvancedInspector;
 using Assets.Code.Models;
 using Assets.Code.Screens;
-using com.tinylabproductions.TLPLib.Extensions;
-using com.tinylabproductions.TLPLib.Functional;
-using com.tinylabproductions.TLPLib.Geo;
-using com.tinylabproductions.TLPLib.Reactive;
-using com.tinylabproductions.TLPLib.unity_serialization;
+using com.beltelor.LORVARELLib.Extensions;
+using com.beltelor.LORVARELLib.Functional;
+using com.beltelor.LORVARELLib.Geo;
+using com.beltelor.LORVARELLib.Reactive;
+using com.beltelor.LORVARELLib.unity_serialization;
 using JetBrains.Annotations;
 using Assets.Code.Utils;
 using UnityEngine;
-using AnyExts = com.tinylabproductions.TLPLib.Extensions.AnyExts;
+using AnyExts = com.beltelor.LORVARELLib.Extensions.AnyExts;
 
 namespace Assets.Code {
   [AdvancedInspector]

@@ -7,11 +7,11 @@
  */
 using Assets.Code.Cars;
 using Assets.Code.Screens;
-using com.tinylabproductions.TLPLib.Extensions;
-using com.tinylabproductions.TLPLib.Functional;
-using com.tinylabproductions.TLPLib.Logger;
-using com.tinylabproductions.TLPLib.Reactive;
-using com.tinylabproductions.TLPLib.Utilities;
+using com.beltelor.LORVARELLib.Extensions;
+using com.beltelor.LORVARELLib.Functional;
+using com.beltelor.LORVARELLib.Logger;
+using com.beltelor.LORVARELLib.Reactive;
+using com.beltelor.LORVARELLib.Utilities;
 using JetBrains.Annotations;
 using UnityEngine;
 

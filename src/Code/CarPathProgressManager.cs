@@ -1,9 +1,9 @@
   using System;
 using System.Collections.Immutable;
-using com.tinylabproductions.TLPLib.Extensions;
-using com.tinylabproductions.TLPLib.Functional;
+using com.beltelor.LORVARELLib.Extensions;
+using com.beltelor.LORVARELLib.Functional;
 using UnityEngine;
-using static com.tinylabproductions.TLPLib.Functional.F;
+using static com.beltelor.LORVARELLib.Functional.F;
 using Vector2 = UnityEngine.Vector2;
 
 namespace Assets.Code {

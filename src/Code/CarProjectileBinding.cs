@@ -12,7 +12,7 @@ using Assets.modules.utils_.exts;
 using Spine.Unity;
 using UnityEngine;
 using Assets.modules.module_sounds;
-using com.beltelor.TLPLib.unity_serialization;
+using com.beltelor.LORVARELLib.unity_serialization;
 
 namespace Assets.Code {
 	public class CarProjectileBinding : MonoBehaviour

@@ -1,5 +1,5 @@
 using System.Linq;
-using com.tinylabproductions.TLPLib.Components.Interfaces;
+using com.beltelor.LORVARELLib.Components.Interfaces;
 using UnityEngine;
 
 namespace Assets.Code {

@@ -2,8 +2,8 @@
  * Exposes a persisted race counter that newRace raises by one, and passes through
  * TLPGameAnalytics' first-session flag.
  */
-using com.tinylabproductions.TLPGame;
-using com.tinylabproductions.TLPLib.Data;
+using com.beltelor.LORVARELGame;
+using com.beltelor.LORVARELLib.Data;
 
 namespace Code {
   public class GamePrefs {

@@ -1,5 +1,5 @@
 using Assets.Code.Models. Api.Requests.Generated.Login;
-using com.tinylabproductions.TLPGame.Purchases.IAP;
+using com.beltelor.LORVARELGame.Purchases.IAP;
 using UnityEngine;
 
 namespace Assets.Code

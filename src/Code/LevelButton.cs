@@ -1,10 +1,10 @@
 using System;
 using Assets.Code.Models;
-using com.tinylabproductions.TLPLib.Components.animations;
-using com.tinylabproductions.TLPLib.Components.Interfaces;
-using com.tinylabproductions.TLPLib.Extensions;
-using com.tinylabproductions.TLPLib.Functional;
-using com.tinylabproductions.TLPLib.Reactive;
+using com.beltelor.LORVARELLib.Components.animations;
+using com.beltelor.LORVARELLib.Components.Interfaces;
+using com.beltelor.LORVARELLib.Extensions;
+using com.beltelor.LORVARELLib.Functional;
+using com.beltelor.LORVARELLib.Reactive;
 using Assets.Code.Utils;
 using DG.Tweening;
 using JetBrains.Annotations;

@@ -1,15 +1,15 @@
 using Assets.Code.Models;
 using Map;
 using UnityEngine;
-using com.tinylabproductions.TLPLib.Components.animations;
+using com.beltelor.LORVARELLib.Components.animations;
 using DG.Tweening;
-using com.tinylabproductions.TLPLib.Reactive;
-using com.tinylabproductions.TLPLib.Functional;
-using com.tinylabproductions.TLPLib.Extensions;
+using com.beltelor.LORVARELLib.Reactive;
+using com.beltelor.LORVARELLib.Functional;
+using com.beltelor.LORVARELLib.Extensions;
 using UnityEngine.Assertions;
 using UnityEngine.Serialization;
 using UnityEngine.UI;
-using com.tinylabproductions.TLPLib.Components.Interfaces;
+using com.beltelor.LORVARELLib.Components.Interfaces;
 
 namespace Assets.Code
 {

@@ -5,19 +5,19 @@
  */
 using System;
 using Assets.Code.Init;
-using com.beltelor.TLPGame.AdNetworks;
-using com.beltelor.TLPGame.Analytics;
-using com.beltelor.TLPLib.Concurrent;
-using com.beltelor.TLPLib.Extensions;
-using com.beltelor.TLPLib.Functional;
+using com.beltelor.LORVARELGame.AdNetworks;
+using com.beltelor.LORVARELGame.Analytics;
+using com.beltelor.LORVARELLib.Concurrent;
+using com.beltelor.LORVARELLib.Extensions;
+using com.beltelor.LORVARELLib.Functional;
 using UnityEngine;
 using UnityEngine.UI;
 using Object = UnityEngine.Object;
-using Option = com.beltelor.TLPLib.Functional.Option;
+using Option = com.beltelor.LORVARELLib.Functional.Option;
 
 namespace Assets.Code {
 	public class OfferwallButton : MonoBehaviour {
-		[SerializeField] private com.beltelor.TLPLib.Components.UIClickForwarder button;
+		[SerializeField] private com.beltelor.LORVARELLib.Components.UIClickForwarder button;
 		[SerializeField] private Image image;
 		void Awake() => image.enabled = false;
 

@@ -6,12 +6,12 @@
  * saved pony skin is read and applied in init before the base car initializes.
  */
 using AdvancedInspector;
-using com.beltelor.TLPLib.Data;
-using com.beltelor.TLPLib.Functional;
+using com.beltelor.LORVARELLib.Data;
+using com.beltelor.LORVARELLib.Functional;
 using Spine;
 using Spine.Unity;
 using UnityEngine;
-using Option = com.beltelor.TLPLib.Functional.Option;
+using Option = com.beltelor.LORVARELLib.Functional.Option;
 using Skeleton = Spine.Skeleton;
 
 namespace Assets.Code {

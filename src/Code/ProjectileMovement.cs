@@ -2,7 +2,7 @@ using JetBrains.Annotations;
 using UnityEngine;
 
 namespace Assets.Code {
-  public class ProjectileMovement: MonoBehaviour, com.tinylabproductions.TLPLib.Components.Interfaces.IMB_Update {
+  public class ProjectileMovement: MonoBehaviour, com.beltelor.LORVARELLib.Components.Interfaces.IMB_Update {
     [SerializeField] private Transform projectileImage;
     public Rigidbody2D body;
     

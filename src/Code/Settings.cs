@@ -2,9 +2,9 @@
  * Player settings kept as reactive booleans in player preferences under fixed keys, all on by
  * default except accelerometer controls.
  */
-using com.beltelor.TLPGame.Analytics;
-using com.beltelor.TLPLib.Data;
-using com.beltelor.TLPLib.Reactive;
+using com.beltelor.LORVARELGame.Analytics;
+using com.beltelor.LORVARELLib.Data;
+using com.beltelor.LORVARELLib.Reactive;
 
 namespace Assets.Code {
 	static class Settings {

@@ -1,5 +1,5 @@
-using com.tinylabproductions.TLPLib.Extensions;
-using com.tinylabproductions.TLPLib.Reactive;
+using com.beltelor.LORVARELLib.Extensions;
+using com.beltelor.LORVARELLib.Reactive;
 using Assets.Code.Utils;
 using UnityEngine;
 

@@ -2,16 +2,16 @@ using System;
 using System.Collections.Generic;
 using Assets.Code.GamePlugins;
 using Assets.modules.module_sounds;
-using com.tinylabproductions.TLPLib.Data;
-using com.tinylabproductions.TLPLib.Reactive;
+using com.beltelor.LORVARELLib.Data;
+using com.beltelor.LORVARELLib.Reactive;
 using strange.extensions.mediation.impl;
 using UnityEngine;
 using UnityEngine.Rendering;
 using UnityEngine.Serialization;
 using AdvancedInspector;
 using JetBrains.Annotations;
-using com.tinylabproductions.TLPLib.Functional;
-using com.tinylabproductions.TLPLib.unity_serialization;
+using com.beltelor.LORVARELLib.Functional;
+using com.beltelor.LORVARELLib.unity_serialization;
 
 namespace Assets.Code
 {

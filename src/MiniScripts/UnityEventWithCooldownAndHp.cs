@@ -1,8 +1,8 @@
 using Assets.Code;
 using Assets.Code.Screens;
 using Assets.modules.code_events.Events;
-using com.beltelor.CalroRa.Concurrent;
-using com.beltelor.CalroRa.Extensions;
+using com.beltelor.LORVARELLib.Concurrent;
+using com.beltelor.LORVARELLib.Extensions;
 using JetBrains.Annotations;
 using UnityEngine;
 using UnityEngine.Events;

@@ -1,5 +1,5 @@
 using System.Runtime.CompilerServices;
-using com.tinylabproductions.TLPLib.Extensions;
+using com.beltelor.LORVARELLib.Extensions;
 using UnityEngine;
 
 namespace Assets.Code.Advanced {

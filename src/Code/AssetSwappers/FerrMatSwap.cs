@@ -1,7 +1,7 @@
 using Assets.Code;
 using UnityEngine;
 using System.Collections.Generic;
-using com.beltelor.TLPLib.Extensions;
+using com.beltelor.LORVARELLib.Extensions;
 using JetBrains.Annotations;
 using static Assets.Code.WorldBindingLevelPart;
 

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using Assets.Code;
-using com.beltelor.TLPLib.Extensions;
+using com.beltelor.LORVARELLib.Extensions;
 
 namespace Code.AssetSwappers {
   public class PrefabSwap :

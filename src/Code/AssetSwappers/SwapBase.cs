@@ -1,7 +1,7 @@
 using Assets.Code;
-using com.beltelor.TLPLib.Components.Interfaces;
-using com.beltelor.TLPLib.Extensions;
-using static com.beltelor.TLPLib.Logger.Log;
+using com.beltelor.LORVARELLib.Components.Interfaces;
+using com.beltelor.LORVARELLib.Extensions;
+using static com.beltelor.LORVARELLib.Logger.Log;
 using AdvancedInspector;
 using JetBrains.Annotations;
 using UnityEngine;

@@ -8,14 +8,14 @@
  */
 using System;
 using AdvancedInspector;
-using com.tinylabproductions.TLPLib.Components.Interfaces;
-using com.tinylabproductions.TLPLib.Data;
-using com.tinylabproductions.TLPLib.Functional;
-using com.tinylabproductions.TLPLib.unity_serialization;
+using com.beltelor.LORVARELLib.Components.Interfaces;
+using com.beltelor.LORVARELLib.Data;
+using com.beltelor.LORVARELLib.Functional;
+using com.beltelor.LORVARELLib.unity_serialization;
 using JetBrains.Annotations;
 using UnityEngine;
-using com.tinylabproductions.TLPLib.Concurrent;
-using com.tinylabproductions.TLPLib.Logger;
+using com.beltelor.LORVARELLib.Concurrent;
+using com.beltelor.LORVARELLib.Logger;
 
 namespace Assets.Code.Blocks {
   public class Block : MonoBehaviour, IMB_OnEnable, IMB_OnDisable {

@@ -1,12 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using com.tinylabproductions.TLPLib.Collection;
-using com.tinylabproductions.TLPLib.Components;
-using com.tinylabproductions.TLPLib.Extensions;
-using com.tinylabproductions.TLPLib.Functional;
-using com.tinylabproductions.TLPLib.Reactive;
-using com.tinylabproductions.TLPLib.dispose;
+using com.beltelor.LORVARELLib.Collection;
+using com.beltelor.LORVARELLib.Components;
+using com.beltelor.LORVARELLib.Extensions;
+using com.beltelor.LORVARELLib.Functional;
+using com.beltelor.LORVARELLib.Reactive;
+using com.beltelor.LORVARELLib.dispose;
 using JetBrains.Annotations;
 using UnityEngine;
 

@@ -1,4 +1,4 @@
-using com.tinylabproductions.TLPLib.Components.ui;
+using com.beltelor.LORVARELLib.Components.ui;
 
 namespace Assets.Code.Blocks {
   public class BlockInventoryCarousel : Carousel<BlockInventorySlot> {

@@ -1,4 +1,4 @@
-using com.tinylabproductions.TLPLib.Data;
+using com.beltelor.LORVARELLib.Data;
 using JetBrains.Annotations;
 using UnityEngine;
 

@@ -2,7 +2,7 @@
  * Project-relative paths to the current game asset, loading screen image, game icon and loader
  * style, held as PathStr constants.
  */
-using com.tinylabproductions.TLPLib.Filesystem;
+using com.beltelor.LORVARELLib.Filesystem;
 using UnityEngine;
 
 namespace Assets.Code.BuildTools {

@@ -6,7 +6,7 @@
  */
 using System;
 using Code.backend.api;
-using com.tinylabproductions.TLPLib.Collection;
+using com.beltelor.LORVARELLib.Collection;
 using UnityEngine;
 
 namespace Assets.Code.CarVisuals {

@@ -2,7 +2,7 @@
  * Every frame, places this object at a fraction of the way between two wheels and turns it to
  * match their slope. If wheelToRotate is set, it copies the left wheel's rotation onto it.
  */
-using com.tinylabproductions.TLPLib.Components.Interfaces;
+using com.beltelor.LORVARELLib.Components.Interfaces;
 using JetBrains.Annotations;
 using UnityEngine;
 using AdvancedInspector;

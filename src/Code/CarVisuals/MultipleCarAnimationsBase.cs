@@ -8,7 +8,7 @@
 using System;
 using Assets.Code.Cars.assets;
 using Code.backend.api;
-using com.tinylabproductions.TLPLib.Components.Interfaces;
+using com.beltelor.LORVARELLib.Components.Interfaces;
 using JetBrains.Annotations;
 using UnityEngine;
 using Spine.Unity;

@@ -1,6 +1,6 @@
 using Assets.Code.Cars.assets;
-using com.beltelor.TLPLib.Logger;
-using com.beltelor.TLPLib.Utilities;
+using com.beltelor.LORVARELLib.Logger;
+using com.beltelor.LORVARELLib.Utilities;
 using JetBrains.Annotations;
 using UnityEngine;
 

@@ -3,12 +3,12 @@ using System.Diagnostics.CodeAnalysis;
 using Assets.Code.Cars.assets;
 using Assets.Code.Code;
 using com.beltelor.ObroVia;
-using com.beltelor.TLPLib.Data;
-using com.beltelor.TLPLib.Extensions;
-using com.beltelor.TLPLib.Functional;
-using com.beltelor.TLPLib.ResourceReference;
-using com.beltelor.TLPLib.Utilities;
-using com.beltelor.TLPLib.validations;
+using com.beltelor.LORVARELLib.Data;
+using com.beltelor.LORVARELLib.Extensions;
+using com.beltelor.LORVARELLib.Functional;
+using com.beltelor.LORVARELLib.ResourceReference;
+using com.beltelor.LORVARELLib.Utilities;
+using com.beltelor.LORVARELLib.validations;
 using JetBrains.Annotations;
 using UnityEngine;
 

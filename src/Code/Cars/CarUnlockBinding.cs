@@ -6,26 +6,26 @@ using Assets.Code.Models;
 using Assets.Code.Screens.Forwarded;
 using Assets.modules.module_iap.unity.Scripts;
 using Assets.modules.module_sounds;
-using com.tinylabproductions.TLPLib.Components;
-using com.tinylabproductions.TLPLib.Components.dispose;
-using com.tinylabproductions.TLPLib.Components.Interfaces;
-using com.tinylabproductions.TLPLib.Concurrent;
-using com.tinylabproductions.TLPLib.Data;
-using com.tinylabproductions.TLPLib.Data.typeclasses;
-using com.tinylabproductions.TLPLib.dispose;
-using com.tinylabproductions.TLPLib.Extensions;
-using com.tinylabproductions.TLPLib.Functional;
-using com.tinylabproductions.TLPLib.Logger;
-using com.tinylabproductions.TLPLib.Reactive;
+using com.beltelor.LORVARELLib.Components;
+using com.beltelor.LORVARELLib.Components.dispose;
+using com.beltelor.LORVARELLib.Components.Interfaces;
+using com.beltelor.LORVARELLib.Concurrent;
+using com.beltelor.LORVARELLib.Data;
+using com.beltelor.LORVARELLib.Data.typeclasses;
+using com.beltelor.LORVARELLib.dispose;
+using com.beltelor.LORVARELLib.Extensions;
+using com.beltelor.LORVARELLib.Functional;
+using com.beltelor.LORVARELLib.Logger;
+using com.beltelor.LORVARELLib.Reactive;
 using DG.Tweening;
 using JetBrains.Annotations;
 using UnityEngine;
 using unity_setting_handles;
 using UnityEngine.UI;
 using static System.Linq.Enumerable;
-using static com.tinylabproductions.TLPLib.Concurrent.TimeContext;
-using static com.tinylabproductions.TLPLib.Data.DurationExts;
-using static com.tinylabproductions.TLPLib.Data.typeclasses.Str;
+using static com.beltelor.LORVARELLib.Concurrent.TimeContext;
+using static com.beltelor.LORVARELLib.Data.DurationExts;
+using static com.beltelor.LORVARELLib.Data.typeclasses.Str;
 
 namespace Assets.Code.Cars {
   public class CarUnlockBinding : MonoBehaviour, IMB_OnEnable {
@@ -70,7 +70,7 @@ namespace Assets.Code.Cars {
       public UIClickForwarder unlockAll => backing._unlockAll;
       public CarSpritesDisplay nextUnlockableCar => backing._nextUnlockableCar;
       IDisposableTracker dt => backing.gameObject.asDisposableTracker();
-      public com.tinylabproductions.TLPLib.Reactive.IObservable<Unit> unlockClicked => _unlockClicked;
+      public com.beltelor.LORVARELLib.Reactive.IObservable<Unit> unlockClicked => _unlockClicked;
       
       public Init(
         CarUnlockBinding backing, IRxVal<Option<CarsSkinModel>> carToUnlock, IRxVal<Option<DateTime>> carUnlockedOn,

@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using com.tinylabproductions.TLPLib.validations;
+using com.beltelor.LORVARELLib.validations;
 using JetBrains.Annotations;
 using UnityEngine;
 

@@ -1,5 +1,5 @@
-using com.tinylabproductions.TLPLib.Data;
-using com.tinylabproductions.TLPLib.Functional;
+using com.beltelor.LORVARELLib.Data;
+using com.beltelor.LORVARELLib.Functional;
 using UnityEngine;
 
 namespace Assets.Code.Cars {

@@ -1,9 +1,9 @@
 using Assets.Code.MiniGames;
 using Assets.other.configs.classes;
-using com.beltelor.TLPGame.Configuration;
-using com.beltelor.TLPGame.Init;
-using com.beltelor.TLPLib.Configuration;
-using com.beltelor.TLPLib.Functional;
+using com.beltelor.LORVARELGame.Configuration;
+using com.beltelor.LORVARELGame.Init;
+using com.beltelor.LORVARELLib.Configuration;
+using com.beltelor.LORVARELLib.Functional;
 
 namespace Assets.Code.Configuration {
   public class AdvancedMotoGameConfig : IImmediateConfig, IGameSpecificConfig {

@@ -9,13 +9,13 @@
  */
 using System.Collections.Immutable;
 using System.Linq;
-using com.beltelor.TLPGame.AdNetworks;
-using com.beltelor.TLPGame.Configuration;
-using com.beltelor.TLPLib.Configuration;
-using com.beltelor.TLPLib.Data;
-using com.beltelor.TLPLib.Extensions;
-using com.beltelor.TLPLib.Functional;
-using com.beltelor.TLPLib.Logger;
+using com.beltelor.LORVARELGame.AdNetworks;
+using com.beltelor.LORVARELGame.Configuration;
+using com.beltelor.LORVARELLib.Configuration;
+using com.beltelor.LORVARELLib.Data;
+using com.beltelor.LORVARELLib.Extensions;
+using com.beltelor.LORVARELLib.Functional;
+using com.beltelor.LORVARELLib.Logger;
 using Assets.Code.Screens.enums;
 
 namespace Assets.Code.Configuration

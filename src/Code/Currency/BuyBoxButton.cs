@@ -1,11 +1,11 @@
 using DG.Tweening;
 using JetBrains.Annotations;
 using TLPLib.Runtime.Monads;
-using com.beltelor.TLPLib.Components.dispose;
-using com.beltelor.TLPLib.dispose;
-using com.beltelor.TLPLib.Extensions;
-using com.beltelor.TLPLib.Functional;
-using com.beltelor.TLPLib.Reactive;
+using com.beltelor.LORVARELLib.Components.dispose;
+using com.beltelor.LORVARELLib.dispose;
+using com.beltelor.LORVARELLib.Extensions;
+using com.beltelor.LORVARELLib.Functional;
+using com.beltelor.LORVARELLib.Reactive;
 using UnityEngine.UI;
 
 namespace Assets.Code.Currency {

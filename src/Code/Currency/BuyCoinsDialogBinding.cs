@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Collections.Immutable;
-using com.beltelor.TLPLib.Components;
-using com.beltelor.TLPLib.Functional;
+using com.beltelor.LORVARELLib.Components;
+using com.beltelor.LORVARELLib.Functional;
 using UnityEngine.Serialization;
 
 namespace Assets.Code.Currency {

@@ -1,4 +1,4 @@
-using com.beltelor.TLPLib.Components;
+using com.beltelor.LORVARELLib.Components;
 using UnityEngine;
 
 namespace Assets.Code.Currency {

@@ -1,12 +1,12 @@
-using com.beltelor.TLPLib.Components;
-using com.beltelor.TLPLib.Components.dispose;
-using com.beltelor.TLPLib.Concurrent;
-using com.beltelor.TLPLib.Data;
-using com.beltelor.TLPLib.Extensions;
-using com.beltelor.TLPLib.Functional;
-using com.beltelor.TLPLib.Reactive;
+using com.beltelor.LORVARELLib.Components;
+using com.beltelor.LORVARELLib.Components.dispose;
+using com.beltelor.LORVARELLib.Concurrent;
+using com.beltelor.LORVARELLib.Data;
+using com.beltelor.LORVARELLib.Extensions;
+using com.beltelor.LORVARELLib.Functional;
+using com.beltelor.LORVARELLib.Reactive;
 using UnityEngine;
-using static com.beltelor.TLPLib.binding.Unity;
+using static com.beltelor.LORVARELLib.binding.Unity;
 using UnityEngine.UI;
 
 namespace Assets.Code.Currency {
@@ -43,7 +43,7 @@ namespace Assets.Code.Currency {
       }
     }
 
-    public static com.beltelor.TLPLib.Concurrent.Coroutine tweenCoins(Ref<int> currentCoinsDisplayed, int targetAmount, Duration duration) {
+    public static com.beltelor.LORVARELLib.Concurrent.Coroutine tweenCoins(Ref<int> currentCoinsDisplayed, int targetAmount, Duration duration) {
       int coinAmountStart = currentCoinsDisplayed.value;
       float durationS = duration.seconds;
       float animationProgress = 0;

@@ -4,7 +4,7 @@
  * is met.
  */
 using System;
-using com.beltelor.TLPLib.Data;
+using com.beltelor.LORVARELLib.Data;
 
 namespace Assets.Code.Currency
 {

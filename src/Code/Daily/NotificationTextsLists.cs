@@ -1,9 +1,9 @@
 using System;
 using System.Collections.Generic;
-using com.beltelor.TLPGame.LocalNotifications;
-using com.beltelor.TLPLib.Extensions;
-using com.beltelor.TLPLib.Logger;
-using com.beltelor.TLPLib.validations;
+using com.beltelor.LORVARELGame.LocalNotifications;
+using com.beltelor.LORVARELLib.Extensions;
+using com.beltelor.LORVARELLib.Logger;
+using com.beltelor.LORVARELLib.validations;
 
 namespace Assets.Code.Daily {
   [Serializable]

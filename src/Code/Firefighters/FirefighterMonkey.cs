@@ -1,7 +1,7 @@
 using Common;
 using Lib.ObjectPoolStuff.EventStuff;
 using UnityEngine;
-using com.tinylabproductions.TLPLib.Extensions;
+using com.beltelor.LORVARELLib.Extensions;
 
 namespace Assets.Code.Firefighters {
   class FirefighterMonkey : MonoBehaviour {

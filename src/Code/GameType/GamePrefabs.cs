@@ -5,12 +5,12 @@
 using System;
 using JetBrains.Annotations;
 using Assets.Code.Screens.Bindings;
-using com.tinylabproductions.TLPLib.unity_serialization;
+using com.beltelor.LORVARELLib.unity_serialization;
 using UnityEngine;
 using UnityEngine.Serialization;
-using com.tinylabproductions.TLPLib.Data;
+using com.beltelor.LORVARELLib.Data;
 using Assets.Code.Screens;
-using com.tinylabproductions.TLPLib.Functional;
+using com.beltelor.LORVARELLib.Functional;
 
 namespace Assets.Code.GameType {
   public class GamePrefabs : MonoBehaviour {

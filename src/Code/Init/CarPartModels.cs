@@ -4,8 +4,8 @@ using System.Collections.Immutable;
 using System.Linq;
 using Assets.Code.Cars.Customizable;
 using Assets.Code.Configuration;
-using com.beltelor.TLPLib.Extensions;
-using com.beltelor.TLPLib.Functional;
+using com.beltelor.LORVARELLib.Extensions;
+using com.beltelor.LORVARELLib.Functional;
 
 namespace Assets.Code.Init {
   public class CarPartModels : IEquatable<CarPartModels> {

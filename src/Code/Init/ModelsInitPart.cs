@@ -7,15 +7,15 @@ using Assets.Code.Configuration;
 using Assets.Code.GameType;
 using Assets.Code.Models;
 using Code;
-using com.beltelor.TLPGame.Analytics;
-using com.beltelor.TLPGame.Init;
-using com.beltelor.TLPGame.tlpiab;
-using com.beltelor.TLPLib.Components.DebugConsole;
-using com.beltelor.TLPLib.dispose;
-using com.beltelor.TLPLib.Extensions;
-using com.beltelor.TLPLib.Functional;
-using com.beltelor.TLPLib.Reactive;
-using com.beltelor.TLPLib.Utilities;
+using com.beltelor.LORVARELGame.Analytics;
+using com.beltelor.LORVARELGame.Init;
+using com.beltelor.LORVARELGame.tlpiab;
+using com.beltelor.LORVARELLib.Components.DebugConsole;
+using com.beltelor.LORVARELLib.dispose;
+using com.beltelor.LORVARELLib.Extensions;
+using com.beltelor.LORVARELLib.Functional;
+using com.beltelor.LORVARELLib.Reactive;
+using com.beltelor.LORVARELLib.Utilities;
 
 namespace Assets.Code.Init {
   public class ModelsInitPart {

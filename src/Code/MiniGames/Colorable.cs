@@ -1,5 +1,5 @@
 using Assets.Code.Screens;
-using com.beltelor.TLPLib.validations;
+using com.beltelor.LORVARELLib.validations;
 using JetBrains.Annotations;
 using UnityEngine;
 

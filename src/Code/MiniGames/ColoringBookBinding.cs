@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Collections.Immutable;
 using Assets.Code.Screens;
 using Assets.Code.Screens.enums;
-using com.beltelor.TLPLib.validations;
+using com.beltelor.LORVARELLib.validations;
 using JetBrains.Annotations;
 using UnityEngine;
 using Object = UnityEngine.Object;

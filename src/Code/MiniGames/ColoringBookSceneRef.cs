@@ -2,5 +2,5 @@ using System;
 
 namespace Assets.Code.MiniGames {
   [Serializable]
-  public class ColoringBookSceneRef : com.beltelor.TLPLib.Data.RuntimeSceneRefWithComponent<ColoringBookBinding> {}
+  public class ColoringBookSceneRef : com.beltelor.LORVARELLib.Data.RuntimeSceneRefWithComponent<ColoringBookBinding> {}
 }

@@ -1,6 +1,6 @@
 using AdvancedInspector;
 using Assets.modules.code_events.Events;
-using com.beltelor.TLPLib.Components.Interfaces;
+using com.beltelor.LORVARELLib.Components.Interfaces;
 using JetBrains.Annotations;
 using UnityEngine;
 

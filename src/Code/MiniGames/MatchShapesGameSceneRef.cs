@@ -3,7 +3,7 @@
  * that component can be assigned in the inspector.
  */
 using System;
-using com.beltelor.TLPLib.Data;
+using com.beltelor.LORVARELLib.Data;
 
 namespace Assets.Code.MiniGames
 {

@@ -9,13 +9,13 @@
  */
 using System.Collections.Generic;
 using System.Linq;
-using com.beltelor.TLPGame.Data;
-using com.beltelor.TLPLib.Collection;
-using com.beltelor.TLPLib.Concurrent;
-using com.beltelor.TLPLib.Data;
-using com.beltelor.TLPLib.Extensions;
-using com.beltelor.TLPLib.Functional;
-using com.beltelor.TLPLib.Reactive;
+using com.beltelor.LORVARELGame.Data;
+using com.beltelor.LORVARELLib.Collection;
+using com.beltelor.LORVARELLib.Concurrent;
+using com.beltelor.LORVARELLib.Data;
+using com.beltelor.LORVARELLib.Extensions;
+using com.beltelor.LORVARELLib.Functional;
+using com.beltelor.LORVARELLib.Reactive;
 using Assets.Code.Cars;
 using Assets.Code.Cars.Customizable;
 using Assets.Code.Other;
@@ -28,7 +28,7 @@ using Assets.modules.code_events.Events;
 using UnityEngine;
 using AdvancedInspector;
 using System.Collections.Immutable;
-using com.beltelor.TLPLib.Components;
+using com.beltelor.LORVARELLib.Components;
 using JetBrains.Annotations;
 
 namespace Assets.Code.MiniGames {
@@ -220,7 +220,7 @@ namespace Assets.Code.MiniGames {
         /// Card pairs laid out in the scene; their count goes to validation, and their positions
         /// are shuffled on every start.
         /// </summary>
-        [SerializeField, NotNull, com.beltelor.TLPLib.validations.NonEmpty] private MemoryCardPair[] _parts;
+        [SerializeField, NotNull, com.beltelor.LORVARELLib.validations.NonEmpty] private MemoryCardPair[] _parts;
         [SerializeField, NotNull] private UIClickForwarder replayButton;
         [SerializeField, NotNull] private UIClickForwarder quitButton;
 

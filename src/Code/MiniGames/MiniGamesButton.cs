@@ -1,8 +1,8 @@
-using com.tinylabproductions.TLPLib.Components;
-using com.tinylabproductions.TLPLib.Data;
+using com.beltelor.LORVARELLib.Components;
+using com.beltelor.LORVARELLib.Data;
 using UnityEngine;
-using com.tinylabproductions.TLPLib.Functional;
-using com.tinylabproductions.TLPLib.Reactive;
+using com.beltelor.LORVARELLib.Functional;
+using com.beltelor.LORVARELLib.Reactive;
 using JetBrains.Annotations;
 
 namespace Assets.Code.MiniGames {

@@ -1,7 +1,7 @@
 using System;
 using UnityEngine;
-using com.tinylabproductions.TLPLib.Components;
-using com.tinylabproductions.TLPLib.unity_serialization;
+using com.beltelor.LORVARELLib.Components;
+using com.beltelor.LORVARELLib.unity_serialization;
 using JetBrains.Annotations;
 using NotNull = JetBrains.Annotations.NotNullAttribute;
 

@@ -1,4 +1,4 @@
-using com.tinylabproductions.TLPLib.Components;
+using com.beltelor.LORVARELLib.Components;
 using JetBrains.Annotations;
 using UnityEngine;
 

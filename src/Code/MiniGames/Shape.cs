@@ -1,6 +1,6 @@
 using AdvancedInspector;
 using JetBrains.Annotations;
-using com.tinylabproductions.TLPLib.Components.Interfaces;
+using com.beltelor.LORVARELLib.Components.Interfaces;
 using UnityEngine;
 using Assets.modules.code_events.Events;
 

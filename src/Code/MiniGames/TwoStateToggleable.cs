@@ -1,5 +1,5 @@
-using com.tinylabproductions.TLPLib.Functional;
-using com.tinylabproductions.TLPLib.Reactive;
+using com.beltelor.LORVARELLib.Functional;
+using com.beltelor.LORVARELLib.Reactive;
 using DG.Tweening;
 using JetBrains.Annotations;
 using UnityEngine;

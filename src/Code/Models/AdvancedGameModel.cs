@@ -7,10 +7,10 @@
  */
 using System;
 using System.Collections;
-using com.tinylabproductions.TLPLib.Concurrent;
-using com.tinylabproductions.TLPLib.Data;
-using com.tinylabproductions.TLPLib.dispose;
-using com.tinylabproductions.TLPLib.Reactive;
+using com.beltelor.LORVARELLib.Concurrent;
+using com.beltelor.LORVARELLib.Data;
+using com.beltelor.LORVARELLib.dispose;
+using com.beltelor.LORVARELLib.Reactive;
 using Assets.Code.Configuration;
 using UnityEngine;
 

@@ -1,5 +1,5 @@
 using Assets.Code.Cars.Customizable;
-using com.beltelor.TLPLib.Extensions;
+using com.beltelor.LORVARELLib.Extensions;
 
 namespace Assets.Code.Models {
   public class CarPartSlot {

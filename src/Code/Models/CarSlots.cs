@@ -1,8 +1,8 @@
 using System;
 using Assets.Code.Cars.Customizable;
-using com.beltelor.TLPLib.Functional;
+using com.beltelor.LORVARELLib.Functional;
 using System.Collections.Immutable;
-using com.beltelor.TLPLib.Extensions;
+using com.beltelor.LORVARELLib.Extensions;
 using UnityEngine;
 
 namespace Assets.Code.Models {

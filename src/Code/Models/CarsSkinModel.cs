@@ -6,13 +6,13 @@ using Assets.Code.Cars;
 using Assets.Code.Cars.Customizable;
 using Assets.Code.Configuration;
 using Assets.Code.Init;
-using com.beltelor.TLPLib.Data;
-using com.beltelor.TLPLib.Extensions;
-using com.beltelor.TLPLib.Functional;
-using com.beltelor.TLPLib.Reactive;
+using com.beltelor.LORVARELLib.Data;
+using com.beltelor.LORVARELLib.Extensions;
+using com.beltelor.LORVARELLib.Functional;
+using com.beltelor.LORVARELLib.Reactive;
 using JetBrains.Annotations;
 using static Assets.Code.Init.ModelsInitPart;
-using static com.beltelor.TLPLib.Functional.F;
+using static com.beltelor.LORVARELLib.Functional.F;
 
 namespace Assets.Code.Models {
   public class CarsSkinModel {

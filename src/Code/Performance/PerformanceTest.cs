@@ -1,6 +1,6 @@
 using System.Collections;
-using com.beltelor.TLPLib.Extensions;
-using com.beltelor.TLPLib.Logger;
+using com.beltelor.LORVARELLib.Extensions;
+using com.beltelor.LORVARELLib.Logger;
 using System.Linq;
 using UnityEngine;
 

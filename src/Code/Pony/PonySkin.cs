@@ -1,5 +1,5 @@
 using Assets.Code.Screens;
-using com.beltelor.TLPLib.Extensions;
+using com.beltelor.LORVARELLib.Extensions;
 using Code.Extensions;
 using Spine;
 using Spine.Unity;

@@ -1,5 +1,5 @@
-using com.beltelor.TLPLib.Functional;
-using com.beltelor.TLPLib.Logger;
+using com.beltelor.LORVARELLib.Functional;
+using com.beltelor.LORVARELLib.Logger;
 using Spine.Unity;
 using Spine.Unity.MeshGeneration;
 using UnityEngine;

@@ -1,4 +1,4 @@
-using com.beltelor.TLPLib.Logger;
+using com.beltelor.LORVARELLib.Logger;
 using UnityEngine;
 using AdvancedInspector;
 

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using com.beltelor.TLPLib.Logger;
+using com.beltelor.LORVARELLib.Logger;
 using UnityEngine;
 
 namespace Assets.Code.Pony {  

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
-using com.beltelor.TLPLib.Extensions;
+using com.beltelor.LORVARELLib.Extensions;
 using Assets.Code.Screens.enums;
 
 namespace Assets.Code.Screens {

@@ -1,7 +1,7 @@
 using Assets.Code.Init;
 using Assets.Code.Screens.Unlock;
 using AdvancedInspector;
-using com.tinylabproductions.TLPLib.Functional;
+using com.beltelor.LORVARELLib.Functional;
 using Assets.Code.Screens.enums;
 using Assets.Code.Screens;
 

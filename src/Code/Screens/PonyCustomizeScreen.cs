@@ -2,19 +2,19 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Assets.Code.Pony;
-using com.beltelor.TLPGame.Analytics;
-using com.beltelor.TLPGame.AdNetworks;
-using com.beltelor.TLPGame.tlpiab;
-using com.beltelor.TLPLib.Reactive;
+using com.beltelor.LORVARELGame.Analytics;
+using com.beltelor.LORVARELGame.AdNetworks;
+using com.beltelor.LORVARELGame.tlpiab;
+using com.beltelor.LORVARELLib.Reactive;
 using DG.Tweening;
 using Spine.Unity;
 using UnityEngine;
 using UnityEngine.UI;
-using com.beltelor.TLPLib.Components;
-using com.beltelor.TLPLib.Concurrent;
-using com.beltelor.TLPLib.dispose;
-using com.beltelor.TLPLib.Extensions;
-using com.beltelor.TLPLib.Functional;
+using com.beltelor.LORVARELLib.Components;
+using com.beltelor.LORVARELLib.Concurrent;
+using com.beltelor.LORVARELLib.dispose;
+using com.beltelor.LORVARELLib.Extensions;
+using com.beltelor.LORVARELLib.Functional;
 using Assets.Code.Utils;
 
 namespace Assets.Code.Screens {
@@ -109,7 +109,7 @@ namespace Assets.Code.Screens {
         get { return backing.buyAll; }
       }
 
-      public readonly com.beltelor.TLPLib.Reactive.IObservable<Unit> onLockedItemClick;
+      public readonly com.beltelor.LORVARELLib.Reactive.IObservable<Unit> onLockedItemClick;
 
       private readonly List<List<ItemWithColor>> allTabItems = new List<List<ItemWithColor>>();
       private readonly TLPAnalytics analytics;

@@ -13,21 +13,21 @@ using JetBrains.Annotations;
 using System.Collections.Immutable;
 using UnityEngine;
 using UnityEngine.UI;
-using com.tinylabproductions.TLPGame.Analytics;
-using com.tinylabproductions.TLPGame.Configuration;
-using com.tinylabproductions.TLPGame.Init;
-using com.tinylabproductions.TLPLib.Components;
-using com.tinylabproductions.TLPLib.Concurrent;
-using com.tinylabproductions.TLPLib.Extensions;
-using com.tinylabproductions.TLPLib.Data;
-using com.tinylabproductions.TLPLib.Functional;
-using com.tinylabproductions.TLPLib.Reactive;
+using com.beltelor.LORVARELGame.Analytics;
+using com.beltelor.LORVARELGame.Configuration;
+using com.beltelor.LORVARELGame.Init;
+using com.beltelor.LORVARELLib.Components;
+using com.beltelor.LORVARELLib.Concurrent;
+using com.beltelor.LORVARELLib.Extensions;
+using com.beltelor.LORVARELLib.Data;
+using com.beltelor.LORVARELLib.Functional;
+using com.beltelor.LORVARELLib.Reactive;
 
 using DG.Tweening.Core.Enums;
 using DG.Tweening.Core;
 
 using UnityEngine.Serialization;
-using com.tinylabproductions.TLPLib.Data.typeclasses;
+using com.beltelor.LORVARELLib.Data.typeclasses;
 
 namespace Assets.Code.Screens
 {
@@ -49,7 +49,7 @@ namespace Assets.Code.Screens
 
             public delegate RectTransform CreateMiniGameButton(RectTransform smallButtonContainer, RectTransform largeButtonContainer);
             readonly Option<RectTransform> miniGamesButtonContainer;
-            com.tinylabproductions.TLPLib.Concurrent.Coroutine xPromoAnimCoroutine;
+            com.beltelor.LORVARELLib.Concurrent.Coroutine xPromoAnimCoroutine;
 
             public override ImmutableSortedSet<ScreenTag> tags { get; } = ImmutableSortedSet.Create(ScreenTag.ScreenWithPuzzle);
 

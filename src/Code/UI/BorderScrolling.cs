@@ -1,12 +1,12 @@
-using com.tinylabproductions.TLPLib.Components.Interfaces;
-using com.tinylabproductions.TLPLib.Reactive;
+using com.beltelor.LORVARELLib.Components.Interfaces;
+using com.beltelor.LORVARELLib.Reactive;
 using strange.extensions.mediation.impl;
 using UnityEngine;
-using com.tinylabproductions.TLPLib.dispose;
-using com.tinylabproductions.TLPLib.Functional;
+using com.beltelor.LORVARELLib.dispose;
+using com.beltelor.LORVARELLib.Functional;
 using UnityEngine.EventSystems;
-using com.tinylabproductions.TLPLib.Components;
-using com.tinylabproductions.TLPLib.Data;
+using com.beltelor.LORVARELLib.Components;
+using com.beltelor.LORVARELLib.Data;
 using UnityEngine.UI;
 using strange.extensions.pool.api;
 

@@ -1,10 +1,10 @@
 using Assets.Code.Models;
-using com.tinylabproductions.TLPLib.Logger;
-using com.tinylabproductions.TLPLib.Reactive;
+using com.beltelor.LORVARELLib.Logger;
+using com.beltelor.LORVARELLib.Reactive;
 using JetBrains.Annotations;
 using UnityEngine;
 using UnityEngine.UI;
-using Logger = com.tinylabproductions.TLPLib.Logger.Log;
+using Logger = com.beltelor.LORVARELLib.Logger.Log;
 
 namespace Assets.Code.Utils {
   class FinishPlaceCounter : MonoBehaviour {

@@ -1,6 +1,6 @@
 using Assets.Code.Screens;
 using AdvancedInspector;
-using com.tinylabproductions.TLPLib.Extensions;
+using com.beltelor.LORVARELLib.Extensions;
 using UnityEngine;
 
 namespace Assets.Code.Utils {

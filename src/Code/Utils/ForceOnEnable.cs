@@ -1,4 +1,4 @@
-using com.tinylabproductions.TLPLib.Concurrent;
+using com.beltelor.LORVARELLib.Concurrent;
 using UnityEngine;
 
 namespace Assets.Code.Utils {

@@ -1,9 +1,9 @@
 using System.Collections.Generic;
-using com.tinylabproductions.TLPLib.Pools;
+using com.beltelor.LORVARELLib.Pools;
 using Smooth.Collections;
 using Smooth.Dispose;
 using UnityEngine;
-using Unit = com.tinylabproductions.TLPLib.Functional.Unit;
+using Unit = com.beltelor.LORVARELLib.Functional.Unit;
 
 namespace Assets.Code.Utils {
   static class ParticlePool {

@@ -1,5 +1,5 @@
 using Assets.Code.Models;
-using com.tinylabproductions.TLPLib.Concurrent;
+using com.beltelor.LORVARELLib.Concurrent;
 using UnityEngine;
 
 namespace Assets.Code.Utils {

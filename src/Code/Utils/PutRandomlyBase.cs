@@ -1,7 +1,7 @@
 namespace Assets.Code.Utils
 {
     using System.Collections.Generic;
-    using com.beltelor.TLPLib.Components.Interfaces;
+    using com.beltelor.LORVARELLib.Components.Interfaces;
     using JetBrains.Annotations;
     using UnityEngine;
 

@@ -1,8 +1,8 @@
 namespace Assets.Code.Utils
 {
     using System;
-    using com.beltelor.TLPLib.Components.Interfaces;
-    using com.beltelor.TLPLib.Data;
+    using com.beltelor.LORVARELLib.Components.Interfaces;
+    using com.beltelor.LORVARELLib.Data;
     using UnityEngine;
 
     /// <summary>

@@ -1,7 +1,7 @@
 namespace Assets.Code.Utils
 {
-    using com.beltelor.TLPLib.Extensions;
-    using com.beltelor.TLPLib.Logger;
+    using com.beltelor.LORVARELLib.Extensions;
+    using com.beltelor.LORVARELLib.Logger;
     using UnityEngine;
 
     public class RandomMaterialMultiple : RandomOnAwake<Material>

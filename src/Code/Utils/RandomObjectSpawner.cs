@@ -1,8 +1,8 @@
 /*
  * Spawns one randomly chosen prefab when the scene starts, at this object's position.
  */
-using com.tinylabproductions.TLPLib.Components.Interfaces;
-using com.tinylabproductions.TLPLib.Logger;
+using com.beltelor.LORVARELLib.Components.Interfaces;
+using com.beltelor.LORVARELLib.Logger;
 using UnityEngine;
 
 namespace Assets.Code.Utils

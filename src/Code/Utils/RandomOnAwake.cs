@@ -1,11 +1,11 @@
-using com.beltelor.TLPLib.Logger;
+using com.beltelor.LORVARELLib.Logger;
 
 namespace Assets.Code.Utils
 {
     using System.Linq;
-    using com.beltelor.TLPLib.Components.Interfaces;
+    using com.beltelor.LORVARELLib.Components.Interfaces;
     using UnityEngine;
-    using com.beltelor.TLPLib.Extensions;
+    using com.beltelor.LORVARELLib.Extensions;
 
     /// <summary>
     /// Chooses a random value from a list and passes it to setChoice.

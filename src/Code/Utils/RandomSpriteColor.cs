@@ -1,7 +1,7 @@
 namespace Assets.Code.Utils 
 {
     using System.Linq;
-    using com.beltelor.TLPLib.Extensions;
+    using com.beltelor.LORVARELLib.Extensions;
     using UnityEngine;
 
     /// <summary>

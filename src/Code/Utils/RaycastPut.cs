@@ -1,4 +1,4 @@
-using com.beltelor.TLPLib.Concurrent;
+using com.beltelor.LORVARELLib.Concurrent;
 
 namespace Assets.Code.Utils
 {

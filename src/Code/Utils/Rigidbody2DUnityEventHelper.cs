@@ -1,6 +1,6 @@
 namespace Assets.Code.Utils
 {
-    using com.beltelor.TLPLib.Components.Interfaces;
+    using com.beltelor.LORVARELLib.Components.Interfaces;
     using UnityEngine;
 
     [RequireComponent(typeof(Rigidbody2D))]

@@ -2,7 +2,7 @@ namespace Assets.Code.Utils
 {
     using AdvancedInspector;
     using UnityEngine;
-    using com.beltelor.TLPLib.Extensions;
+    using com.beltelor.LORVARELLib.Extensions;
 
     /// <summary>
     /// Enables one scale when the object is touching and scales it back

@@ -1,7 +1,7 @@
 namespace Assets.Code.Utils
 {
-    using com.beltelor.TLPLib.Components;
-    using com.beltelor.TLPLib.Components.Interfaces;
+    using com.beltelor.LORVARELLib.Components;
+    using com.beltelor.LORVARELLib.Components.Interfaces;
     using UnityEngine;
 
     [RequireComponent(typeof (MeshFilter))]

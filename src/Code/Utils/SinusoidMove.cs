@@ -1,7 +1,7 @@
 namespace Assets.Code.Utils
 {
-    using com.beltelor.TLPLib.Components.Interfaces;
-    using com.beltelor.TLPLib.Functional;
+    using com.beltelor.LORVARELLib.Components.Interfaces;
+    using com.beltelor.LORVARELLib.Functional;
     using UnityEngine;
 
     /// <summary>

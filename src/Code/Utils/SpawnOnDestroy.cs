@@ -2,7 +2,7 @@
  * Spawns a prefab at this object's position and rotation when it is destroyed, but only while the
  * play screen is in its PLAYING state and the application is not quitting.
  */
-using com.tinylabproductions.TLPLib.Components.Interfaces;
+using com.beltelor.LORVARELLib.Components.Interfaces;
 using UnityEngine;
 
 namespace Assets.Code.Utils

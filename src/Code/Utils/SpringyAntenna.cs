@@ -1,7 +1,7 @@
 namespace Assets.Code.Utils
 {
-    using com.beltelor.TLPLib.Components.Interfaces;
-    using com.beltelor.TLPLib.Extensions;
+    using com.beltelor.LORVARELLib.Components.Interfaces;
+    using com.beltelor.LORVARELLib.Extensions;
     using UnityEngine;
 
     public class SpringyAntenna : MonoBehaviour, IMB_Update, IMB_Awake

@@ -2,9 +2,9 @@
  * Lets testers hold S or D to activate time scale multipliers of 5 and 2; init creates the host
  * object only in the editor, debug builds or the Windows player.
  */
-using com.tinylabproductions.TLPLib.Components.Interfaces;
+using com.beltelor.LORVARELLib.Components.Interfaces;
 using UnityEngine;
-using com.tinylabproductions.TLPLib.Utilities;
+using com.beltelor.LORVARELLib.Utilities;
 
 namespace Assets.Code.Utils
 {

@@ -1,6 +1,6 @@
 using System.Collections;
 using UnityEngine;
-using com.tinylabproductions.TLPLib.Components.Interfaces;
+using com.beltelor.LORVARELLib.Components.Interfaces;
 
 namespace Assets.Code.Utils
 {

@@ -1,6 +1,6 @@
 using UnityEngine;
-using com.tinylabproductions.TLPLib.Components.Interfaces;
-using com.tinylabproductions.TLPLib.Functional;
+using com.beltelor.LORVARELLib.Components.Interfaces;
+using com.beltelor.LORVARELLib.Functional;
 
 namespace Assets.Code.Utils
 {

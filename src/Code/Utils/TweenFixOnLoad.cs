@@ -2,7 +2,7 @@ using System.Diagnostics;
 using Assets.Code.Models;
 using DG.Tweening;
 using DG.Tweening.Core;
-using com.tinylabproductions.TLPLib.Logger;
+using com.beltelor.LORVARELLib.Logger;
 using UnityEngine;
 
 namespace Assets.Code.Utils {

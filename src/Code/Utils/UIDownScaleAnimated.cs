@@ -1,5 +1,5 @@
 using UnityEngine;
-using com.tinylabproductions.TLPLib.Components.Interfaces;
+using com.beltelor.LORVARELLib.Components.Interfaces;
 
 namespace Assets.Code.Utils {
   public sealed class UIDownScaleAnimated : UIDownScaleWithSound, IMB_Update, IMB_Awake {

@@ -1,5 +1,5 @@
 using Assets.modules.module_sounds;
-using com.tinylabproductions.TLPLib.Components.ui;
+using com.beltelor.LORVARELLib.Components.ui;
 using UnityEngine;
 
 namespace Assets.Code.Utils {

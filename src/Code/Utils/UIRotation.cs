@@ -1,6 +1,6 @@
 using UnityEngine;
 using UnityEngine.EventSystems;
-using com.tinylabproductions.TLPLib.Components.Interfaces;
+using com.beltelor.LORVARELLib.Components.Interfaces;
 
 namespace Assets.Code.Utils {
   public class UIRotation : MonoBehaviour, IMB_Awake, IPointerDownHandler, IPointerUpHandler {

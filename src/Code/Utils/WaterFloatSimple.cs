@@ -1,4 +1,4 @@
-using com.tinylabproductions.TLPLib.Reactive;
+using com.beltelor.LORVARELLib.Reactive;
 using UnityEngine;
 
 namespace Assets.Code.Utils {

@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using com.tinylabproductions.TLPLib.Extensions;
+using com.beltelor.LORVARELLib.Extensions;
 using UnityEngine;
 using UnityEngine.Serialization;
 

@@ -3,8 +3,8 @@ using Assets.Code.Screens.PlayScreen;
 using Assets.Code.Screens.PlayScreen.Init;
 using Assets.Code.Tilts;
 using Assets.modules.code_events.Events;
-using com.tinylabproductions.TLPLib.Components.Interfaces;
-using com.tinylabproductions.TLPLib.Reactive;
+using com.beltelor.LORVARELLib.Components.Interfaces;
+using com.beltelor.LORVARELLib.Reactive;
 using UnityEngine;
 
 namespace Assets.Code.events {

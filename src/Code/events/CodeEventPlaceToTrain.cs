@@ -7,8 +7,8 @@ using AdvancedInspector;
 using Assets.Code.Cars;
 using Assets.Code.Screens;
 using Assets.modules.code_events.Events;
-using com.tinylabproductions.TLPLib.Functional;
-using com.tinylabproductions.TLPLib.Logger;
+using com.beltelor.LORVARELLib.Functional;
+using com.beltelor.LORVARELLib.Logger;
 using UnityEngine;
 
 namespace Assets.Code.events

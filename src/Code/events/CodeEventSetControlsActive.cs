@@ -2,8 +2,8 @@ using Assets.Code.Screens.PlayScreen;
 using Assets.Code.Screens.PlayScreen.Init;
 using Assets.modules.code_events.Events;
 using UnityEngine;
-using com.tinylabproductions.TLPLib.Extensions;
-using com.tinylabproductions.TLPLib.Functional;
+using com.beltelor.LORVARELLib.Extensions;
+using com.beltelor.LORVARELLib.Functional;
 
 namespace Assets.Code.events {
   [AddComponentMenu("")]

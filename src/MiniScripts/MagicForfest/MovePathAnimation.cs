@@ -1,6 +1,6 @@
 using System.Collections;
 using Assets.modules.code_events.Events;
-using com.tinylabproductions.TLPLib.Components.Interfaces;
+using com.beltelor.LORVARELLib.Components.Interfaces;
 using JetBrains.Annotations;
 using UnityEngine;
 using UnityEngine.Events;

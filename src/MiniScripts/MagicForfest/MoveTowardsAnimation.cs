@@ -1,6 +1,6 @@
 using Assets.modules.code_events.Events;
-using com.tinylabproductions.TLPLib.Components.Interfaces;
-using com.tinylabproductions.TLPLib.Logger;
+using com.beltelor.LORVARELLib.Components.Interfaces;
+using com.beltelor.LORVARELLib.Logger;
 using JetBrains.Annotations;
 using TLPUnityCommon.code.tlp_types;
 using UnityEngine;

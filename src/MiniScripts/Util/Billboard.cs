@@ -1,5 +1,5 @@
 using Assets.Code.Screens;
-using com.beltelor.CalroRa.Components.Interfaces;
+using com.beltelor.LORVARELLib.Components.Interfaces;
 using UnityEngine;
 
 namespace Assets.MiniScripts.Util {

@@ -5,7 +5,7 @@
  * repeats every frame, every physics step, or only on enable. RestoreColor puts the cached
  * starting colour back.
  */
-using com.beltelor.TLPLib.Components.Interfaces;
+using com.beltelor.LORVARELLib.Components.Interfaces;
 using UnityEngine;
 
 namespace Assets.MiniScripts.Util

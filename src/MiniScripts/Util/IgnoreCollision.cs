@@ -3,7 +3,7 @@
  * collisions between each pair off or back on.
  */
 using AdvancedInspector;
-using com.beltelor.TLPLib.Components.Interfaces;
+using com.beltelor.LORVARELLib.Components.Interfaces;
 using JetBrains.Annotations;
 using UnityEngine;
 

@@ -2,7 +2,7 @@
  * On enable, tells physics to ignore collisions between this collider and the collider of every
  * active instance that shares the same ID string.
  */
-using com.beltelor.TLPLib.Components.Interfaces;
+using com.beltelor.LORVARELLib.Components.Interfaces;
 using JetBrains.Annotations;
 using UnityEngine;
 using AdvancedInspector;

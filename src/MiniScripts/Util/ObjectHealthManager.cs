@@ -6,11 +6,11 @@
  */
 using System;
 using Assets.modules.code_events.Events;
-using com.beltelor.TLPLib.Components.Interfaces;
-using com.beltelor.TLPLib.Extensions;
-using com.beltelor.TLPLib.unity_serialization;
-using com.beltelor.TLPLib.Utilities;
-using com.beltelor.TLPLib.validations;
+using com.beltelor.LORVARELLib.Components.Interfaces;
+using com.beltelor.LORVARELLib.Extensions;
+using com.beltelor.LORVARELLib.unity_serialization;
+using com.beltelor.LORVARELLib.Utilities;
+using com.beltelor.LORVARELLib.validations;
 using JetBrains.Annotations;
 using AdvancedInspector;
 using UnityEngine;

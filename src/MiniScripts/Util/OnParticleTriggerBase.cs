@@ -4,7 +4,7 @@
  * back to the system.
  */
 using System.Collections.Generic;
-using com.beltelor.TLPLib.Components.Interfaces;
+using com.beltelor.LORVARELLib.Components.Interfaces;
 using UnityEngine;
 
 namespace Assets.MiniScripts.Util

@@ -5,7 +5,7 @@
  * it here, and pushes larger objects further along z.
  */
 using System;
-using com.beltelor.TLPLib.Components.Interfaces;
+using com.beltelor.LORVARELLib.Components.Interfaces;
 using UnityEngine;
 
 namespace Assets.MiniScripts.Util

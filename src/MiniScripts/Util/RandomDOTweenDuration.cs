@@ -1,7 +1,7 @@
 /*
  * On Awake, gives each listed DOTweenAnimation its own random duration between from and to.
  */
-using com.beltelor.TLPLib.Components.Interfaces;
+using com.beltelor.LORVARELLib.Components.Interfaces;
 using DG.Tweening;
 using JetBrains.Annotations;
 using UnityEngine;

@@ -1,7 +1,7 @@
 /*
  * Spins the object at a constant rate picked at random once in Start.
  */
-using com.beltelor.TLPLib.Components.Interfaces;
+using com.beltelor.LORVARELLib.Components.Interfaces;
 using UnityEngine;
 
 namespace Assets.MiniScripts.Util

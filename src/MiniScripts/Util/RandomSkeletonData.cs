@@ -2,8 +2,8 @@
  * On Awake, gives the SkeletonAnimation on this object one of the listed skeleton data assets,
  * chosen at random.
  */
-using com.beltelor.TLPLib.Components.Interfaces;
-using com.beltelor.TLPLib.validations;
+using com.beltelor.LORVARELLib.Components.Interfaces;
+using com.beltelor.LORVARELLib.validations;
 using Spine.Unity;
 using UnityEngine;
 

@@ -2,8 +2,8 @@
  * In Start, gives several SpriteRenderers their sprites from one shared random index, so that
  * matching sprites are picked together.
  */
-using com.beltelor.TLPLib.Components.Interfaces;
-using com.beltelor.TLPLib.validations;
+using com.beltelor.LORVARELLib.Components.Interfaces;
+using com.beltelor.LORVARELLib.validations;
 using JetBrains.Annotations;
 using UnityEngine;
 

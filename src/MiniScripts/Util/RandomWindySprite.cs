@@ -2,7 +2,7 @@
  * On Awake, gives the WindySprite on this object a random sprite from the list and has it
  * regenerate with that sprite; the list must not be empty.
  */
-using com.beltelor.TLPLib.Components.Interfaces;
+using com.beltelor.LORVARELLib.Components.Interfaces;
 using UnityEngine;
 
 namespace Assets.MiniScripts.Util

@@ -2,7 +2,7 @@
  * Each physics step, caps a Rigidbody2D's velocity from above, one axis at a time. The body is
  * found in Start.
  */
-using com.beltelor.TLPLib.Components.Interfaces;
+using com.beltelor.LORVARELLib.Components.Interfaces;
 using UnityEngine;
 
 namespace Assets.MiniScripts.Util

@@ -3,7 +3,7 @@
  * limitVelocity is set, it then clamps the velocity on each axis.
  */
 using AdvancedInspector;
-using com.beltelor.TLPLib.Components.Interfaces;
+using com.beltelor.LORVARELLib.Components.Interfaces;
 using UnityEngine;
 
 namespace Assets.MiniScripts.Util

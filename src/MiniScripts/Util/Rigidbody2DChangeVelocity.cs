@@ -2,7 +2,7 @@
  * Each time it is enabled, sets every listed Rigidbody2D to the same velocity, replacing whatever
  * velocity each body had.
  */
-using com.beltelor.TLPLib.Components.Interfaces;
+using com.beltelor.LORVARELLib.Components.Interfaces;
 using UnityEngine;
 
 namespace Assets.MiniScripts.Util

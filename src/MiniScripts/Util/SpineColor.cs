@@ -1,7 +1,7 @@
 /*
  * In Start, tints the referenced Spine skeleton with one fixed colour through Skeleton.SetColor.
  */
-using com.beltelor.TLPLib.Components.Interfaces;
+using com.beltelor.LORVARELLib.Components.Interfaces;
 using JetBrains.Annotations;
 using Spine.Unity;
 using UnityEngine;

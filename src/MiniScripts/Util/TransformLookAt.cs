@@ -5,7 +5,7 @@
 using Assets.Code;
 using Assets.Code.Screens;
 using AdvancedInspector;
-using com.beltelor.TLPLib.Components.Interfaces;
+using com.beltelor.LORVARELLib.Components.Interfaces;
 using JetBrains.Annotations;
 using UnityEngine;
 

@@ -11,8 +11,8 @@ using System.Collections.Generic;
 using System.Linq;
 using AdvancedInspector;
 using UnityEngine;
-using com.tinylabproductions.TLPLib.Concurrent;
-using com.tinylabproductions.TLPLib.Data;
+using com.beltelor.LORVARELLib.Concurrent;
+using com.beltelor.LORVARELLib.Data;
 
 namespace Assets.MiniScripts.Util {
     

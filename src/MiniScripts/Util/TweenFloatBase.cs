@@ -4,8 +4,8 @@ using System.Collections.Generic;
 using UnityEngine;
 using System.Linq;
 using AdvancedInspector;
-using com.tinylabproductions.TLPLib.Concurrent;
-using com.tinylabproductions.TLPLib.Data;
+using com.beltelor.LORVARELLib.Concurrent;
+using com.beltelor.LORVARELLib.Data;
 
 namespace Assets.MiniScripts.Util {
 	/**

@@ -1,9 +1,9 @@
 using System.Collections;
 using System.Collections.Generic;
-using com.tinylabproductions.TLPLib.Components.Interfaces;
+using com.beltelor.LORVARELLib.Components.Interfaces;
 using UnityEngine;
-using com.tinylabproductions.TLPLib.Concurrent;
-using com.tinylabproductions.TLPLib.Data;
+using com.beltelor.LORVARELLib.Concurrent;
+using com.beltelor.LORVARELLib.Data;
 
 namespace Assets.MiniScripts.Util {
 	[RequireComponent(typeof(Light))]

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
-using com.tinylabproductions.TLPLib.vendor.ClipperLib;
+using com.beltelor.LORVARELLib.vendor.ClipperLib;
 using UnityEngine;
 
 namespace Assets.modules.puzzle {

@@ -1,9 +1,9 @@
 using System.Collections.Immutable;
 using System.Linq;
-using com.tinylabproductions.TLPLib.Data;
-using com.tinylabproductions.TLPLib.Extensions;
-using com.tinylabproductions.TLPLib.Functional;
-using com.tinylabproductions.TLPLib.vendor.ClipperLib;
+using com.beltelor.LORVARELLib.Data;
+using com.beltelor.LORVARELLib.Extensions;
+using com.beltelor.LORVARELLib.Functional;
+using com.beltelor.LORVARELLib.vendor.ClipperLib;
 using UnityEngine;
 
 namespace Assets.modules.puzzle {

@@ -9,11 +9,11 @@ using Assets.Code.Utils;
 using Collections;
 using Collections.Special;
 using Code.Lib;
-using com.tinylabproductions.TLPLib.Components;
-using com.tinylabproductions.TLPLib.Concurrent;
-using com.tinylabproductions.TLPLib.Extensions;
-using com.tinylabproductions.TLPLib.Functional;
-using com.tinylabproductions.TLPLib.unity_serialization;
+using com.beltelor.LORVARELLib.Components;
+using com.beltelor.LORVARELLib.Concurrent;
+using com.beltelor.LORVARELLib.Extensions;
+using com.beltelor.LORVARELLib.Functional;
+using com.beltelor.LORVARELLib.unity_serialization;
 using JetBrains.Annotations;
 using Smooth.Dispose;
 using Smooth.Pools;
@@ -226,10 +226,10 @@ namespace Assets.Code.Cars.Customizable {
     public CarPartInitializer[] additionalInitializers => _additionalInitializers;
   }
 
-  public class CarPartSpritesReference : com.tinylabproductions.TLPLib.ResourceReference.ResourceReference<CarPartSprites> { }
+  public class CarPartSpritesReference : com.beltelor.LORVARELLib.ResourceReference.ResourceReference<CarPartSprites> { }
 
   public class CarPartSpritesUIOverride : CarPartSpritesBase {
   }
 
-  public class CarPartSpritesUIOverrideReference : com.tinylabproductions.TLPLib.ResourceReference.ResourceReference<CarPartSpritesUIOverride> { }
+  public class CarPartSpritesUIOverrideReference : com.beltelor.LORVARELLib.ResourceReference.ResourceReference<CarPartSpritesUIOverride> { }
 }

@@ -1,9 +1,9 @@
-using com.tinylabproductions.TLPLib.Logger;
+using com.beltelor.LORVARELLib.Logger;
 using AdvancedInspector;
 using Assets.Code.Cars.backend;
 using Assets.Code.Cars.Customizable;
-using com.tinylabproductions.TLPLib.Components;
-using com.tinylabproductions.TLPLib.Functional;
+using com.beltelor.LORVARELLib.Components;
+using com.beltelor.LORVARELLib.Functional;
 using JetBrains.Annotations;
 using Smooth.Pools;
 using UnityEngine;

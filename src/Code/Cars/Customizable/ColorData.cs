@@ -5,8 +5,8 @@
  * it can be serialized.
  */
 using System;
-using com.tinylabproductions.TLPLib.Functional;
-using com.tinylabproductions.TLPLib.validations;
+using com.beltelor.LORVARELLib.Functional;
+using com.beltelor.LORVARELLib.validations;
 using JetBrains.Annotations;
 using UnityEngine;
 using Random = UnityEngine.Random;
@@ -35,7 +35,7 @@ namespace Assets.Code.Cars.Customizable {
   }
 
   [Serializable]
-  public class UnityOptionColorData : com.tinylabproductions.TLPLib.unity_serialization.UnityOption<ColorData> {
+  public class UnityOptionColorData : com.beltelor.LORVARELLib.unity_serialization.UnityOption<ColorData> {
     public UnityOptionColorData(Option<ColorData> value) : base(value) {
     }
   }

@@ -2,8 +2,8 @@
  * Abstract palette asset whose subclasses supply a non-empty array of colour entries.
  */
 using Code.render;
-using com.tinylabproductions.TLPLib.Collection;
-using com.tinylabproductions.TLPLib.validations;
+using com.beltelor.LORVARELLib.Collection;
+using com.beltelor.LORVARELLib.validations;
 using JetBrains.Annotations;
 using UnityEngine;
 

@@ -3,8 +3,8 @@
  * hold entries, and unwraps the result directly.
  */
 using Code.render;
-using com.tinylabproductions.TLPLib.Collection;
-using com.tinylabproductions.TLPLib.validations;
+using com.beltelor.LORVARELLib.Collection;
+using com.beltelor.LORVARELLib.validations;
 using JetBrains.Annotations;
 using UnityEngine;
 

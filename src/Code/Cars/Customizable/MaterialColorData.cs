@@ -6,8 +6,8 @@
  */
 using System;
 using System.Collections.Generic;
-using com.tinylabproductions.TLPLib.Extensions;
-using com.tinylabproductions.TLPLib.Functional;
+using com.beltelor.LORVARELLib.Extensions;
+using com.beltelor.LORVARELLib.Functional;
 using UnityEngine;
 using Object = UnityEngine.Object;
 using Random = System.Random;

@@ -3,7 +3,7 @@
  * base CarPartType.
  */
 using Assets.Code.Cars;
-using com.tinylabproductions.TLPLib.Extensions;
+using com.beltelor.LORVARELLib.Extensions;
 using JetBrains.Annotations;
 using UnityEngine;
 

@@ -1,6 +1,6 @@
 using System;
 using AdvancedInspector;
-using com.beltelor.TLPLib.Concurrent;
+using com.beltelor.LORVARELLib.Concurrent;
 using UnityEngine;
 using Object = UnityEngine.Object;
 

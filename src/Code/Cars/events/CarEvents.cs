@@ -1,9 +1,9 @@
 using System;
-using com.beltelor.TLPLib.Components.Interfaces;
-using com.beltelor.TLPLib.Extensions;
-using com.beltelor.TLPLib.Reactive;
+using com.beltelor.LORVARELLib.Components.Interfaces;
+using com.beltelor.LORVARELLib.Extensions;
+using com.beltelor.LORVARELLib.Reactive;
 using UnityEngine;
-using com.beltelor.TLPLib.dispose;
+using com.beltelor.LORVARELLib.dispose;
 using Assets.Code.Screens;
 using Object = UnityEngine.Object;
 using AdvancedInspector;

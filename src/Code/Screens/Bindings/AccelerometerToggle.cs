@@ -1,7 +1,7 @@
-using com.beltelor.TLPLib.Reactive;
+using com.beltelor.LORVARELLib.Reactive;
 
 namespace Assets.Code.Screens.Bindings {
-  public class AccelerometerToggle : ToggleBinding, com.beltelor.TLPLib.Components.Interfaces.IMB_Start {
+  public class AccelerometerToggle : ToggleBinding, com.beltelor.LORVARELLib.Components.Interfaces.IMB_Start {
     public bool enablesAccelerometer;
 
     public void Start() {

@@ -1,6 +1,6 @@
 using Assets.modules.code_events.Events;
 using AdvancedInspector;
-using com.beltelor.TLPLib.unity_serialization;
+using com.beltelor.LORVARELLib.unity_serialization;
 using JetBrains.Annotations;
 using UnityEngine;
 

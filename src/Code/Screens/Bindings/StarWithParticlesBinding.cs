@@ -1,9 +1,9 @@
 using Assets.modules.module_sounds;
-using com.beltelor.TLPLib.Components.Interfaces;
-using com.beltelor.TLPLib.Concurrent;
+using com.beltelor.LORVARELLib.Components.Interfaces;
+using com.beltelor.LORVARELLib.Concurrent;
 using DG.Tweening;
 using UnityEngine;
-using ASync = com.beltelor.TLPLib.Concurrent.ASync;
+using ASync = com.beltelor.LORVARELLib.Concurrent.ASync;
 
 namespace Assets.Code.Screens.Bindings {
   public class StarWithParticlesBinding : MonoBehaviour, IMB_OnEnable {

@@ -1,11 +1,11 @@
 using System;
 using Assets.Code.Cars.Customizable;
-using com.tinylabproductions.TLPLib.Components;
-using com.tinylabproductions.TLPLib.dispose;
-using com.tinylabproductions.TLPLib.Extensions;
-using com.tinylabproductions.TLPLib.Functional;
-using com.tinylabproductions.TLPLib.Reactive;
-using com.tinylabproductions.TLPLib.ResourceReference;
+using com.beltelor.LORVARELLib.Components;
+using com.beltelor.LORVARELLib.dispose;
+using com.beltelor.LORVARELLib.Extensions;
+using com.beltelor.LORVARELLib.Functional;
+using com.beltelor.LORVARELLib.Reactive;
+using com.beltelor.LORVARELLib.ResourceReference;
 using JetBrains.Annotations;
 using Smooth.Dispose;
 using UnityEngine;

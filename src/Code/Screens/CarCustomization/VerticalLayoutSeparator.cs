@@ -1,4 +1,4 @@
-using com.tinylabproductions.TLPLib.Components.ui;
+using com.beltelor.LORVARELLib.Components.ui;
 using JetBrains.Annotations;
 using Smooth.Dispose;
 using UnityEngine;

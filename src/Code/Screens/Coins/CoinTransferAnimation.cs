@@ -1,12 +1,12 @@
 using UnityEngine;
 using System;
 using DG.Tweening;
-using com.tinylabproductions.TLPLib.Concurrent;
-using com.tinylabproductions.TLPLib.Data;
-using com.tinylabproductions.TLPLib.Functional;
-using com.tinylabproductions.TLPLib.Pools;
-using com.tinylabproductions.TLPLib.Reactive;
-using com.tinylabproductions.TLPLib.Utilities.UI;
+using com.beltelor.LORVARELLib.Concurrent;
+using com.beltelor.LORVARELLib.Data;
+using com.beltelor.LORVARELLib.Functional;
+using com.beltelor.LORVARELLib.Pools;
+using com.beltelor.LORVARELLib.Reactive;
+using com.beltelor.LORVARELLib.Utilities.UI;
 using Assets.Code.Utils;
 
 namespace Assets.Code.Screens.Coins {

@@ -1,4 +1,4 @@
-using com.beltelor.TLPLib.Pools;
+using com.beltelor.LORVARELLib.Pools;
 using UnityEngine;
 
 namespace Assets.Code.Screens.Dialog {

@@ -1,5 +1,5 @@
-using com.beltelor.TLPLib.Functional;
-using com.beltelor.TLPLib.Pools;
+using com.beltelor.LORVARELLib.Functional;
+using com.beltelor.LORVARELLib.Pools;
 using UnityEngine;
 
 namespace Assets.Code.Screens.Dialog {

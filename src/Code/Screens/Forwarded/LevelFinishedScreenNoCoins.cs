@@ -3,11 +3,11 @@ using Assets.Code.Configuration;
 using Assets.Code.Models;
 using Assets.Code.Screens.Events;
 using Assets.modules.module_sounds;
-using com.beltelor.TLPGame.AdNetworks;
-using com.beltelor.TLPGame.Analytics;
-using com.beltelor.TLPLib.Concurrent;
-using com.beltelor.TLPLib.Functional;
-using com.beltelor.TLPLib.Reactive;
+using com.beltelor.LORVARELGame.AdNetworks;
+using com.beltelor.LORVARELGame.Analytics;
+using com.beltelor.LORVARELLib.Concurrent;
+using com.beltelor.LORVARELLib.Functional;
+using com.beltelor.LORVARELLib.Reactive;
 
 namespace Assets.Code.Screens.Forwarded {
   public class LevelFinishedScreenNoCoins: LevelFinishedScreen {

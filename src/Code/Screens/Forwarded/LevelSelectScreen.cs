@@ -4,8 +4,8 @@ using Assets.Code.Models;
 using Assets.Code.Screens.enums;
 using Assets.Code.Screens.Events;
 using Assets.Code.Screens.ScreenElements;
-using com.tinylabproductions.TLPLib.Data;
-using com.tinylabproductions.TLPLib.Reactive;
+using com.beltelor.LORVARELLib.Data;
+using com.beltelor.LORVARELLib.Reactive;
 using UnityEngine;
 
 namespace Assets.Code.Screens.Forwarded {

@@ -5,11 +5,11 @@ using Assets.Code.Screens.Bindings;
 using Assets.Code.Screens.Events;
 using Assets.Code.Screens.ScreenElements;
 using Assets.Code.UI;
-using com.tinylabproductions.TLPLib.Data;
-using com.tinylabproductions.TLPLib.dispose;
-using com.tinylabproductions.TLPLib.Extensions;
-using com.tinylabproductions.TLPLib.Functional;
-using com.tinylabproductions.TLPLib.Reactive;
+using com.beltelor.LORVARELLib.Data;
+using com.beltelor.LORVARELLib.dispose;
+using com.beltelor.LORVARELLib.Extensions;
+using com.beltelor.LORVARELLib.Functional;
+using com.beltelor.LORVARELLib.Reactive;
 using JetBrains.Annotations;
 using UnityEngine;
 

@@ -1,6 +1,6 @@
 using Assets.Code.Cars.Customizable;
 using Assets.Code.Models;
-using com.beltelor.TLPLib.Components;
+using com.beltelor.LORVARELLib.Components;
 using JetBrains.Annotations;
 using UnityEngine;
 using UnityEngine.Serialization;

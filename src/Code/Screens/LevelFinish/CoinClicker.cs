@@ -1,19 +1,19 @@
 using System;
 using System.Collections.Generic;
 using Assets.Code.Utils;
-using com.beltelor.TLPLib.Components;
-using com.beltelor.TLPLib.Data;
-using com.beltelor.TLPLib.dispose;
-using com.beltelor.TLPLib.validations;
+using com.beltelor.LORVARELLib.Components;
+using com.beltelor.LORVARELLib.Data;
+using com.beltelor.LORVARELLib.dispose;
+using com.beltelor.LORVARELLib.validations;
 using DG.Tweening;
 using DG.Tweening.Plugins.Options;
 using JetBrains.Annotations;
 using UnityEngine;
-using com.beltelor.TLPLib.Concurrent;
-using com.beltelor.TLPLib.Reactive;
+using com.beltelor.LORVARELLib.Concurrent;
+using com.beltelor.LORVARELLib.Reactive;
 using UnityEngine.Serialization;
-using com.beltelor.TLPLib.Extensions;
-using com.beltelor.TLPLib.Functional;
+using com.beltelor.LORVARELLib.Extensions;
+using com.beltelor.LORVARELLib.Functional;
 
 namespace Assets.Code.Screens.LevelFinish
 {

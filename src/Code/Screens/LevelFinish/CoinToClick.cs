@@ -1,7 +1,7 @@
-using com.beltelor.TLPLib.Data;
+using com.beltelor.LORVARELLib.Data;
 using JetBrains.Annotations;
 using UnityEngine;
-using com.beltelor.TLPLib.Concurrent;
+using com.beltelor.LORVARELLib.Concurrent;
 using DG.Tweening;
 
 namespace Assets.Code.Screens.LevelFinish

@@ -1,6 +1,6 @@
 using System;
 using Assets.Code.Models;
-using com.tinylabproductions.TLPLib.Functional;
+using com.beltelor.LORVARELLib.Functional;
 using DG.Tweening;
 using JetBrains.Annotations;
 using UnityEngine;

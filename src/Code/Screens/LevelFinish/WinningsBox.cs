@@ -1,6 +1,6 @@
 using System;
-using com.tinylabproductions.TLPLib.Functional;
-using com.tinylabproductions.TLPLib.unity_serialization;
+using com.beltelor.LORVARELLib.Functional;
+using com.beltelor.LORVARELLib.unity_serialization;
 using DG.Tweening;
 using JetBrains.Annotations;
 using UnityEngine;

@@ -18,13 +18,13 @@ using Assets.Code.Models;
 using Assets.Code.Screens.Common;
 using Assets.Code.Screens.enums;
 using Assets.Code.Screens.Events;
-using com.beltelor.TLPLib.Components.Interfaces;
-using com.beltelor.TLPLib.Concurrent;
-using com.beltelor.TLPLib.Data;
-using com.beltelor.TLPLib.Extensions;
-using com.beltelor.TLPLib.Functional;
-using com.beltelor.TLPLib.Logger;
-using com.beltelor.TLPLib.Reactive;
+using com.beltelor.LORVARELLib.Components.Interfaces;
+using com.beltelor.LORVARELLib.Concurrent;
+using com.beltelor.LORVARELLib.Data;
+using com.beltelor.LORVARELLib.Extensions;
+using com.beltelor.LORVARELLib.Functional;
+using com.beltelor.LORVARELLib.Logger;
+using com.beltelor.LORVARELLib.Reactive;
 using DG.Tweening;
 using UnityEngine;
 
@@ -32,7 +32,7 @@ namespace Assets.Code.Screens.Lottery {
   public class LotteryScreen : ScreenBehaviour, IMB_Update {
     [SerializeField] private LotteryBoxBinding prefab;
     [SerializeField] private Transform[] targets;
-    [SerializeField] private com.beltelor.TLPLib.Components.UIClickForwarder greatButton;
+    [SerializeField] private com.beltelor.LORVARELLib.Components.UIClickForwarder greatButton;
 
     /// <summary>
     /// Raised every frame by Update; Init adds its shine rotation here.

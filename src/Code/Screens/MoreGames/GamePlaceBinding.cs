@@ -4,9 +4,9 @@
  * every subscription go into one tracker, so disposing Init releases them all together.
  */
 using System;
-using com.tinylabproductions.TLPLib.Components;
-using com.tinylabproductions.TLPLib.dispose;
-using com.tinylabproductions.TLPLib.unity_serialization;
+using com.beltelor.LORVARELLib.Components;
+using com.beltelor.LORVARELLib.dispose;
+using com.beltelor.LORVARELLib.unity_serialization;
 using JetBrains.Annotations;
 using UnityEngine;
 using UnityEngine.Serialization;
@@ -26,14 +26,14 @@ namespace Assets.Code.Screens.MoreGames {
       /// once.
       /// </summary>
       readonly DisposableTracker tracker = new DisposableTracker();
-      public com.tinylabproductions.TLPLib.Reactive.IObservable<com.tinylabproductions.TLPLib.Functional.Unit> onClick { get { return backing._click.onClick; } }
+      public com.beltelor.LORVARELLib.Reactive.IObservable<com.beltelor.LORVARELLib.Functional.Unit> onClick { get { return backing._click.onClick; } }
       public GameObject gameObject { get { return backing.gameObject; } }
       public Transform transform { get { return backing.transform; } }
       public Init(
-        GamePlaceBinding backing, com.tinylabproductions.TLPLib.Concurrent.Future<Texture2D> textureFtr,
+        GamePlaceBinding backing, com.beltelor.LORVARELLib.Concurrent.Future<Texture2D> textureFtr,
         string name,
-        com.tinylabproductions.TLPLib.Reactive.IRxRef<bool> newGameRx,
-        com.tinylabproductions.TLPLib.Reactive.IRxVal<bool> showInstallBadge
+        com.beltelor.LORVARELLib.Reactive.IRxRef<bool> newGameRx,
+        com.beltelor.LORVARELLib.Reactive.IRxVal<bool> showInstallBadge
       ) {
         this.backing = backing;
         gameLogo = new ImageFromWWW.Init(backing.image, textureFtr);
@@ -42,7 +42,7 @@ namespace Assets.Code.Screens.MoreGames {
         foreach (var text in backing.text.value) text.text = name;
         // The new badge shows only while the game is new and not installed: new and not installed
         // shows it, and installed hides it whatever the new flag says.
-        com.tinylabproductions.TLPLib.Reactive.RxValOps
+        com.beltelor.LORVARELLib.Reactive.RxValOps
           .zip(newGameRx, showInstallBadge, (isNew, _showInstallBadge) => isNew && !_showInstallBadge)
           .subscribe(tracker, backing.newGameBadge.SetActive);
         // A tap writes false into newGameRx, which flows through the zip above and hides the new

@@ -1,11 +1,11 @@
 using System;
-using com.beltelor.TLPGame.Configuration;
-using com.beltelor.TLPLib;
-using com.beltelor.TLPLib.Concurrent;
-using com.beltelor.TLPLib.Functional;
-using com.beltelor.TLPLib.Logger;
+using com.beltelor.LORVARELGame.Configuration;
+using com.beltelor.LORVARELLib;
+using com.beltelor.LORVARELLib.Concurrent;
+using com.beltelor.LORVARELLib.Functional;
+using com.beltelor.LORVARELLib.Logger;
 using UnityEngine;
-using static com.beltelor.TLPLib.Functional.F;
+using static com.beltelor.LORVARELLib.Functional.F;
 
 namespace Assets.Code.Screens.MoreGames {
     public class PromoImage : IDisposable {

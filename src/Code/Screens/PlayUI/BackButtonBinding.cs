@@ -1,7 +1,7 @@
 using System;
 using JetBrains.Annotations;
 using UnityEngine;
-using com.beltelor.TLPLib.unity_serialization;
+using com.beltelor.LORVARELLib.unity_serialization;
 
 namespace Assets.Code.Screens.PlayUI
 {

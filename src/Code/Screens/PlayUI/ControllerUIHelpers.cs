@@ -1,7 +1,7 @@
 using System.Collections.Generic;
-using com.beltelor.TLPGame.Components.Controller;
-using com.beltelor.TLPLib.Functional;
-using com.beltelor.TLPLib.Reactive;
+using com.beltelor.LORVARELGame.Components.Controller;
+using com.beltelor.LORVARELLib.Functional;
+using com.beltelor.LORVARELLib.Reactive;
 using UnityEngine;
 using UnityEngine.UI;
 

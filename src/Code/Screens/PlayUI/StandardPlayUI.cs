@@ -7,14 +7,14 @@
  */
 using AdvancedInspector;
 using Assets.modules.code_events.Events;
-using com.beltelor.TLPGame.Components.Controller;
-using com.beltelor.TLPGame.Leafs;
-using com.beltelor.TLPLib.Components;
-using com.beltelor.TLPLib.dispose;
-using com.beltelor.TLPLib.Functional;
-using com.beltelor.TLPLib.Logger;
-using com.beltelor.TLPLib.Reactive;
-using com.beltelor.TLPLib.unity_serialization;
+using com.beltelor.LORVARELGame.Components.Controller;
+using com.beltelor.LORVARELGame.Leafs;
+using com.beltelor.LORVARELLib.Components;
+using com.beltelor.LORVARELLib.dispose;
+using com.beltelor.LORVARELLib.Functional;
+using com.beltelor.LORVARELLib.Logger;
+using com.beltelor.LORVARELLib.Reactive;
+using com.beltelor.LORVARELLib.unity_serialization;
 using InControl;
 using JetBrains.Annotations;
 using UnityEngine;

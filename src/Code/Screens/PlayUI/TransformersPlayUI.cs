@@ -4,14 +4,14 @@ namespace Assets.Code.Screens.PlayUI {
   using Assets.Code.CarVisuals;
   using Assets.Code.Transformers;
   using JetBrains.Annotations;
-  using com.beltelor.TLPLib.Components.dispose;
-  using com.beltelor.TLPLib.Concurrent;
-  using com.beltelor.TLPLib.Extensions;
-  using com.beltelor.TLPLib.Functional;
-  using com.beltelor.TLPLib.Logger;
-  using com.beltelor.TLPLib.Reactive;
-  using com.beltelor.TLPLib.unity_serialization;
-  using com.beltelor.TLPGame.Components.Controller;
+  using com.beltelor.LORVARELLib.Components.dispose;
+  using com.beltelor.LORVARELLib.Concurrent;
+  using com.beltelor.LORVARELLib.Extensions;
+  using com.beltelor.LORVARELLib.Functional;
+  using com.beltelor.LORVARELLib.Logger;
+  using com.beltelor.LORVARELLib.Reactive;
+  using com.beltelor.LORVARELLib.unity_serialization;
+  using com.beltelor.LORVARELGame.Components.Controller;
   using UnityEngine;
   using UnityEngine.UI;
   using modules.module_sounds;
@@ -19,8 +19,8 @@ namespace Assets.Code.Screens.PlayUI {
   using AudioSettings = Assets.modules.module_sounds.AudioSettings;
   using unity_setting_handles;
 
-  public class TransformersPlayUI : StandardPlayUI, com.beltelor.TLPLib.Components.Interfaces.IMB_Update {
-    [SerializeField] [NotNull] com.beltelor.TLPLib.Components.UIClickForwarder actionButton;
+  public class TransformersPlayUI : StandardPlayUI, com.beltelor.LORVARELLib.Components.Interfaces.IMB_Update {
+    [SerializeField] [NotNull] com.beltelor.LORVARELLib.Components.UIClickForwarder actionButton;
     [SerializeField] [NotNull] Image transformImage;
     [SerializeField] [NotNull] Image shootImage;
     [SerializeField] [NotNull] Image transformationProgressImage;
@@ -40,8 +40,8 @@ namespace Assets.Code.Screens.PlayUI {
       public void Dispose() {
         tracker.Dispose();
       }
-      readonly com.beltelor.TLPLib.dispose.DisposableTracker tracker =
-        new com.beltelor.TLPLib.dispose.DisposableTracker();
+      readonly com.beltelor.LORVARELLib.dispose.DisposableTracker tracker =
+        new com.beltelor.LORVARELLib.dispose.DisposableTracker();
 
       readonly TransformersPlayUI backing;
       readonly IRxRef<bool> transformed = RxRef.a(false);

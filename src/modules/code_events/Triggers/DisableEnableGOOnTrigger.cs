@@ -1,4 +1,4 @@
-using com.tinylabproductions.TLPLib.Logger;
+using com.beltelor.LORVARELLib.Logger;
 using UnityEngine;
 
 namespace Assets.modules.code_events.Triggers

@@ -1,6 +1,6 @@
 using Assets.Code;
 using Assets.Code.Screens;
-using com.tinylabproductions.TLPLib.Components.Interfaces;
+using com.beltelor.LORVARELLib.Components.Interfaces;
 using unity_setting_handles;
 using UnityEngine;
 

@@ -1,5 +1,5 @@
-using com.tinylabproductions.TLPLib.Components.Interfaces;
-using com.tinylabproductions.TLPLib.Logger;
+using com.beltelor.LORVARELLib.Components.Interfaces;
+using com.beltelor.LORVARELLib.Logger;
 using unity_setting_handles;
 using UnityEngine;
 

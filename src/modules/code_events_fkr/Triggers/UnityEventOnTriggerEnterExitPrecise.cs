@@ -1,7 +1,7 @@
 using AdvancedInspector;
 using Assets.modules.code_events.Events;
 using JetBrains.Annotations;
-using com.tinylabproductions.TLPLib.Components.Interfaces;
+using com.beltelor.LORVARELLib.Components.Interfaces;
 using unity_setting_handles;
 using UnityEngine;
 

@@ -1,7 +1,7 @@
 using Assets.modules.code_events_fkr.Triggers;
 using Assets.modules.module_sounds;
 using JetBrains.Annotations;
-using com.tinylabproductions.TLPLib.unity_serialization;
+using com.beltelor.LORVARELLib.unity_serialization;
 using UnityEngine;
 namespace Assets.modules.code_events_fkr.events
 {

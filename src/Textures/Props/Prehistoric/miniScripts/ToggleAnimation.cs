@@ -1,5 +1,5 @@
 using AdvancedInspector;
-using com.beltelor.CalroRa.Components.Interfaces;
+using com.beltelor.LORVARELLib.Components.Interfaces;
 using UnityEngine;
 
 namespace Assets.Textures.Props.Prehistoric.miniScripts {

@@ -1,4 +1,4 @@
-using com.tinylabproductions.TLPLib.Components.Interfaces;
+using com.beltelor.LORVARELLib.Components.Interfaces;
 using UnityEngine;
 
 namespace Assets.Textures.Props.Zombie_Race.miniScripts {

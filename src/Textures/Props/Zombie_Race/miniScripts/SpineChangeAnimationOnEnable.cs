@@ -1,6 +1,6 @@
 using System;
-using com.beltelor.CalroRa.Components.Interfaces;
-using com.beltelor.CalroRa.Concurrent;
+using com.beltelor.LORVARELLib.Components.Interfaces;
+using com.beltelor.LORVARELLib.Concurrent;
 using Spine.Unity;
 using UnityEngine;
 

@@ -1,5 +1,5 @@
 using Assets.Code.Cars.events;
-using com.beltelor.CalroRa.Components.Interfaces;
+using com.beltelor.LORVARELLib.Components.Interfaces;
 using UnityEngine;
 using UnityEngine.Events;
 

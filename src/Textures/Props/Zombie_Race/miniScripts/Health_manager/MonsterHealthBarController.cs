@@ -1,5 +1,5 @@
 using Assets.Textures.AlienBlue.test_scripts;
-using com.beltelor.CalroRa.Components.Interfaces;
+using com.beltelor.LORVARELLib.Components.Interfaces;
 using UnityEngine;
 
 namespace Assets.Textures.Props.Zombie_Race.miniScripts.Health_manager {
