@@ -2,7 +2,7 @@ using System;
 using AdvancedInspector;
 using Assets.Code;
 using Assets.Code.Utils;
-using Assets.Code.WorldBinding;
+using static Assets.Code.WorldBinding;
 using com.beltelor.LORVARELLib.Extensions;
 using com.beltelor.LORVARELLib.Functional;
 using com.beltelor.LORVARELLib.Reactive;
@@ -135,7 +135,7 @@ public class SkateboardCar : Car {
       case Cars.SkateboardAnimState.Riding:
         trySetNewContinuousSound((ridingSound).some());
         break;
-      case Cars.SkateboardAnimState.InAir:
+      case Cars.SkateboardAnimState.Railing:
       case Cars.SkateboardAnimState.Jumping:
         trySetNewContinuousSound(railTag.value.flatMap(tryGetRailSound).getOrElse(ridingSound).some());
         break;
@@ -149,7 +149,7 @@ public class SkateboardCar : Car {
     if (prevState != Cars.SkateboardAnimState.Falling) return false;
     switch (currentState) {
       case Cars.SkateboardAnimState.Riding:
-      case Cars.SkateboardAnimState.InAir:
+      case Cars.SkateboardAnimState.Railing:
       case Cars.SkateboardAnimState.Jumping:
       case Cars.SkateboardAnimState.KnockedDown:
         return true;

@@ -4,7 +4,7 @@ using Assets.Code.Utils;
 using com.beltelor.LORVARELLib.Functional;
 using DG.Tweening;
 using UnityEngine;
-using WorldBinding;
+using static Assets.Code.WorldBinding;
 
 namespace Assets.Code {
   [AdvancedInspector]

@@ -14,7 +14,7 @@ namespace Assets.Code
 
     public void OnTriggerEnter2D(Collider2D collision)
     {
-      if(collision.gameObject.layer == unity_setting_handles.Layers.Body)
+      if(collision.gameObject.layer == (int) unity_setting_handles.Layers.Body)
       {
         var rb = collision.attachedRigidbody;
         if(!rb) return;

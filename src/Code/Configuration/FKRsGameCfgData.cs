@@ -129,7 +129,7 @@ namespace Assets.Code.Configuration
         public static readonly Config.Parser<MiniGamesCfg> miniGamesCfgParser = Config.configParser.flatMapTry(
             (path, cfg) => new MiniGamesCfg(
                 miniGamesButtonType: cfg.get("button-type", miniGamesButtonTypeParser),
-                rewardedVideoEnabled: cfg.getBool("rewarded-video-monetization-enabled"),
+                rewardedVideoMonetizationEnabled: cfg.getBool("rewarded-video-monetization-enabled"),
                 bannerMonetizationEnabled: cfg.getBool("banner-monetization-enabled")
             )
         );
@@ -139,11 +139,11 @@ namespace Assets.Code.Configuration
         /// and the value is not accepted. Adding a new button type means adding a branch here.
         /// </summary>
         private static readonly Config.Parser<MiniGamesCfg.MiniGamesButtonType> miniGamesButtonTypeParser = Config.stringParser.flatMap((path, s) =>
-            s == "small" ? MiniGamesCfg.MiniGamesButtonType.Small.some() :
-            s == "large" ? MiniGamesCfg.MiniGamesButtonType.Large.some() :
-            s == "small-and-world" ? MiniGamesCfg.MiniGamesButtonType.SmallAndWorld.some() :
-            s == "large-and-world" ? MiniGamesCfg.MiniGamesButtonType.LargeAndWorld.some() :
-            s == "world-only" ? MiniGamesCfg.MiniGamesButtonType.WorldOnly.some() :
+            s == "small" ? MiniGamesCfg.MiniGamesButtonType.StartScreenSmall.some() :
+            s == "large" ? MiniGamesCfg.MiniGamesButtonType.StartScreenLarge.some() :
+            s == "small-and-world" ? MiniGamesCfg.MiniGamesButtonType.StartScreenSmallAndWorldSelect.some() :
+            s == "large-and-world" ? MiniGamesCfg.MiniGamesButtonType.StartScreenLargeAndWorldSelect.some() :
+            s == "world-only" ? MiniGamesCfg.MiniGamesButtonType.WorldSelectOnly.some() :
             Option<MiniGamesCfg.MiniGamesButtonType>.None
         );
 

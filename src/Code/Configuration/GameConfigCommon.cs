@@ -101,7 +101,7 @@ namespace Assets.Code.Configuration
         /// </summary>
         public static readonly Config.Parser<AnalyticsData> analyticsParser = Config.configParser.flatMapTry(
             (path, cfg) => new AnalyticsData(
-                abExperimentName: cfg.getString("experiment-name").nonEmptyOpt()
+                experimentName: cfg.getString("experiment-name").nonEmptyOpt()
                     .filter(_ => cfg.getList("required-ab-test-capabilities", Config.stringParser)
                         .All(s => {
                             // All stops at the first unknown capability, so only that one is

@@ -42,13 +42,13 @@ namespace Assets.Code.GameType {
     [SerializeField] private UnityOptionUInt _freeTrial = new UnityOptionUInt(7u.some());
 
     [SerializeField] private SubscriptionPlan _plan0 = new SubscriptionPlan(
-      new Price(149), "subscription_plan_0", SubscriptionIAP.GooglePlay.BillingPeriod.OneMonth
+      new Price(149), "subscription_plan_0", SubscriptionIAP.GooglePlay.BillingPeriod.MONTH
     );
     [SerializeField] private SubscriptionPlan _plan1 = new SubscriptionPlan(
-      new Price(399), "subscription_plan_1", SubscriptionIAP.GooglePlay.BillingPeriod.SixMonths
+      new Price(399), "subscription_plan_1", SubscriptionIAP.GooglePlay.BillingPeriod.SIX_MONTHS
     );
     [SerializeField] private SubscriptionPlan _plan2 = new SubscriptionPlan(
-      new Price(599), "subscription_plan_2", SubscriptionIAP.GooglePlay.BillingPeriod.OneYear
+      new Price(599), "subscription_plan_2", SubscriptionIAP.GooglePlay.BillingPeriod.YEAR
     );
     private readonly LazyVal<SubscriptionIAP> plan0L, plan1L, plan2L;
     public SubscriptionIAP plan0 => plan0L.strict;

@@ -17,6 +17,13 @@ namespace Assets.Code.Init
         private readonly ImmutableArray<WorldModel> wModels;
         private readonly FKRsGameConfig gameConfig;
 
+        public AdsInitPartFKRs(
+            AdsInitPartArgs args, ImmutableArray<WorldModel> wModels, FKRsGameConfig gameConfig
+        ) : base(args, ImmutableArray<ScreensEnum>.Empty) {
+            this.wModels = wModels;
+            this.gameConfig = gameConfig;
+        }
+
         public override void init()
         {
             base.init();

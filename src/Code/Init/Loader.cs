@@ -421,13 +421,13 @@ namespace Assets.Code.Init {
     }
 
     /// <summary>
-    /// Picks the config version by flavor: one tag for AdvancedMessage, none for ZombieMoto, and
+    /// Picks the config version by flavor: one tag for Advanced, none for ZombieMoto, and
     /// another tag for every other flavor.
     /// </summary>
     static Option<CfgVersionData> gameCfgVer {
       get {
         switch (FKRsGeneratedBuildInfo.flavor) {
-          case GameFlavor.AdvancedMessage:
+          case GameFlavor.Advanced:
             return new CfgVersionData(
               new CfgVer("advanced-2"), AdvancedMotoGameConfig.subversion
             ).some();

@@ -54,22 +54,28 @@ namespace Assets.Code.Init {
 
       // Seeded with the world from the models part; the subscriptions below fire for this first
       // value and for every later change.
-      var selectedWorldRx = new RxRef<WorldModel>(args.modelsInitPart.selectedWorld);
+      var selectedWorldRx = new RxRef<WorldModel>(args.modelsInitPart.wModels[0]);
 
       scope = new FrameTimingScope(Color.blue);
       var screensPart = createScreensPart(selectedWorldRx, ads);
+      screensPart.init(
+        args.canvasCamera, args.controllerMouseCursor, args.cmcInScreens, args.dataCollectionAllowedByLaw,
+        args.screenDataP, args.timing, args.subscriptionActive
+      );
       scope.Dispose();
+      ads.init();
 
       var purchasesPart = createPurchasesPart(screensPart);
+      purchasesPart.init();
       // Defers the subscriptions and the first screen to the next frame.
       yield return null;
 
-      var isPlayScreenRx = screensPart.screens.ctrl.onCurrentScreenChanged.map(
+      var isPlayScreenRx = screensPart.sc.active.map(
         _ => _.screenType == ScreensEnum.Play
       );
       // On the play screen the gyro offset is off and gyro input is stopped; leaving play enables
       // the offset again, but gyro input is not re-enabled here.
-      isPlayScreenRx.subscribe(args.somethingDisp, play => {
+      isPlayScreenRx.subscribe(args.tracker, play => {
         GyroOffset.instance.enabled = !play;
         if (play) Input.gyro.enabled = false;
       });
@@ -83,7 +89,7 @@ namespace Assets.Code.Init {
       // Holds everything owned by the current world's background, and is disposed on each world
       // change.
       var bgTracker = new DisposableTracker();
-      selectedWorldRx.subscribe(args.somethingDisp, w => {
+      selectedWorldRx.subscribe(args.tracker, w => {
         // Cleared first so a prefab world never keeps the previous world's sprite.
         args.background.sprite = null;
         bgTracker.Dispose();
@@ -98,9 +104,9 @@ namespace Assets.Code.Init {
           go => {
             // The prefab instance sits beside the background image, keeps its local transform, and
             // is destroyed when the tracker is disposed.
-            var bgInst = Instantiate(go);
+            var bgInst = Object.Instantiate(go);
             bgInst.transform.SetParent(args.background.transform.parent, false);
-            bgTracker.track(new Subscription(() => Destroy(bgInst)));
+            bgTracker.track(new Subscription(() => Object.Destroy(bgInst)));
             // Starts empty; each screen change disposes the previous snapshot before deciding
             // again.
             var staticBgDisp = emptyDisposable;
@@ -146,8 +152,8 @@ namespace Assets.Code.Init {
                     // Destroys the generated sprite and texture and clears the image; tracked too,
                     // so a world change frees them as well.
                     staticBgDisp = new Subscription(() => {
-                      Destroy(sprite);
-                      Destroy(texture);
+                      Object.Destroy(sprite);
+                      Object.Destroy(texture);
                       args.background.sprite = null;
                     });
                     bgTracker.track(staticBgDisp);
@@ -161,7 +167,7 @@ namespace Assets.Code.Init {
       });
       // Applies the world's menu ground, mixer group and music, and falls back to the game's
       // default clip.
-      selectedWorldRx.subscribe(args.somethingDisp, w => {
+      selectedWorldRx.subscribe(args.tracker, w => {
         args.menuTerrain.TerrainMaterial = w.binding.menuGroundTerrain;
         args.backgroundAudio.outputAudioMixerGroup =
           w.binding.backgroundAudioGroup.getOrNull();
@@ -178,12 +184,14 @@ namespace Assets.Code.Init {
         args.backgroundAudio.volume = args.gameData.backgroundAudioVolume;
       });
       // Toggling the music setting starts or stops the current clip.
-      Settings.musicEnabled.subscribe(args.somethingDisp, on => {
+      Settings.musicEnabled.subscribe(args.tracker, on => {
         if (on) args.backgroundAudio.Play(); else args.backgroundAudio.Stop();
       });
 
+      screensPart.initSubscriptions(args.subscriptionActive, purchasesPart.contactingServer);
       // Opening the start screen comes last, so screen changes find every subscription in place.
       screensPart.sc.goToNextScreen(screensPart.screens.start);
+      args.onInitializationFinishedP.complete(() => {});
     }
   }
 

@@ -34,6 +34,7 @@ using com.beltelor.LORVARELLib.Functional;
 using com.beltelor.LORVARELLib.Logger;
 using com.beltelor.LORVARELLib.Reactive;
 using UnityEngine;
+using Assets.Code.GamePlugins;
 using static Assets.Code.Init.LocalNotification.LocalNotificationScheduler;
 
 namespace Assets.Code.Init {

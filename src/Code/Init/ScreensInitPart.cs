@@ -487,9 +487,9 @@ namespace Assets.Code.Init {
       var showAds = screen.isScreenNameInList(adsPart.showBannerScreens);
       isStartScreen.value = screen is IStartScreen;
 
-      // A loaded offerwall is kept only if one of the unlockedFeatures offerwall options allows
+      // A loaded offerwall is kept only if the ads part's offerwall options for this screen allow
       // it.
-      var offerwallOpt = adsPart.offerwallF.value.filter(ow => args.unlockedFeatures.showOfferwallScreenOpts.exists(opts => opts.shouldShowOfferwall(ow)));
+      var offerwallOpt = adsPart.offerwallF.value.filter(ow => adsPart.showOfferwallScreens.get(screen.screenType).exists(opts => opts.shouldShowOfferwall(ow)));
       {
         var doShow = showAds;
         foreach (var ads in adsPart.ads.value) {

@@ -1,3 +1,5 @@
+using com.beltelor.LORVARELLib.Functional;
+
 namespace Assets.Code.Init {
   public struct StageReporting<A> {
     public Act<A> start, finish;

@@ -33,8 +33,8 @@ namespace Assets.Code.MiniGames {
         for (var i = 0; i < colorableImages.a.Length; i++) {
           var images = colorableImages.a[i];
           setupButtonFn(
-            images.button, locked: index.value != i, analyticsName: this.analyticsScreenName(),
-            onClick: () => {
+            images.button, lockEnabled: index.value != i, analyticsScreenName: this.analyticsScreenName(),
+            run: () => {
               if (coloringScreenActive) return;
               coloringScreenActive = true;
               var future = images.sceneRef.load(LoadSceneMode.Additive);

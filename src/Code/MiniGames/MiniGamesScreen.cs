@@ -273,7 +273,7 @@ namespace Assets.Code.MiniGames {
       }
 
       Future<A> loadMiniGameScene<A>(RuntimeSceneRefWithComponent<A> sceneRef) where A : MonoBehaviour {
-        loading.startedLoading(waitForReturn: false);
+        loading.startedLoading(showLoadingBar: false);
         var future = sceneRef.load();
         future.onComplete(_ => {
           loading.finishedLoading();

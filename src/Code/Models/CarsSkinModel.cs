@@ -87,7 +87,7 @@ namespace Assets.Code.Models {
         wheels: getFitPartsForType(allParts.wheelPartModels, allSlots),
         accessories: getFitPartsForType(allParts.accessoryPartModels, allSlots),
         bodies: getFitPartsForType(allParts.bodyPartModels, allSlots),
-        slots: allSlots
+        accessorySlots: allSlots
       );
     }
 

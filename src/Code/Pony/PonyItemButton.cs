@@ -1,6 +1,6 @@
 using System;
 using Assets.Code.Screens;
-using Assets.Code.Screens.PonyCustomizeScreen;
+using static Assets.Code.Screens.PonyCustomizeScreen;
 using Assets.Code.Spine;
 using UnityEngine;
 using Object = UnityEngine.Object;

@@ -171,7 +171,7 @@ namespace Assets.Code.Pony {
                   light = lightenColor(light);
                 }
                 slot.Set2Colors(dark, light);
-                slot.attachment.attachmentUpdateMaterial(colors.material);
+                SpineAttachmentMaterial.attachmentUpdateMaterial(slot.attachment, colors.material);
               }
               catch (Exception) {
                 slot.Set2Colors(Color.white, Color.white);

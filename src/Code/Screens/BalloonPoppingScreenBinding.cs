@@ -92,7 +92,7 @@ namespace Assets.Code.Screens {
         backing.backButton.onClick.subscribe(gameObject, _ => eventStream.push(ScreenEventBackClicked.default_));
 
         backing.restartButton.onClick.subscribe(gameObject, _ => {
-          loading.startedLoading();
+          loading.startedLoading(false);
           eventStream.push(ScreenEventBackClicked.default_);
           sceneRef.load().onComplete(binding => {
             eventStream.push(new ScreenEventChangeToScreen(new Init(

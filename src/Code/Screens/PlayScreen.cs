@@ -17,7 +17,7 @@ using Assets.Code.Cars.Customizable;
 using Assets.Code.Endless;
 using Assets.Code.GamePlugins;
 using Assets.Code.Models;
-using Assets.Code.Models.WorldModel;
+using static Assets.Code.Models.WorldModel;
 using Assets.Code.Screens.Bindings;
 using Assets.Code.Screens.enums;
 using Assets.Code.Screens.Events;

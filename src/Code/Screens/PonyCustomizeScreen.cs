@@ -235,8 +235,8 @@ namespace Assets.Code.Screens {
                   if (!unlockedAll.value) {
                     var locked = !itemEquipped && !unlockables.isUnlocked(new PonyItemData(item));
                     if (locked) lockType = hasIncentivized
-                      ? PonyItemButton.LockType.RENT_VIDEO
-                      : PonyItemButton.LockType.RENT_TOKENS;
+                      ? PonyItemButton.LockType.GET_FREE
+                      : PonyItemButton.LockType.GET_PREMIUM;
                   }
                   button.setLockType(lockType);
                 }

@@ -95,10 +95,10 @@ namespace Assets.Code.Screens
                         foreach (var url in buttonSettings.gridButtonSettings.trackingIconView)
                             new WWW(url).forSideEffects();
 
-                        var gamePlace = TLPMoreGamesScreen.InitBase.prepareButton(sharedCfg, buttonSettings, gamePlaceBinding, imState);
+                        var gamePlace = LORVARELMoreGamesScreen.InitBase.prepareButton(sharedCfg, buttonSettings, gamePlaceBinding, imState);
 
                         gamePlace.onClick.subscribe(gameObject: backing.gameObject, onNext: _ =>
-                            eventStream.push(new ScreenEventMoreGamesClicked(backing: this, new ScreenEventMoreGamesClicked.XPromoGameData(buttonSettings, gamePlace.gameLogo.textureFtr)))
+                            eventStream.push(new ScreenEventMoreGamesClicked(fromScreen: this, new ScreenEventMoreGamesClicked.XPromoGameData(buttonSettings, gamePlace.gameLogo.textureFtr)))
                         );
 
                         gamePlace.gameObject.SetActive(false);
@@ -123,7 +123,7 @@ namespace Assets.Code.Screens
                
 
                 backing.tlpXPromo.onClick.subscribe(gameObject: backing.gameObject, onNext: _ =>
-                    eventStream.push(new ScreenEventMoreGamesClicked(backing: this, Option<ScreenEventMoreGamesClicked.XPromoGameData>.None))
+                    eventStream.push(new ScreenEventMoreGamesClicked(fromScreen: this, Option<ScreenEventMoreGamesClicked.XPromoGameData>.None))
                 );
                 miniGamesButtonContainer = createMiniGamesButtonFn.map(create => create(backing._miniGamesInstantiateTransform, backing._miniGamesInstantiateTransformLarge));
             }

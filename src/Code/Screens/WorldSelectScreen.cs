@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Immutable;
 using Assets.Code.Cars.Customizable;
-using Assets.Code.Init.ScreensInitPart;
+using static Assets.Code.Init.ScreensInitPart;
 using Assets.Code.Models;
 using Assets.Code.Screens.enums;
 using Assets.Code.Screens.Events;

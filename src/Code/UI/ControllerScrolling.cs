@@ -52,7 +52,7 @@ namespace Assets.Code.UI {
         borderScrolling = backing.borderScrollingOpt.value.map(bs => new BorderScrolling.Init(bs, canvasCamera, mouse));
         var border = 
           borderScrolling.fold<IObservable<BorderScrolling.Direction>>(Observable<BorderScrolling.Direction>.empty, bs => bs.direction)
-                         .map(dir => dir == BorderScrolling.Direction.LEFT ? InputController.Trigger.NEGATIVE : InputController.Trigger.POSITIVE)
+                         .map(dir => dir == BorderScrolling.Direction.Backward ? InputController.Trigger.NEGATIVE : InputController.Trigger.POSITIVE)
                          .map(a => Tpl.a(a, backing.edgeScroll));
         scrollObs = keyboard.join(border);
 

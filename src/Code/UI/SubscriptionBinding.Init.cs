@@ -29,6 +29,8 @@ namespace Assets.Code.UI {
       ) {
         tracker = new DisposableTracker();
         displayState = RxRef.a(DisplayState.Closed);
+        isActive = RxRef.a(false);
+        isActive.subscribe(tracker, backing.gameObject.SetActive);
         this.backing = backing;
         var subscription = subscribers.subscription;
         subscriptionActive = subscription.isSubscribed;

@@ -1,6 +1,6 @@
 using System;
 using JetBrains.Annotations;
-using com.beltelor.LORVARELGame.Purchases.SubscriptionIAP.GooglePlay;
+using static com.beltelor.LORVARELGame.Purchases.SubscriptionIAP.GooglePlay;
 using com.beltelor.LORVARELLib.Components;
 using UnityEngine;
 using UnityEngine.UI;

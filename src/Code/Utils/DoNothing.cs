@@ -2,7 +2,7 @@ using AdvancedInspector;
 using UnityEngine;
 
 namespace Assets.Code.Utils {
-  [Help(HelpType.INFO,
+  [Help(HelpType.Info,
     "This object is used to make empty UnityEvent element valid on our Object Validator.\n" +
     "We use this because we have many old prefabs with empty events.\n" +
     "Scenario:\n" +

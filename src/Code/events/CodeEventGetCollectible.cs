@@ -1,6 +1,6 @@
 using Assets.Code.Models;
-using Assets.Code.Screens.PlayScreen;
-using Assets.Code.Screens.PlayScreen.Init;
+using static Assets.Code.Screens.PlayScreen;
+using static Assets.Code.Screens.PlayScreen.Init;
 using Assets.Code.Tilts;
 using Assets.modules.code_events.Events;
 using com.beltelor.LORVARELLib.Components.Interfaces;

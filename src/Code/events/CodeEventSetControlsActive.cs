@@ -1,5 +1,5 @@
-using Assets.Code.Screens.PlayScreen;
-using Assets.Code.Screens.PlayScreen.Init;
+using static Assets.Code.Screens.PlayScreen;
+using static Assets.Code.Screens.PlayScreen.Init;
 using Assets.modules.code_events.Events;
 using UnityEngine;
 using com.beltelor.LORVARELLib.Extensions;

@@ -18,7 +18,7 @@ namespace Assets.MiniScripts.CodeEvents {
 	{
 		[SerializeField, NotNull] GameObject toSpawn;
 		[SerializeField] bool inObject;
-		[SerializeField, Help(HelpType.default_info,"If position is not set it will spawn on object pivot.")] Transform position;
+		[SerializeField, Help(HelpType.Info,"If position is not set it will spawn on object pivot.")] Transform position;
 		
 		/// <summary>
 		/// Empty when this object has no SpriteRenderer, so clones then keep their own sprites.

@@ -27,7 +27,7 @@ namespace Assets.Code.Cars.Customizable {
       this.colorOpt = colorOpt;
     }
     public CarPartModel<Binding> createModel(PartUnlocksForAllCarsCfg unlockCfg) => 
-      CarPartModel<Binding>.a(this, unlockCfg);
+      CarPartModel<Binding>.cached(this, unlockCfg);
     
     public override string ToString() => $"CarPartBindingWithColor(binding: {binding}, colorOpt: {colorOpt})";
 

@@ -553,7 +553,7 @@ namespace Assets.Code.Screens.CarCustomization {
                       currentlySelected,
                       (cSet, cSelected) => new CarPartListItemBase.RefreshInit.ButtonStateData(
                         isSelected: cSelected._1 == type && cSelected._2.isNone,
-                        interactable: !isSetFn(cSet, type),
+                        isSet: !isSetFn(cSet, type),
                         isUnlocked: true
                       )
                     ),
@@ -581,7 +581,7 @@ namespace Assets.Code.Screens.CarCustomization {
                       currentlySelected, partData.unlocked,
                       (cSet, cSelected, pUnlocked) => new CarPartListItemBase.RefreshInit.ButtonStateData(
                         isSelected: cSelected._2.exists(a => a == part), 
-                        interactable: isSetFn(cSet, part), 
+                        isSet: isSetFn(cSet, part), 
                         isUnlocked: pUnlocked
                       )
                     );

@@ -101,10 +101,10 @@ namespace Assets.Code.Screens.Coins {
               CoinTransferAnimation.spawnNewCoins(
                 amount: 15,
                 duration: tweenCoinsDuration,
-                sound: coinCollectSound.some(),
-                emitter: backing.transform,
+                audioOpt: coinCollectSound.some(),
+                parent: backing.transform,
                 pool: backing.coinTransferWithShineBinding.coinPool.pool,
-                getTargetPosition: () => iconPosition
+                target: () => iconPosition
               );
 
               var transferAnimationF = Future.fromCoroutine(

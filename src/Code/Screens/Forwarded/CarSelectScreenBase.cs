@@ -31,7 +31,7 @@ namespace Assets.Code.Screens.Forwarded {
       WorldModel world, IGameSpecificConfig config, Future<LORVARELAds> adsF,
       LORVARELAnalytics analytics, Option<CarUnlocksController> carUnlocksControllerOpt,
       Camera canvasCamera, IRxVal<ScreenPosition> mouse,
-      Option<GreedyGame.GreedyGamePromotion.Init> ggPromotion, IRxVal<bool> inAppPurchasesEnabled,
+      Option<Ads.GreedyGame.GreedyGamePromotion.Init> ggPromotion, IRxVal<bool> inAppPurchasesEnabled,
       CarMaterialFactory carMaterialFactory
     );
 
@@ -57,8 +57,8 @@ namespace Assets.Code.Screens.Forwarded {
           backing.controllerScrolling,canvasCamera, mouse,
           (trigger, amount) => {
           if (!carousel.isMoving) {
-            if (trigger == InputController.Trigger.NavigateLeft)       carousel.prevPage();
-            else if (trigger == InputController.Trigger.NavigateRight) carousel.nextPage();
+            if (trigger == InputController.Trigger.NEGATIVE)       carousel.prevPage();
+            else if (trigger == InputController.Trigger.POSITIVE) carousel.nextPage();
           }
         });
 

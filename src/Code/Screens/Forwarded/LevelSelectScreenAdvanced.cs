@@ -41,7 +41,7 @@ namespace Assets.Code.Screens.Forwarded {
         this.backing = backing;
         this.world = world;
         controllerScrolling = new ControllerScrollingGameObject.Init(
-          backing.controllerScrolling, canvasCamera, mouse
+          backing.controllerScrolling, canvasCamera, mouse, Option<UnityEngine.UI.CustomScrollRect>.None
         );
         tracker.track(controllerScrolling);
 

@@ -1,5 +1,5 @@
 using Assets.Code.Screens.Events;
-using Assets.code.utils;
+using Assets.Code.Utils;
 using com.beltelor.LORVARELLib.Components;
 using com.beltelor.LORVARELLib.Data;
 using Assets.modules.module_sounds;

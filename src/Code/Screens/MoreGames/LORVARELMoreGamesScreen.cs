@@ -190,8 +190,8 @@ namespace Assets.Code.Screens.MoreGames {
         texture2dQueue.enqueue(tpl);
         return new GamePlaceBinding.Init(
           gamePlaceSpot, tpl._2, appStatefulSettings.gridButtonSettings.name,
-          isNewBind: appStatefulSettings.isNew,
-          showInstallBadgeBind: showInstallBadge
+          newGameRx: appStatefulSettings.isNew,
+          showInstallBadge: showInstallBadge
         );
       }
 

@@ -1,6 +1,4 @@
 using System;
-using com.beltelor.
-  TLPGame.Components.BaseCarComponents;
 
 namespace Assets.Code.Screens.PlayUI {
   // Inputs used by all cars to control them.

@@ -34,7 +34,7 @@ public class FirefighterPlayUI : StandardPlayUI {
           var maybeCannon = F.opt(car.GetComponentInChildren<FirefighterCannon>());
           backing.water.gameObject.SetActive(maybeCannon.isSome);
           foreach (var cannon in maybeCannon) {
-            cannon.init(car.body, rightSide:true);
+            cannon.init(car.body, rotateToTarget:true);
 
             var playUIButton = new PlayUIButton(
               backing, new[] {backing.water.gameObject}, new[] {InputController.playerActions.x},
@@ -42,17 +42,17 @@ public class FirefighterPlayUI : StandardPlayUI {
             );
 
             playUIButton.onUp.subscribe(
-              backing.gameObject, _ => cannon.enableCannon(on: false)
+              backing.gameObject, _ => cannon.enableCannon(enable: false)
             );
 
             playUIButton.onDown.subscribe(
-              backing.gameObject, _ => cannon.enableCannon(on: true)
+              backing.gameObject, _ => cannon.enableCannon(enable: true)
             );
           }
 
           var cannonForMonkey = maybeCannon.getOrElse(() => {
             var cannon = car.body.gameObject.EnsureComponent<FirefighterCannon>();
-            cannon.init(car.body, rightSide:false);
+            cannon.init(car.body, rotateToTarget:false);
             return cannon;
           });
 

@@ -106,10 +106,10 @@ namespace Assets.Code.Screens.PlayUI {
         });
 
         var turboButton = new PlayUIButton(
-          behaviour: backing,
-          hotspots: new[] { backing.turbo.gameObject },
-          inControlActions: new [] { InputController.playerActions.x },
-          predicate: () => actionsActive.value
+          mono: backing,
+          objects: new[] { backing.turbo.gameObject },
+          actions: new [] { InputController.playerActions.x },
+          isActive: () => actionsActive.value
         );
         tracker.track(ASync.EveryFrame(backing, () => {
           if (turboButton.isDown && cooldownLeft <= 0) {

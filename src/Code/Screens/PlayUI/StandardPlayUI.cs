@@ -24,7 +24,7 @@ using DG.Tweening;
 using Assets.Code.Screens.Bindings;
 
 namespace Assets.Code.Screens.PlayUI {
-  public partial class StandardPlayUI : global::PlayUI {
+  public partial class StandardPlayUI : PlayUI {
     /// <summary>
     /// FormerlySerializedAs keeps references that were saved under the old field name, so existing
     /// scenes and prefabs keep their wiring.
@@ -97,9 +97,9 @@ namespace Assets.Code.Screens.PlayUI {
       }
     }
 
-    public partial class Init : global::PlayUI.Init {
+    public partial class Init : PlayUI.Init {
       public readonly StandardPlayUI backing;
-      protected readonly global::PlayUI.PlayUIButton go;
+      protected readonly PlayUI.PlayUIButton go;
       protected readonly IRxVal<bool> tiltActive;
       protected readonly IRxVal<bool> actionsActive;
       /// <summary>

@@ -46,6 +46,7 @@ namespace Assets.Code.Screens.ScreenElements {
           newButton.setWorld(world, lvl);
           buttons.Add(newButton);
           newButton.gameObject.SetActive(true);
+          newButton.onClick.subscribe(newButton.gameObject, _levelButtonClick.push);
           leftTofill--;
         }
 
