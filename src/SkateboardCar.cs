@@ -11,6 +11,8 @@ using JetBrains.Annotations;
 using unity_setting_handles;
 using UnityEngine;
 using static com.beltelor.LORVARELLib.Extensions.GameObjectExts;
+using Cars = Assets.Code.Cars;
+using Models = Assets.Code.Models;
 
 public class SkateboardCar : Car {
   [SerializeField] private float maxTiltAngle = 45;

@@ -2,7 +2,6 @@
  * Plays the particle system while the car's reported health is below EnabledBelowHP, and stops it
  * otherwise.
  */
-using SharedLib.EventBusSystem;
 using Code.Cars.events;
 using UnityEngine;
 

@@ -19,7 +19,6 @@ using JetBrains.Annotations;
 using UnityEngine;
 using UnityEngine.Serialization;
 using com.beltelor.LORVARELLib.Functional;
-using com.beltelor.LORVARELLib.Geo;
 using com.beltelor.LORVARELLib.unity_serialization;
 using com.beltelor.LORVARELLib.Reactive;
 using System.Linq;
@@ -219,6 +218,15 @@ namespace Assets.Code {
 				lastWheelCollision++;
 			}
 		}
+
+		public override void init(bool realPlayer, Option<WorldBinding.PlayerHp> startingHealth, Option<CarInitData> carInitData, Models.LevelNumber levelNumber) {
+			collisionsOf(_leftWheel).subscribe(gameObject, c => { onWheelCollision(c); onLeftWheelCollision(c); });
+			collisionsOf(_rightWheel).subscribe(gameObject, c => { onWheelCollision(c); onRightWheelCollision(c); });
+			if (bikerHead) collisionsOf(bikerHead).subscribe(gameObject, onHeadCollision);
+			base.init(realPlayer, startingHealth, carInitData, levelNumber);
+		}
+
+		static IObservable<Collision2D> collisionsOf(Rigidbody2D rb) => rb.gameObject.EnsureComponent<Collision2DObs>().collisionEnterStay;
 
 		public override void resetState() {
 			base.resetState();

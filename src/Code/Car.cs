@@ -15,7 +15,6 @@ using Assets.Code.Models;
 using Assets.Code.Screens;
 using com.beltelor.LORVARELLib.Extensions;
 using com.beltelor.LORVARELLib.Functional;
-using com.beltelor.LORVARELLib.Geo;
 using com.beltelor.LORVARELLib.Reactive;
 using com.beltelor.LORVARELLib.unity_serialization;
 using JetBrains.Annotations;

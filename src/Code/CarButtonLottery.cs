@@ -8,7 +8,6 @@ using UnityEngine.UI;
 
 using com.beltelor.LORVARELLib.dispose;
 using com.beltelor.LORVARELLib.Extensions;
-using com.beltelor.LORVARELLib.GUI;
 using com.beltelor.LORVARELLib.Reactive;
 
 namespace Assets.Code

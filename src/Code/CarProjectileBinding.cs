@@ -8,7 +8,6 @@ using AdvancedInspector;
 using Assets.Code;
 using Assets.Code.GameType;
 using Assets.modules.code_events.Events;
-using Assets.modules.utils_.exts;
 using Spine.Unity;
 using UnityEngine;
 using Assets.modules.module_sounds;

@@ -1,5 +1,4 @@
-using Assets.Code.Models. Api.Requests.Generated.Login;
-using com.beltelor.LORVARELGame.Purchases.IAP;
+using static com.beltelor.LORVARELGame.Purchases.IAP;
 using UnityEngine;
 
 namespace Assets.Code

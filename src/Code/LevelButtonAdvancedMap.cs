@@ -1,5 +1,4 @@
 using Assets.Code.Models;
-using Map;
 using UnityEngine;
 using com.beltelor.LORVARELLib.Components.animations;
 using DG.Tweening;

@@ -8,7 +8,6 @@
 using System;
 using AdvancedInspector;
 using Assets.Code;
-using Assets.modules.utils_.exts;
 using com.beltelor.LORVARELGame.AdNetworks;
 using com.beltelor.LORVARELGame.Analytics;
 using com.beltelor.LORVARELLib.Components.Interfaces;

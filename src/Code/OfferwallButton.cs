@@ -23,7 +23,7 @@ namespace Assets.Code {
 
 		public void init(
 			GameHandledOfferwallFns gameHandled, Option<Texture2D> replacementTexture, 
-			TLPAnalytics analytics
+			LORVARELAnalytics analytics
 		) {
 			foreach (var texture in replacementTexture) image.replaceSpriteTexture(texture);
 			

@@ -4,7 +4,6 @@ using Assets.Code.GamePlugins;
 using Assets.modules.module_sounds;
 using com.beltelor.LORVARELLib.Data;
 using com.beltelor.LORVARELLib.Reactive;
-using strange.extensions.mediation.impl;
 using UnityEngine;
 using UnityEngine.Rendering;
 using UnityEngine.Serialization;

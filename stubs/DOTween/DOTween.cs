@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using DG.Tweening.Core;
+using DG.Tweening.Plugins.Options;
 using UnityEngine;
 
 namespace DG.Tweening {
@@ -26,15 +27,16 @@ namespace DG.Tweening {
 namespace DG.Tweening.Core {
   static class TweenManager {
     internal static readonly List<Tween> tweens = new List<Tween>();
-    static DOTweenComponent runner;
+    static bool hooked;
 
     internal static void add(Tween t) {
       tweens.Add(t);
-      if (runner == null) {
-        var go = new GameObject("[DOTween]");
-        UnityEngine.Object.DontDestroyOnLoad(go);
-        runner = go.AddComponent<DOTweenComponent>();
-      }
+      if (hooked) return;
+      hooked = true;
+      Host.onUpdate += () => update(UpdateType.Normal, Time.deltaTime, Time.unscaledDeltaTime);
+      Host.onLateUpdate += () => update(UpdateType.Late, Time.deltaTime, Time.unscaledDeltaTime);
+      Host.onFixedUpdate += () => update(UpdateType.Fixed, Time.fixedDeltaTime, Time.fixedDeltaTime);
+      Host.onReset += tweens.Clear;
     }
 
     internal static void remove(Tween t) => tweens.Remove(t);
@@ -55,12 +57,5 @@ namespace DG.Tweening.Core {
       }
       tweens.RemoveAll(t => !t.active);
     }
-  }
-
-  // The hidden object whose frames advance every tween.
-  class DOTweenComponent : MonoBehaviour {
-    void Update() => TweenManager.update(UpdateType.Normal, Time.deltaTime, Time.unscaledDeltaTime);
-    void LateUpdate() => TweenManager.update(UpdateType.Late, Time.deltaTime, Time.unscaledDeltaTime);
-    void FixedUpdate() => TweenManager.update(UpdateType.Fixed, Time.fixedDeltaTime, Time.fixedDeltaTime);
   }
 }

@@ -1,15 +1,16 @@
 // Stand-in for DOTween (DG.Tweening): tweens, tweeners and sequences that play over the engine's frames.
 using System;
 using System.Collections.Generic;
+using DG.Tweening.Core;
+using DG.Tweening.Core.Enums;
 
 namespace DG.Tweening {
   public delegate void TweenCallback();
 
   public abstract class Tween {
-    public float timeScale = 1;
     public bool isBackwards;
     public object target;
-    public TweenCallback onComplete, onUpdate, onStart, onKill, onStepComplete;
+    public TweenCallback onComplete, onStart, onKill;
     internal float delay, elapsedDelay, duration, full;
     internal int loops = 1;
     internal LoopType loopType;
@@ -22,7 +23,8 @@ namespace DG.Tweening {
     protected Tween() { TweenManager.add(this); }
 
     internal float total => loops < 0 ? float.PositiveInfinity : duration * loops;
-    internal float fullDuration => delay + duration * Math.Max(loops, 1);
+    internal float span => duration * Math.Max(loops, 1);
+    internal float fullDuration => delay + span;
 
     internal virtual void startup() { startupDone = true; }
     // Puts the tween at a position inside one loop (0..duration), knowing which loop it is.
@@ -30,17 +32,17 @@ namespace DG.Tweening {
 
     internal void update(float dt) {
       if (!active || !isPlaying) return;
-      dt *= timeScale;
       if (!isBackwards && elapsedDelay < delay) {
         elapsedDelay += dt;
         if (elapsedDelay < delay) return;
         dt = elapsedDelay - delay;
         elapsedDelay = delay;
       }
-      goTo(full + (isBackwards ? -dt : dt), true);
+      goTo(full + (isBackwards ? -dt : dt), UpdateMode.Update);
     }
 
-    internal void goTo(float to, bool callbacks) {
+    internal void goTo(float to, UpdateMode mode) {
+      var callbacks = mode == UpdateMode.Update;
       if (!startupDone) startup();
       if (!started && callbacks) { started = true; onStart?.Invoke(); }
       to = Math.Max(0, Math.Min(to, total));
@@ -52,7 +54,6 @@ namespace DG.Tweening {
       }
       while (loop < target) {
         apply(duration, loop, callbacks);
-        if (callbacks) onStepComplete?.Invoke();
         loop++;
         if (loopType != LoopType.Yoyo) apply(0, loop, false);
       }
@@ -63,7 +64,6 @@ namespace DG.Tweening {
       }
       apply(Math.Min(to - loop * duration, duration), loop, callbacks);
       full = to;
-      if (callbacks) onUpdate?.Invoke();
       if (to >= total && !isComplete) {
         isComplete = true;
         if (parent == null) isPlaying = false;
@@ -76,7 +76,8 @@ namespace DG.Tweening {
     }
 
     internal void rewind(bool includeDelay) {
-      if (startupDone) goTo(0, false);
+      if (!active) return;
+      if (startupDone) goTo(0, UpdateMode.Goto);
       full = 0;
       isComplete = false;
       isPlaying = false;
@@ -121,7 +122,7 @@ namespace DG.Tweening {
       var i = items.Count;
       while (i > 0 && items[i - 1].start > item.start) i--;
       items.Insert(i, item);
-      lastStart = time;
+      if (t != null) lastStart = time;
       duration = Math.Max(duration, time + (t?.fullDuration ?? 0));
       return this;
     }
@@ -146,17 +147,22 @@ namespace DG.Tweening {
         foreach (var i in items.ToArray()) {
           if (i.start > to) continue;
           if (i.tween == null) { if (callbacks && i.start > from) i.callback?.Invoke(); }
-          else if (i.start + i.tween.fullDuration > from) i.tween.goTo(Math.Min(to - i.start, i.tween.total), callbacks);
+          else if (i.start + i.tween.span > from) i.tween.goTo(Math.Min(to - i.start, i.tween.total), callbacks ? UpdateMode.Update : UpdateMode.Goto);
         }
       } else {
         for (var n = items.Count - 1; n >= 0; n--) {
           var i = items[n];
           if (i.start >= from) continue;
           if (i.tween == null) { if (callbacks && i.start > to) i.callback?.Invoke(); }
-          else if (i.start + i.tween.fullDuration > to && i.tween.startupDone) i.tween.goTo(Math.Max(0, to - i.start), callbacks);
+          else if (i.start + i.tween.span > to && i.tween.startupDone) i.tween.goTo(Math.Max(0, to - i.start), callbacks ? UpdateMode.Update : UpdateMode.Goto);
         }
       }
       if (to <= 0 && !callbacks) at = -1;
     }
   }
+}
+
+namespace DG.Tweening.Core.Enums {
+  // How a tween is moved: by playing (callbacks fire) or by a jump (they don't).
+  public enum UpdateMode { Update, Goto }
 }

@@ -1,4 +1,5 @@
 // Stand-in for DOTween (DG.Tweening): the settings and controls called on tweens.
+using DG.Tweening.Core.Enums;
 using UnityEngine;
 
 namespace DG.Tweening {
@@ -22,7 +23,6 @@ namespace DG.Tweening {
     }
 
     public static T OnComplete<T>(this T t, TweenCallback action) where T : Tween { t.onComplete = action; return t; }
-    public static T OnUpdate<T>(this T t, TweenCallback action) where T : Tween { t.onUpdate = action; return t; }
     public static T OnStart<T>(this T t, TweenCallback action) where T : Tween { t.onStart = action; return t; }
     public static T OnKill<T>(this T t, TweenCallback action) where T : Tween { t.onKill = action; return t; }
     public static T From<T>(this T t) where T : Tweener { t.makeFrom(); return t; }
@@ -31,10 +31,8 @@ namespace DG.Tweening {
   public static class TweenExtensions {
     public static T Play<T>(this T t) where T : Tween { t.isPlaying = t.active && !(t.isComplete && !t.isBackwards); return t; }
     public static T Pause<T>(this T t) where T : Tween { t.isPlaying = false; return t; }
-    public static bool IsPlaying(this Tween t) => t.active && t.isPlaying;
-    public static bool IsActive(this Tween t) => t.active;
     public static float Duration(this Tween t, bool includeLoops = true) => includeLoops ? t.total : t.duration;
-    public static void Goto(this Tween t, float to, bool andPlay = false) { t.goTo(to, false); t.isPlaying = andPlay; }
+    public static void Goto(this Tween t, float to, bool andPlay = false) { t.goTo(to, UpdateMode.Goto); t.isPlaying = andPlay; }
     public static void Rewind(this Tween t, bool includeDelay = true) { t.isBackwards = false; t.rewind(includeDelay); }
     public static void PlayForward(this Tween t) { t.isBackwards = false; t.Play(); }
     public static void PlayBackwards(this Tween t) { t.isBackwards = true; t.isPlaying = t.active; }
@@ -45,7 +43,7 @@ namespace DG.Tweening {
     }
 
     public static void Complete(this Tween t) {
-      if (t.active && !float.IsInfinity(t.total)) t.goTo(t.total, true);
+      if (t.active && !float.IsInfinity(t.total)) t.goTo(t.total, UpdateMode.Update);
     }
 
     public static void Kill(this Tween t, bool complete = false) {

@@ -29,32 +29,24 @@ namespace UnityEngine {
     public T GetComponentInParent<T>() => gameObject.GetComponentInParent<T>(false);
     public T[] GetComponentsInParent<T>(bool includeInactive = false) => gameObject.GetComponentsInParent<T>(includeInactive);
     public T[] GetComponentsInParent<T>() => gameObject.GetComponentsInParent<T>(false);
-    public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) =>
-      gameObject.SendMessage(methodName, value, options);
-    public void SendMessage(string methodName, SendMessageOptions options) => gameObject.SendMessage(methodName, options);
-    public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) =>
-      gameObject.BroadcastMessage(methodName, value, options);
   }
 
   public class Behaviour : Component {
     internal bool _enabled = true, awoken, started, enabledCalled;
     public bool enabled { get => _enabled; set => Host.setEnabled(this, value); }
-    public bool isActiveAndEnabled => this && _enabled && gameObject.activeInHierarchy && awoken;
+    public bool isActiveAndEnabled => this && enabledCalled;
   }
 
   public class MonoBehaviour : Behaviour {
-    public bool useGUILayout { get; set; } = true;
     public Coroutine StartCoroutine(IEnumerator routine) => Host.startCoroutine(this, routine);
     public Coroutine StartCoroutine(string methodName, object value = null) =>
       StartCoroutine((IEnumerator)Host.findMethod(GetType(), methodName, value == null ? 0 : 1).Invoke(this, value == null ? null : new[] { value }));
     public void StopCoroutine(IEnumerator routine) => Host.stopCoroutines(this, routine);
     public void StopCoroutine(Coroutine routine) => Host.stopCoroutines(this, routine);
-    public void StopAllCoroutines() => Host.stopCoroutines(this, null);
-    public static void print(object message) => Debug.Log(message);
   }
 
   public class ScriptableObject : Object {
-    public static T CreateInstance<T>() where T : ScriptableObject => (T)CreateInstance(typeof(T));
-    public static ScriptableObject CreateInstance(Type t) => Host.createScriptableObject(t);
+    public static T CreateInstance<T>() where T : ScriptableObject => (T)Host.createScriptableObject(typeof(T));
+    public static ScriptableObject CreateInstance(Type type) => Host.createScriptableObject(type);
   }
 }

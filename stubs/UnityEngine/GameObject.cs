@@ -5,15 +5,12 @@ using System.Linq;
 using UnityEngine.SceneManagement;
 
 namespace UnityEngine {
-  public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
-
   public sealed class GameObject : Object {
     internal readonly List<Component> components = new List<Component>();
-    internal bool _activeSelf = true;
+    internal bool _activeSelf = true, live;
     internal Scene _scene;
     public string tag { get; set; } = "Untagged";
     public int layer { get; set; }
-    public bool isStatic { get; set; }
 
     public GameObject() : this("New Game Object") { }
     public GameObject(string name) : this(name, new Type[0]) { }
@@ -21,7 +18,7 @@ namespace UnityEngine {
       Host.register(this);
       foreach (var t in components) AddComponent(t);
     }
-    internal GameObject(string name, bool raw) {
+    internal GameObject(string name, bool unregistered) {
       this.name = name;
       attach(new Transform());
     }
@@ -75,16 +72,6 @@ namespace UnityEngine {
     public T GetComponentInParent<T>(bool includeInactive = false) => (T)(object)GetComponentInParent(typeof(T), includeInactive);
     public T GetComponentInParent<T>() => GetComponentInParent<T>(false);
 
-    public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) =>
-      Host.send(this, methodName, value);
-    public void SendMessage(string methodName, SendMessageOptions options) => Host.send(this, methodName, null);
-    public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) {
-      foreach (var go in selfAndDescendants(false).ToArray()) Host.send(go, methodName, value);
-    }
-    public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) {
-      foreach (var go in selfAndAncestors().ToArray()) Host.send(go, methodName, value);
-    }
-
     public static GameObject Find(string name) {
       if (name.Contains('/')) {
         var parts = name.TrimStart('/').Split('/');
@@ -97,11 +84,5 @@ namespace UnityEngine {
       }
       return Host.allObjects().FirstOrDefault(g => g.activeInHierarchy && g.name == name);
     }
-    public static GameObject FindWithTag(string tag) => FindGameObjectWithTag(tag);
-    public static GameObject FindGameObjectWithTag(string tag) => FindGameObjectsWithTag(tag).FirstOrDefault();
-    public static GameObject[] FindGameObjectsWithTag(string tag) =>
-      Host.allObjects().Where(g => g.activeInHierarchy && g.tag == tag).ToArray();
-    public static GameObject CreatePrimitive(PrimitiveType type) => new GameObject(type.ToString());
   }
-  public enum PrimitiveType { Sphere, Capsule, Cylinder, Cube, Plane, Quad }
 }

@@ -8,9 +8,6 @@ namespace UnityEngine {
     public static float Sin(float f) => (float)Math.Sin(f);
     public static float Cos(float f) => (float)Math.Cos(f);
     public static float Tan(float f) => (float)Math.Tan(f);
-    public static float Asin(float f) => (float)Math.Asin(f);
-    public static float Acos(float f) => (float)Math.Acos(f);
-    public static float Atan(float f) => (float)Math.Atan(f);
     public static float Atan2(float y, float x) => (float)Math.Atan2(y, x);
     public static float Sqrt(float f) => (float)Math.Sqrt(f);
     public static float Abs(float f) => Math.Abs(f);
@@ -23,11 +20,8 @@ namespace UnityEngine {
     public static int Max(int a, int b) => a > b ? a : b;
     public static int Max(params int[] v) { var m = v[0]; foreach (var x in v) m = Math.Max(m, x); return m; }
     public static float Pow(float f, float p) => (float)Math.Pow(f, p);
-    public static float Exp(float f) => (float)Math.Exp(f);
     public static float Log(float f) => (float)Math.Log(f);
     public static float Log(float f, float b) => (float)Math.Log(f, b);
-    public static float Log10(float f) => (float)Math.Log10(f);
-    public static float Ceil(float f) => (float)Math.Ceiling(f);
     public static float Floor(float f) => (float)Math.Floor(f);
     public static float Round(float f) => (float)Math.Round(f, MidpointRounding.ToEven);
     public static int CeilToInt(float f) => (int)Math.Ceiling(f);
@@ -42,14 +36,8 @@ namespace UnityEngine {
     public static float InverseLerp(float a, float b, float v) => a != b ? Clamp01((v - a) / (b - a)) : 0;
     public static float LerpAngle(float a, float b, float t) { var d = Repeat(b - a, 360); if (d > 180) d -= 360; return a + d * Clamp01(t); }
     public static float MoveTowards(float c, float target, float d) => Math.Abs(target - c) <= d ? target : c + Math.Sign(target - c) * d;
-    public static float MoveTowardsAngle(float c, float target, float d) {
-      var delta = DeltaAngle(c, target);
-      return -d < delta && delta < d ? target : MoveTowards(c, c + delta, d);
-    }
-    public static float Repeat(float t, float length) => Clamp(t - Floor(t / length) * length, 0, length);
-    public static float PingPong(float t, float length) { t = Repeat(t, length * 2); return length - Math.Abs(t - length); }
-    public static float DeltaAngle(float c, float target) { var d = Repeat(target - c, 360); return d > 180 ? d - 360 : d; }
     public static float SmoothStep(float from, float to, float t) { t = Clamp01(t); t = -2 * t * t * t + 3 * t * t; return to * t + from * (1 - t); }
+    public static float Repeat(float t, float length) => Clamp(t - Floor(t / length) * length, 0, length);
     public static bool Approximately(float a, float b) => Math.Abs(b - a) < Math.Max(1e-6f * Math.Max(Math.Abs(a), Math.Abs(b)), 1.1754944E-38f * 8);
     public static float SmoothDamp(float current, float target, ref float velocity, float smoothTime, float maxSpeed = Infinity) =>
       SmoothDamp(current, target, ref velocity, smoothTime, maxSpeed, Time.deltaTime);
@@ -64,9 +52,6 @@ namespace UnityEngine {
       if (orig - current > 0 == output > orig) { output = orig; velocity = (output - orig) / deltaTime; }
       return output;
     }
-    public static bool IsPowerOfTwo(int v) => v > 0 && (v & (v - 1)) == 0;
-    public static int NextPowerOfTwo(int v) { var p = 1; while (p < v) p <<= 1; return p; }
-    public static int ClosestPowerOfTwo(int v) { var n = NextPowerOfTwo(v); return n - v > v - n / 2 ? n / 2 : n; }
     public static float PerlinNoise(float x, float y) {
       float fade(float t) => t * t * t * (t * (t * 6 - 15) + 10);
       float grad(int h, float dx, float dy) => ((h & 1) == 0 ? dx : -dx) + ((h & 2) == 0 ? dy : -dy);
@@ -83,7 +68,6 @@ namespace UnityEngine {
     public Rect(float x, float y, float width, float height) { this.x = x; this.y = y; this.width = width; this.height = height; }
     public Rect(Vector2 position, Vector2 size) : this(position.x, position.y, size.x, size.y) { }
     public static Rect zero => new Rect();
-    public static Rect MinMaxRect(float xmin, float ymin, float xmax, float ymax) => new Rect(xmin, ymin, xmax - xmin, ymax - ymin);
     public Vector2 position { get => new Vector2(x, y); set { x = value.x; y = value.y; } }
     public Vector2 size { get => new Vector2(width, height); set { width = value.x; height = value.y; } }
     public Vector2 center { get => new Vector2(x + width / 2, y + height / 2); set { x = value.x - width / 2; y = value.y - height / 2; } }
@@ -121,16 +105,22 @@ namespace UnityEngine {
   }
 
   public static class Random {
-    static System.Random rng = new System.Random(0);
-    internal static void reset() => rng = new System.Random(0);
-    public static void InitState(int seed) => rng = new System.Random(seed);
-    public static float value => (float)rng.NextDouble();
+    [Serializable] public struct State { [SerializeField] internal uint s0, s1, s2, s3; }
+    static State st;
+    static Random() => reset();
+    internal static void reset() => InitState(0);
+    public static State state { get => st; set => st = value; }
+    public static void InitState(int seed) {
+      var s = (uint)seed; st.s0 = s; st.s1 = s = s * 1812433253 + 1; st.s2 = s = s * 1812433253 + 1; st.s3 = s * 1812433253 + 1;
+    }
+    static uint next() {
+      uint t = st.s0 ^ (st.s0 << 11); st.s0 = st.s1; st.s1 = st.s2; st.s2 = st.s3;
+      return st.s3 = st.s3 ^ (st.s3 >> 19) ^ t ^ (t >> 8);
+    }
+    public static float value => (next() & 0x7FFFFF) / 8388607f;
     public static float Range(float min, float max) => min + (max - min) * value;
-    public static int Range(int min, int max) => max <= min ? min : rng.Next(min, max);
+    public static int Range(int min, int max) => max <= min ? min : min + (int)(next() % (uint)(max - min));
     public static Vector2 insideUnitCircle { get { var a = value * 2 * Mathf.PI; var r = Mathf.Sqrt(value); return new Vector2(Mathf.Cos(a) * r, Mathf.Sin(a) * r); } }
-    public static Vector3 insideUnitSphere => onUnitSphere * Mathf.Pow(value, 1 / 3f);
     public static Vector3 onUnitSphere { get { var z = Range(-1f, 1f); var a = value * 2 * Mathf.PI; var r = Mathf.Sqrt(1 - z * z); return new Vector3(Mathf.Cos(a) * r, Mathf.Sin(a) * r, z); } }
-    public static Quaternion rotation => Quaternion.Euler(value * 360, value * 360, value * 360);
-    public static Color ColorHSV() => Color.HSVToRGB(value, value, value);
   }
 }

@@ -7,10 +7,11 @@ namespace UnityEngine {
   public class Object {
     static int nextId;
     internal bool destroyed;
-    readonly int id = ++nextId;
+    int id = ++nextId;
     string _name;
     public virtual string name { get => _name ?? ""; set => _name = value; }
     public HideFlags hideFlags { get; set; }
+    internal virtual Object cloneObject() { var o = (Object)MemberwiseClone(); o.id = ++nextId; return o; }
     public int GetInstanceID() => id;
     public override string ToString() => this ? $"{name} ({GetType().FullName})" : "null";
     public override int GetHashCode() => id;
@@ -22,7 +23,7 @@ namespace UnityEngine {
     public static implicit operator bool(Object o) => alive(o);
 
     public static void Destroy(Object obj, float t = 0) => Host.destroyLater(obj, t);
-    public static void DestroyImmediate(Object obj, bool allowDestroyingAssets = false) => Host.destroyNow(obj);
+    public static void DestroyObject(Object obj, float t = 0) => Destroy(obj, t);
     public static void DontDestroyOnLoad(Object target) => Host.dontDestroyOnLoad(target);
 
     public static T Instantiate<T>(T original) where T : Object => (T)Host.instantiate(original, null, false, null, null);
@@ -46,8 +47,7 @@ namespace UnityEngine {
       foreach (var go in Host.allObjects()) {
         if (!go.activeInHierarchy) continue;
         if (type.IsInstanceOfType(go)) res.Add(go);
-        foreach (var c in go.components)
-          if (type.IsInstanceOfType(c) && (c is not Behaviour b || b.enabled)) res.Add(c);
+        foreach (var c in go.components) if (type.IsInstanceOfType(c)) res.Add(c);
       }
       return res.ToArray();
     }

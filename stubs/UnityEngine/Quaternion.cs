@@ -6,10 +6,6 @@ namespace UnityEngine {
     public float x, y, z, w;
     public Quaternion(float x, float y, float z, float w) { this.x = x; this.y = y; this.z = z; this.w = w; }
     public static Quaternion identity => new Quaternion(0, 0, 0, 1);
-    public float this[int i] {
-      get => i == 0 ? x : i == 1 ? y : i == 2 ? z : w;
-      set { if (i == 0) x = value; else if (i == 1) y = value; else if (i == 2) z = value; else w = value; }
-    }
     public static Quaternion operator *(Quaternion a, Quaternion b) => new Quaternion(
       a.w * b.x + a.x * b.w + a.y * b.z - a.z * b.y,
       a.w * b.y + a.y * b.w + a.z * b.x - a.x * b.z,
@@ -25,16 +21,9 @@ namespace UnityEngine {
     public static float Dot(Quaternion a, Quaternion b) => a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w;
     public static Quaternion Inverse(Quaternion q) { var n = Dot(q, q); return new Quaternion(-q.x / n, -q.y / n, -q.z / n, q.w / n); }
     public Quaternion normalized { get { var m = (float)Math.Sqrt(Dot(this, this)); return m < 1e-12f ? identity : new Quaternion(x / m, y / m, z / m, w / m); } }
-    public void Normalize() => this = normalized;
-    public static Quaternion Normalize(Quaternion q) => q.normalized;
     public static Quaternion AngleAxis(float angle, Vector3 axis) {
       axis = axis.normalized; var h = angle * Mathf.Deg2Rad / 2; var s = (float)Math.Sin(h);
       return new Quaternion(axis.x * s, axis.y * s, axis.z * s, (float)Math.Cos(h));
-    }
-    public void ToAngleAxis(out float angle, out Vector3 axis) {
-      var q = normalized; angle = 2 * (float)Math.Acos(Mathf.Clamp(q.w, -1, 1)) * Mathf.Rad2Deg;
-      var s = (float)Math.Sqrt(1 - q.w * q.w);
-      axis = s < 1e-6f ? Vector3.right : new Vector3(q.x / s, q.y / s, q.z / s);
     }
     public static Quaternion Euler(float x, float y, float z) =>
       AngleAxis(y, Vector3.up) * AngleAxis(x, Vector3.right) * AngleAxis(z, Vector3.forward);
@@ -74,7 +63,7 @@ namespace UnityEngine {
       var u = Vector3.Cross(f, r);
       return fromMatrix(r.x, u.x, f.x, r.y, u.y, f.y, r.z, u.z, f.z);
     }
-    internal static Quaternion fromMatrix(float m00, float m01, float m02, float m10, float m11, float m12, float m20, float m21, float m22) {
+    static Quaternion fromMatrix(float m00, float m01, float m02, float m10, float m11, float m12, float m20, float m21, float m22) {
       var tr = m00 + m11 + m22;
       if (tr > 0) { var s = (float)Math.Sqrt(tr + 1) * 2; return new Quaternion((m21 - m12) / s, (m02 - m20) / s, (m10 - m01) / s, s / 4).normalized; }
       if (m00 > m11 && m00 > m22) { var s = (float)Math.Sqrt(1 + m00 - m11 - m22) * 2; return new Quaternion(s / 4, (m01 + m10) / s, (m02 + m20) / s, (m21 - m12) / s).normalized; }
@@ -90,19 +79,14 @@ namespace UnityEngine {
       if (Dot(a, b) < 0) b = new Quaternion(-b.x, -b.y, -b.z, -b.w);
       return new Quaternion(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t, a.w + (b.w - a.w) * t).normalized;
     }
-    public static Quaternion Slerp(Quaternion a, Quaternion b, float t) => SlerpUnclamped(a, b, Mathf.Clamp01(t));
-    public static Quaternion SlerpUnclamped(Quaternion a, Quaternion b, float t) {
-      a = a.normalized; b = b.normalized;
+    public static Quaternion Slerp(Quaternion a, Quaternion b, float t) {
+      t = Mathf.Clamp01(t); a = a.normalized; b = b.normalized;
       var d = Dot(a, b);
       if (d < 0) { d = -d; b = new Quaternion(-b.x, -b.y, -b.z, -b.w); }
       if (d > 0.9995f) return LerpUnclamped(a, b, t);
       var th = Math.Acos(d); var s = Math.Sin(th);
       float wa = (float)(Math.Sin((1 - t) * th) / s), wb = (float)(Math.Sin(t * th) / s);
       return new Quaternion(a.x * wa + b.x * wb, a.y * wa + b.y * wb, a.z * wa + b.z * wb, a.w * wa + b.w * wb);
-    }
-    public static Quaternion RotateTowards(Quaternion from, Quaternion to, float maxDegreesDelta) {
-      var angle = Angle(from, to);
-      return angle == 0 ? to : SlerpUnclamped(from, to, Math.Min(1f, maxDegreesDelta / angle));
     }
     public bool Equals(Quaternion o) => x == o.x && y == o.y && z == o.z && w == o.w;
     public override bool Equals(object o) => o is Quaternion q && Equals(q);
@@ -129,21 +113,14 @@ namespace UnityEngine {
         }
       }
     }
-    public static Matrix4x4 zero => new Matrix4x4();
     public static Matrix4x4 identity => new Matrix4x4 { m00 = 1, m11 = 1, m22 = 1, m33 = 1 };
     public static Matrix4x4 TRS(Vector3 pos, Quaternion q, Vector3 s) {
       var m = identity;
-      Vector3 c0 = q * Vector3.right * s.x, c1 = q * Vector3.up * s.y, c2 = q * Vector3.forward * s.z;
-      m.SetColumn(0, c0); m.SetColumn(1, c1); m.SetColumn(2, c2); m.SetColumn(3, new Vector4(pos.x, pos.y, pos.z, 1));
+      m.SetColumn(0, q * Vector3.right * s.x); m.SetColumn(1, q * Vector3.up * s.y); m.SetColumn(2, q * Vector3.forward * s.z);
+      m.SetColumn(3, new Vector4(pos.x, pos.y, pos.z, 1));
       return m;
     }
-    public static Matrix4x4 Translate(Vector3 v) => TRS(v, Quaternion.identity, Vector3.one);
-    public static Matrix4x4 Rotate(Quaternion q) => TRS(Vector3.zero, q, Vector3.one);
-    public static Matrix4x4 Scale(Vector3 s) => TRS(Vector3.zero, Quaternion.identity, s);
-    public Vector4 GetColumn(int c) => new Vector4(this[0, c], this[1, c], this[2, c], this[3, c]);
-    public Vector4 GetRow(int r) => new Vector4(this[r, 0], this[r, 1], this[r, 2], this[r, 3]);
     public void SetColumn(int c, Vector4 v) { this[0, c] = v.x; this[1, c] = v.y; this[2, c] = v.z; this[3, c] = v.w; }
-    public void SetRow(int r, Vector4 v) { this[r, 0] = v.x; this[r, 1] = v.y; this[r, 2] = v.z; this[r, 3] = v.w; }
     public static Matrix4x4 operator *(Matrix4x4 a, Matrix4x4 b) {
       var m = new Matrix4x4();
       for (int r = 0; r < 4; r++) for (int c = 0; c < 4; c++) {
@@ -157,20 +134,15 @@ namespace UnityEngine {
       for (int i = 0; i < 4; i++) r[i] = a[i, 0] * v.x + a[i, 1] * v.y + a[i, 2] * v.z + a[i, 3] * v.w;
       return r;
     }
-    public Vector3 MultiplyPoint(Vector3 p) {
-      var v = this * new Vector4(p.x, p.y, p.z, 1);
-      return v.w == 0 || v.w == 1 ? (Vector3)v : (Vector3)v / v.w;
-    }
     public Vector3 MultiplyPoint3x4(Vector3 p) => (Vector3)(this * new Vector4(p.x, p.y, p.z, 1));
     public Vector3 MultiplyVector(Vector3 p) => (Vector3)(this * new Vector4(p.x, p.y, p.z, 0));
-    public Matrix4x4 transpose { get { var m = new Matrix4x4(); for (int i = 0; i < 16; i++) m[i / 4, i % 4] = this[i % 4, i / 4]; return m; } }
     public Matrix4x4 inverse {
       get {
         var a = new double[4, 8];
         for (int r = 0; r < 4; r++) { for (int c = 0; c < 4; c++) a[r, c] = this[r, c]; a[r, r + 4] = 1; }
         for (int c = 0; c < 4; c++) {
           int p = c; for (int r = c + 1; r < 4; r++) if (Math.Abs(a[r, c]) > Math.Abs(a[p, c])) p = r;
-          if (Math.Abs(a[p, c]) < 1e-12) return zero;
+          if (Math.Abs(a[p, c]) < 1e-12) return new Matrix4x4();
           for (int k = 0; k < 8; k++) (a[c, k], a[p, k]) = (a[p, k], a[c, k]);
           var d = a[c, c]; for (int k = 0; k < 8; k++) a[c, k] /= d;
           for (int r = 0; r < 4; r++) if (r != c) { var f = a[r, c]; for (int k = 0; k < 8; k++) a[r, k] -= f * a[c, k]; }
@@ -180,8 +152,5 @@ namespace UnityEngine {
         return m;
       }
     }
-    public static Matrix4x4 Inverse(Matrix4x4 m) => m.inverse;
-    public Vector3 lossyScale => new Vector3(((Vector3)GetColumn(0)).magnitude, ((Vector3)GetColumn(1)).magnitude, ((Vector3)GetColumn(2)).magnitude);
-    public Quaternion rotation => Quaternion.LookRotation(GetColumn(2), GetColumn(1));
   }
 }

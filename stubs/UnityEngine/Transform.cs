@@ -3,6 +3,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
+using UnityEngine.SceneManagement;
 
 namespace UnityEngine {
   public enum Space { World, Self }
@@ -13,7 +14,6 @@ namespace UnityEngine {
     public Vector3 localPosition { get; set; }
     public Quaternion localRotation { get; set; } = Quaternion.identity;
     public Vector3 localScale { get; set; } = Vector3.one;
-    public bool hasChanged { get; set; }
 
     public Transform parent { get => _parent; set => SetParent(value, true); }
     public void SetParent(Transform p) => SetParent(p, true);
@@ -21,18 +21,19 @@ namespace UnityEngine {
       if (p == _parent) return;
       Vector3 pos = position, scale = lossyScale; var rot = rotation;
       var wasActive = gameObject.activeInHierarchy;
-      if (_parent == null) Host.unroot(gameObject);
+      var scene = gameObject.scene;
+      if (_parent == null) Host.roots.Remove(gameObject);
       _parent?.children.Remove(this);
       _parent = p;
-      if (p != null) p.children.Add(this); else Host.root(gameObject);
+      if (p != null) p.children.Add(this); else Host.root(gameObject, scene);
       if (worldPositionStays) {
         position = pos; rotation = rot;
-        var ps = p == null ? Vector3.one : p.lossyScale;
-        localScale = new Vector3(div(scale.x, ps.x), div(scale.y, ps.y), div(scale.z, ps.z));
+        localScale = divScale(scale, p == null ? Vector3.one : p.lossyScale);
       }
       Host.activeChanged(gameObject, wasActive);
     }
     static float div(float a, float b) => b == 0 ? 0 : a / b;
+    internal static Vector3 divScale(Vector3 s, Vector3 p) => new Vector3(div(s.x, p.x), div(s.y, p.y), div(s.z, p.z));
     public Transform root { get { var t = this; while (t._parent != null) t = t._parent; return t; } }
     public int childCount => children.Count;
     public Transform GetChild(int i) => children[i];
@@ -45,8 +46,6 @@ namespace UnityEngine {
     }
     public void SetAsFirstSibling() => SetSiblingIndex(0);
     public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
-    public bool IsChildOf(Transform p) { for (var t = this; t != null; t = t._parent) if (t == p) return true; return false; }
-    public void DetachChildren() { foreach (var c in children.ToArray()) c.SetParent(null); }
     public Transform Find(string path) {
       var t = this;
       foreach (var part in path.Split('/')) {
@@ -55,7 +54,6 @@ namespace UnityEngine {
       }
       return t;
     }
-    public Transform FindChild(string path) => Find(path);
 
     public Matrix4x4 localToWorldMatrix {
       get { var m = Matrix4x4.TRS(localPosition, localRotation, localScale); return _parent == null ? m : _parent.localToWorldMatrix * m; }
@@ -75,7 +73,6 @@ namespace UnityEngine {
     public Vector3 right { get => rotation * Vector3.right; set => rotation = Quaternion.FromToRotation(Vector3.right, value); }
     public Vector3 up { get => rotation * Vector3.up; set => rotation = Quaternion.FromToRotation(Vector3.up, value); }
     public Vector3 forward { get => rotation * Vector3.forward; set => rotation = Quaternion.LookRotation(value); }
-    public void SetPositionAndRotation(Vector3 p, Quaternion r) { position = p; rotation = r; }
 
     public Vector3 TransformPoint(Vector3 p) => localToWorldMatrix.MultiplyPoint3x4(p);
     public Vector3 TransformPoint(float x, float y, float z) => TransformPoint(new Vector3(x, y, z));
@@ -83,8 +80,6 @@ namespace UnityEngine {
     public Vector3 InverseTransformPoint(float x, float y, float z) => InverseTransformPoint(new Vector3(x, y, z));
     public Vector3 TransformDirection(Vector3 d) => rotation * d;
     public Vector3 InverseTransformDirection(Vector3 d) => Quaternion.Inverse(rotation) * d;
-    public Vector3 TransformVector(Vector3 v) => localToWorldMatrix.MultiplyVector(v);
-    public Vector3 InverseTransformVector(Vector3 v) => worldToLocalMatrix.MultiplyVector(v);
 
     public void Translate(Vector3 t, Space relativeTo = Space.Self) {
       if (relativeTo == Space.World) position += t; else position += TransformDirection(t);
@@ -101,11 +96,6 @@ namespace UnityEngine {
       if (relativeTo == Space.Self) localRotation = localRotation * Quaternion.AngleAxis(angle, axis);
       else rotation = Quaternion.AngleAxis(angle, axis) * rotation;
     }
-    public void RotateAround(Vector3 point, Vector3 axis, float angle) {
-      var q = Quaternion.AngleAxis(angle, axis);
-      position = point + q * (position - point);
-      rotation = q * rotation;
-    }
     public void LookAt(Transform target) => LookAt(target.position, Vector3.up);
     public void LookAt(Vector3 target) => LookAt(target, Vector3.up);
     public void LookAt(Vector3 target, Vector3 worldUp) => rotation = Quaternion.LookRotation(target - position, worldUp);
@@ -113,7 +103,6 @@ namespace UnityEngine {
 
   public class RectTransform : Transform {
     public enum Axis { Horizontal, Vertical }
-    public enum Edge { Left, Right, Top, Bottom }
     public Vector2 anchorMin { get; set; } = new Vector2(0.5f, 0.5f);
     public Vector2 anchorMax { get; set; } = new Vector2(0.5f, 0.5f);
     public Vector2 pivot { get; set; } = new Vector2(0.5f, 0.5f);
@@ -136,36 +125,10 @@ namespace UnityEngine {
       get => (Vector2)localPosition - anchorRef;
       set { var r = anchorRef; localPosition = new Vector3(r.x + value.x, r.y + value.y, localPosition.z); }
     }
-    public Vector3 anchoredPosition3D {
-      get { var a = anchoredPosition; return new Vector3(a.x, a.y, localPosition.z); }
-      set { anchoredPosition = value; localPosition = new Vector3(localPosition.x, localPosition.y, value.z); }
-    }
-    public Vector2 offsetMin {
-      get => anchoredPosition - Vector2.Scale(sizeDelta, pivot);
-      set {
-        var d = value - offsetMin;
-        sizeDelta -= d; anchoredPosition += Vector2.Scale(d, Vector2.one - pivot);
-      }
-    }
-    public Vector2 offsetMax {
-      get => anchoredPosition + Vector2.Scale(sizeDelta, Vector2.one - pivot);
-      set {
-        var d = value - offsetMax;
-        sizeDelta += d; anchoredPosition += Vector2.Scale(d, pivot);
-      }
-    }
     public void SetSizeWithCurrentAnchors(Axis axis, float size) {
       var i = (int)axis; var s = sizeDelta; var p = parentRect.size;
       s[i] = size - p[i] * (anchorMax[i] - anchorMin[i]);
       sizeDelta = s;
-    }
-    public void SetInsetAndSizeFromParentEdge(Edge edge, float inset, float size) {
-      int axis = edge == Edge.Top || edge == Edge.Bottom ? 1 : 0;
-      bool end = edge == Edge.Top || edge == Edge.Right;
-      var a = end ? 1f : 0f;
-      Vector2 amin = anchorMin, amax = anchorMax; amin[axis] = a; amax[axis] = a; anchorMin = amin; anchorMax = amax;
-      var s = sizeDelta; s[axis] = size; sizeDelta = s;
-      var ap = anchoredPosition; ap[axis] = end ? -inset - size * (1 - pivot[axis]) : inset + size * pivot[axis]; anchoredPosition = ap;
     }
     public void GetLocalCorners(Vector3[] corners) {
       var r = rect;
@@ -176,6 +139,5 @@ namespace UnityEngine {
       GetLocalCorners(corners);
       for (int i = 0; i < 4; i++) corners[i] = TransformPoint(corners[i]);
     }
-    public void ForceUpdateRectTransforms() { }
   }
 }

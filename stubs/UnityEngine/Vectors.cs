@@ -15,7 +15,6 @@ namespace UnityEngine {
     public float magnitude => (float)Math.Sqrt(x * x + y * y);
     public float sqrMagnitude => x * x + y * y;
     public Vector2 normalized { get { var m = magnitude; return m > 1e-5f ? this / m : zero; } }
-    public void Normalize() => this = normalized;
     public void Set(float x, float y) { this.x = x; this.y = y; }
     public static float Dot(Vector2 a, Vector2 b) => a.x * b.x + a.y * b.y;
     public static float Distance(Vector2 a, Vector2 b) => (a - b).magnitude;
@@ -28,14 +27,10 @@ namespace UnityEngine {
     public static Vector2 Scale(Vector2 a, Vector2 b) => new Vector2(a.x * b.x, a.y * b.y);
     public static Vector2 Min(Vector2 a, Vector2 b) => new Vector2(Math.Min(a.x, b.x), Math.Min(a.y, b.y));
     public static Vector2 Max(Vector2 a, Vector2 b) => new Vector2(Math.Max(a.x, b.x), Math.Max(a.y, b.y));
-    public static Vector2 ClampMagnitude(Vector2 v, float max) => v.sqrMagnitude > max * max ? v.normalized * max : v;
-    public static Vector2 Perpendicular(Vector2 v) => new Vector2(-v.y, v.x);
-    public static Vector2 Reflect(Vector2 d, Vector2 n) => d - 2 * Dot(d, n) * n;
     public static float Angle(Vector2 a, Vector2 b) {
       var d = (float)Math.Sqrt(a.sqrMagnitude * b.sqrMagnitude);
       return d < 1e-15f ? 0 : (float)Math.Acos(Mathf.Clamp(Dot(a, b) / d, -1, 1)) * Mathf.Rad2Deg;
     }
-    public static float SignedAngle(Vector2 a, Vector2 b) => Angle(a, b) * Math.Sign(a.x * b.y - a.y * b.x);
     public static Vector2 operator +(Vector2 a, Vector2 b) => new Vector2(a.x + b.x, a.y + b.y);
     public static Vector2 operator -(Vector2 a, Vector2 b) => new Vector2(a.x - b.x, a.y - b.y);
     public static Vector2 operator -(Vector2 a) => new Vector2(-a.x, -a.y);
@@ -73,13 +68,10 @@ namespace UnityEngine {
     public float magnitude => (float)Math.Sqrt(x * x + y * y + z * z);
     public float sqrMagnitude => x * x + y * y + z * z;
     public Vector3 normalized { get { var m = magnitude; return m > 1e-5f ? this / m : zero; } }
-    public void Normalize() => this = normalized;
     public void Set(float x, float y, float z) { this.x = x; this.y = y; this.z = z; }
-    public static Vector3 Normalize(Vector3 v) => v.normalized;
     public static float Dot(Vector3 a, Vector3 b) => a.x * b.x + a.y * b.y + a.z * b.z;
     public static Vector3 Cross(Vector3 a, Vector3 b) => new Vector3(a.y * b.z - a.z * b.y, a.z * b.x - a.x * b.z, a.x * b.y - a.y * b.x);
     public static float Distance(Vector3 a, Vector3 b) => (a - b).magnitude;
-    public static float Magnitude(Vector3 v) => v.magnitude;
     public static Vector3 Lerp(Vector3 a, Vector3 b, float t) => LerpUnclamped(a, b, Mathf.Clamp01(t));
     public static Vector3 LerpUnclamped(Vector3 a, Vector3 b, float t) => a + (b - a) * t;
     public static Vector3 Slerp(Vector3 a, Vector3 b, float t) {
@@ -107,17 +99,9 @@ namespace UnityEngine {
     public void Scale(Vector3 s) => this = Scale(this, s);
     public static Vector3 Min(Vector3 a, Vector3 b) => new Vector3(Math.Min(a.x, b.x), Math.Min(a.y, b.y), Math.Min(a.z, b.z));
     public static Vector3 Max(Vector3 a, Vector3 b) => new Vector3(Math.Max(a.x, b.x), Math.Max(a.y, b.y), Math.Max(a.z, b.z));
-    public static Vector3 ClampMagnitude(Vector3 v, float max) => v.sqrMagnitude > max * max ? v.normalized * max : v;
-    public static Vector3 Project(Vector3 v, Vector3 n) { var s = Dot(n, n); return s < 1e-15f ? zero : n * Dot(v, n) / s; }
-    public static Vector3 ProjectOnPlane(Vector3 v, Vector3 n) => v - Project(v, n);
-    public static Vector3 Reflect(Vector3 d, Vector3 n) => d - 2 * Dot(d, n) * n;
     public static float Angle(Vector3 a, Vector3 b) {
       var d = (float)Math.Sqrt(a.sqrMagnitude * b.sqrMagnitude);
       return d < 1e-15f ? 0 : (float)Math.Acos(Mathf.Clamp(Dot(a, b) / d, -1, 1)) * Mathf.Rad2Deg;
-    }
-    public static float SignedAngle(Vector3 a, Vector3 b, Vector3 axis) {
-      var s = Math.Sign(Dot(axis, Cross(a, b)));
-      return Angle(a, b) * (s == 0 ? 1 : s);
     }
     public static Vector3 operator +(Vector3 a, Vector3 b) => new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
     public static Vector3 operator -(Vector3 a, Vector3 b) => new Vector3(a.x - b.x, a.y - b.y, a.z - b.z);
@@ -141,6 +125,8 @@ namespace UnityEngine {
       set { if (i == 0) x = value; else if (i == 1) y = value; else if (i == 2) z = value; else w = value; }
     }
     public static Vector4 zero => new Vector4();
+    public float sqrMagnitude => x * x + y * y + z * z + w * w;
+    public float magnitude => (float)Math.Sqrt(sqrMagnitude);
     public static Vector4 one => new Vector4(1, 1, 1, 1);
     public static Vector4 Lerp(Vector4 a, Vector4 b, float t) { t = Mathf.Clamp01(t); return a + (b - a) * t; }
     public static Vector4 operator +(Vector4 a, Vector4 b) => new Vector4(a.x + b.x, a.y + b.y, a.z + b.z, a.w + b.w);
@@ -157,28 +143,5 @@ namespace UnityEngine {
     public override bool Equals(object o) => o is Vector4 v && Equals(v);
     public override int GetHashCode() => HashCode.Combine(x, y, z, w);
     public override string ToString() => $"({x:F2}, {y:F2}, {z:F2}, {w:F2})";
-  }
-
-  [Serializable] public struct Vector2Int : IEquatable<Vector2Int> {
-    public int x, y;
-    public Vector2Int(int x, int y) { this.x = x; this.y = y; }
-    public static Vector2Int zero => new Vector2Int();
-    public static Vector2Int one => new Vector2Int(1, 1);
-    public static Vector2Int up => new Vector2Int(0, 1);
-    public static Vector2Int down => new Vector2Int(0, -1);
-    public static Vector2Int left => new Vector2Int(-1, 0);
-    public static Vector2Int right => new Vector2Int(1, 0);
-    public float magnitude => (float)Math.Sqrt(x * x + y * y);
-    public int sqrMagnitude => x * x + y * y;
-    public static Vector2Int operator +(Vector2Int a, Vector2Int b) => new Vector2Int(a.x + b.x, a.y + b.y);
-    public static Vector2Int operator -(Vector2Int a, Vector2Int b) => new Vector2Int(a.x - b.x, a.y - b.y);
-    public static Vector2Int operator *(Vector2Int a, int d) => new Vector2Int(a.x * d, a.y * d);
-    public static bool operator ==(Vector2Int a, Vector2Int b) => a.x == b.x && a.y == b.y;
-    public static bool operator !=(Vector2Int a, Vector2Int b) => !(a == b);
-    public static implicit operator Vector2(Vector2Int v) => new Vector2(v.x, v.y);
-    public bool Equals(Vector2Int o) => this == o;
-    public override bool Equals(object o) => o is Vector2Int v && this == v;
-    public override int GetHashCode() => HashCode.Combine(x, y);
-    public override string ToString() => $"({x}, {y})";
   }
 }

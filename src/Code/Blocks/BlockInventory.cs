@@ -70,7 +70,7 @@ namespace Assets.Code.Blocks {
       }
 
       BlockInventorySlot initializeNewSlot() {
-        var slot = backing.slotPrefab.clone(transform: backing.slotCarousel.transform);
+        var slot = backing.slotPrefab.clone(parent: backing.slotCarousel.transform);
         backing.slotCarousel.editElements(elements => elements.Add(slot), false);
         // inside edit elements, elementsCount hasn't been updated 
         // because it is being edited on previous line

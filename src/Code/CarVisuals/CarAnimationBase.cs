@@ -2,7 +2,6 @@
  * Base for car animation drivers: inMenuUpdate serves menus, and update gets the car, its audio
  * player, the drive mode and a count that subclasses compare against an air-time frame threshold.
  */
-using Code.backend.api;
 using JetBrains.Annotations;
 using UnityEngine;
 using Assets.Code.Cars.assets;

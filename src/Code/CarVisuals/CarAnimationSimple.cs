@@ -5,7 +5,6 @@
  * When stopAnimationWhenReleased is set and the drive mode is Nothing, the speed is zero.
  */
 using System;
-using Code.backend.api;
 using com.beltelor.LORVARELLib.Collection;
 using UnityEngine;
 

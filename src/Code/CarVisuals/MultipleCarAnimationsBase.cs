@@ -7,7 +7,6 @@
  */
 using System;
 using Assets.Code.Cars.assets;
-using Code.backend.api;
 using com.beltelor.LORVARELLib.Components.Interfaces;
 using JetBrains.Annotations;
 using UnityEngine;

@@ -4,7 +4,6 @@ using Assets.Code.Ads;
 using Assets.Code.Ads.GreedyGame;
 using Assets.Code.Models;
 using Assets.Code.Screens.Forwarded;
-using Assets.modules.module_iap.unity.Scripts;
 using Assets.modules.module_sounds;
 using com.beltelor.LORVARELLib.Components;
 using com.beltelor.LORVARELLib.Components.dispose;

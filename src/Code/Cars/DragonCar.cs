@@ -1,5 +1,4 @@
 using System;
-using Assets.Code.World;
 using Assets.modules.code_events.Events;
 using com.beltelor.LORVARELLib.Components.Interfaces;
 using com.beltelor.LORVARELLib.Data;

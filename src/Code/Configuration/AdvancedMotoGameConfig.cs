@@ -1,5 +1,4 @@
 using Assets.Code.MiniGames;
-using Assets.other.configs.classes;
 using com.beltelor.LORVARELGame.Configuration;
 using com.beltelor.LORVARELGame.Init;
 using com.beltelor.LORVARELLib.Configuration;

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Immutable;
-using Assets.Code.Configuration.server_configs;
 using Assets.Code.Screens.enums;
 using com.beltelor.LORVARELLib.Configuration;
 using com.beltelor.LORVARELLib.Data;

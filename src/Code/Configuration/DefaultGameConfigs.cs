@@ -13,11 +13,10 @@ using Assets.Code.Screens.enums;
 using com.beltelor.LORVARELGame.AdNetworks;
 using com.beltelor.LORVARELLib.Data;
 using com.beltelor.LORVARELLib.Functional;
-using com.beltelor.LORVARELLib.Tutorial;
 using static com.beltelor.LORVARELLib.Extensions.AnyExts;
 using static Defines;
 using ScreensSet = System.Collections.Immutable.ImmutableHashSet<Assets.Code.Screens.enums.ScreensEnum>;
-using ScreenAdsData=System.Collections.Generic.Dictionary<Assets.Code.Screens.enums.ScreensEnum, ShowOfferwallScreenOpts>;
+using ScreenAdsData=System.Collections.Generic.Dictionary<Assets.Code.Screens.enums.ScreensEnum, com.beltelor.LORVARELGame.AdNetworks.ShowOfferwallScreenOpts>;
 
 #pragma warning disable 649
 
@@ -48,19 +47,19 @@ namespace Assets.Code.Configuration {
     };
     /// <summary>
     /// The rate-us data takes a 120-second duration, while the subscription below takes 10 seconds
-    /// and also enables showPopupFromMenu.
+    /// and also sets pitchTextVariantIsA.
     /// </summary>
     static readonly RateUsData rateUs = new RateUsData(Duration.fromSeconds(120));
-    static readonly SubscriptionData subscription = new SubscriptionData(Duration.fromSeconds(10), showPopupFromMenu: true);
+    static readonly SubscriptionData subscription = new SubscriptionData(Duration.fromSeconds(10), pitchTextVariantIsA: true);
     static readonly GeneralGameSettings generalGameSettings = new GeneralGameSettings(
       true,
       showBannerScreens,
       showOfferwallScreens,
-      useCrossPromo: false,
-      bigRateUsDialogs: false
+      startScreenMoreGamesEnabled: false,
+      startScreenRateUsEnabled: false
     );
 
-    static readonly InitGameSettings initGameSettings = new InitGameSettings(minAppStartToSyncCount:1, minAppStartToSyncTimer:1);
+    static readonly InitGameSettings initGameSettings = new InitGameSettings(initLORVARELConfigAtNthLevelLoad:1, initLORVARELAdsAtNthLevelLoad:1);
 
     /// <summary>
     /// Static field initializers run in textual order, so every field used here must be declared
@@ -68,69 +67,69 @@ namespace Assets.Code.Configuration {
     /// </summary>
     public static readonly GameConfigCommon common = new GameConfigCommon(
       rateUs, subscription, generalGameSettings,
-      initGameSettings: initGameSettings,
-      minLevelToStartOfferwall: 60,
-      analyticsData: new AnalyticsData(Option<string>.None),
-      equipCarResetMotoOnPotentialCollision: true,
-      disableMainMenu: false,
-      isCoinsFeatureAvailable: true
+      init: initGameSettings,
+      targetFPS: 60,
+      analytics: new AnalyticsData(Option<string>.None),
+      rewardedAdRequiredToWinCar: true,
+      useAccelerometerToMoveSubscriptionKey: false,
+      subscriptionUIEnabled: true
     );
 
     /// <summary>
-    /// The restart count of 5 and the 5-minute duration are passed as named settings, and
-    /// unlockAllContent is read from ALL_CONTENT_UNLOCKED, brought in by the static import of
+    /// The fuel maximum of 5 and the 5-minute fuel wait are passed as named settings, and
+    /// freeRefills is read from ALL_CONTENT_UNLOCKED, brought in by the static import of
     /// Defines.
     /// </summary>
     public static readonly AdvancedMotoGameConfig advanced = new AdvancedMotoGameConfig(
       new AdvancedSettings(
-        requireRestartsToFinishLevel: 5,
-        minimumTimeAfterRestartToShowAds: Duration.fromMinutes(5),
-        unlockAllContent: ALL_CONTENT_UNLOCKED
+        maxFuel: 5,
+        fuelWait: Duration.fromMinutes(5),
+        freeRefills: ALL_CONTENT_UNLOCKED
       )
     );
 
     /// <summary>
     /// A new config is built on every call. When an override is None, its default is used: a base
     /// winning chance of 0.01, or guaranteed winning after 3, 10, 20 and 35. A Some override
-    /// replaces that default wholesale. The unlock range has equal bounds, so 25 * 60 gives a fixed
-    /// 1500 seconds. The clip reward lottery spans 500 to 1000 coins, and a level finish gives
+    /// replaces that default wholesale. The unlock price range has equal bounds, so 25 * 60 gives a fixed
+    /// 1500. The lottery box costs 500 coins and an additional car 1000, and a world costs
     /// 5000.
     /// </summary>
     public static FKRsGameConfig fkrs(Option<float> baseCarWinningChanceOverride, Option<ImmutableArray<uint>> guaranteedCarWinningAfterOverride)
       => new FKRsGameConfig(new FKRsGameCfgData(
-        carSelect: new CarSelectCfg(
-          enableSameCarSelection: true,
-          baseCarCostIncrementPerProblemCar: 1.05f,
-          reshufflePriceMultiplierAdWatching: 0.7f,
-          reshufflePriceMultiplierLevelCompleting: 0.7f,
-          carThumbnailSizeMustBeAbove: 860,
-          singleCarThumbnailSizeMustBeAbove: 660,
-          defaultNotEqualCarsForReshuffle: 4u,
-          new NewCarUnlockingModelCfg(6.hours(), individualWaitTimeSecondsRange: new Range(secondsMin: 25 * 60, secondsMax: 25 * 60))
+        carSelectCfg: new CarSelectCfg(
+          wrapCarouselAround: true,
+          selectedPageItemsScale: 1.05f,
+          adjacentToSelectedPageItemsScale: 0.7f,
+          otherPagesItemsScale: 0.7f,
+          spaceBetweenSelectedAndAdjacentPages: 860,
+          spaceBetweenOtherPages: 660,
+          itemsPerPage: 4u,
+          new NewCarUnlockingModelCfg(6.hours(), carUnlockPriceRange: new Range(secondsMin: 25 * 60, secondsMax: 25 * 60))
         ),
-        generalGameCfg: new GeneralGameSettingsKids(
-          maxSfxThrottlePerSecond: 90,
-          forceChinaCheckDebugOnly: false
+        generalKids: new GeneralGameSettingsKids(
+          worldUnlockDuration: 90,
+          dayUnlocks: false
         ),
-        coinsGenerationCfg: new CoinsSettings(
-          clipReward: new CoinsSettings.Lottery(
-            minCoins: 500,
-            maxCoins: 1000
+        coins: new CoinsSettings(
+          lottery: new CoinsSettings.Lottery(
+            boxPrice: 500,
+            additionalCarPrice: 1000
           ),
-          levelFinishReward: 5000,
-          allowedScreens: ImmutableArray.Create(ScreensEnum.CarSelect)
+          worldCoinPrice: 5000,
+          screensToShowBuyBox: ImmutableArray.Create(ScreensEnum.CarSelect)
         ),
-        levelFinishRewards: new LevelFinishRewards(
+        levelFinishSettings: new LevelFinishRewards(
           baseCarWinningChance: baseCarWinningChanceOverride.getOrElse(0.01f),
           guaranteedCarWinningAfter: guaranteedCarWinningAfterOverride.getOrElse(ImmutableArray.Create(3u, 10u, 20u, 35u)),
-          chanceIncreasePerProblemCar: 0.1f,
-          timeBasedProbabilityAdjustment: new FRange(-0.15f, 0.1f),
-          updateCarUnlockProbabilityTimePeriod: 2.minutes()
+          coinsPerUnit: 0.1f,
+          randomBar: new FRange(-0.15f, 0.1f),
+          finishRewardedCooldown: 2.minutes()
         ),
-        miniGames: MiniGamesCfg.defaultCfg.some(),
+        miniGamesCfg: MiniGamesCfg.defaultCfg.some(),
         carCustomizationCfg: new CarCustomizationCfg(
-          partUnlocksForAllCars: new PartUnlocksForAllCarsCfg(enabled:false), 
-          partsRequiredForAllOptionsUnlock: 100
+          partUnlocksForAllCarsCfg: new PartUnlocksForAllCarsCfg(value:false), 
+          baseCoinPrice: 100
         ).some()
       ));
   }

@@ -1,5 +1,3 @@
-using Assets.Code.Configuration.data_objects;
-using Assets.Code.Configuration.server_configs;
 
 namespace Assets.Code.Configuration {
   public struct WorldBuyScreen {

@@ -1,6 +1,5 @@
 using DG.Tweening;
 using JetBrains.Annotations;
-using TLPLib.Runtime.Monads;
 using com.beltelor.LORVARELLib.Components.dispose;
 using com.beltelor.LORVARELLib.dispose;
 using com.beltelor.LORVARELLib.Extensions;

@@ -1,5 +1,3 @@
-using Common;
-using Lib.ObjectPoolStuff.EventStuff;
 using UnityEngine;
 using com.beltelor.LORVARELLib.Extensions;
 

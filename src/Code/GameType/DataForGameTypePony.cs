@@ -1,9 +1,7 @@
 using AdvancedInspector;
 using Assets.Code.Cars.Customizable;
 using Assets.Code.MiniGames;
-using com.beltelor.LORVARELGame.DataGenerators;
 using com.beltelor.LORVARELLib.Data;
-using com.beltelor.LORVARELLib.Exts.System;
 using com.beltelor.LORVARELLib.Functional;
 using Assets.Code.Screens;
 using JetBrains.Annotations;

@@ -5,7 +5,6 @@ using System.Linq;
 using com.beltelor.LORVARELGame.android_billing;
 using com.beltelor.LORVARELGame.Purchases;
 using com.beltelor.LORVARELGame.Purchases.sweet_pricing;
-using com.beltelor.LORVARELLib.android;
 using com.beltelor.LORVARELLib.Collection;
 using com.beltelor.LORVARELLib.Data;
 using com.beltelor.LORVARELLib.Extensions;

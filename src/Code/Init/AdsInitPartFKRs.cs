@@ -1,5 +1,4 @@
 using System;
-using com.beltelor.LORVARELGame.Ads;
 using UnityEngine;
 using System.Collections.Immutable;
 using Assets.Code.Configuration;
@@ -7,7 +6,6 @@ using Assets.Code.MiniGames;
 using Assets.Code.Models;
 using Assets.Code.Screens.enums;
 using Assets.Code.Utils;
-using Assets.Code.ZoneS;
 using com.beltelor.LORVARELLib.Extensions;
 
 namespace Assets.Code.Init

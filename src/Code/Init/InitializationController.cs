@@ -1,4 +1,5 @@
 using System;
+using JetBrains.Annotations;
 using System.Collections;
 using System.Collections.Immutable;
 using System.Linq;
@@ -16,15 +17,12 @@ using com.beltelor.LORVARELGame.tlpiab.subscriptions;
 using Assets.Code.Ads.GreedyGame;
 using Assets.Code.Cars.Customizable;
 using Assets.Code.Configuration;
-using Assets.Code.Controllers;
 using Assets.Code.GameType;
 using Assets.Code.Screens;
 using Assets.Code.Screens.Dialog;
 using Assets.Code.Screens.Events;
 using Assets.Code.Screens.Factories;
-using Assets.Code.Stages;
 using Assets.Code.Utils;
-using com.beltelor.LORVARELLib.Attributes;
 using com.beltelor.LORVARELLib.Components.DebugConsole;
 using com.beltelor.LORVARELLib.Concurrent;
 using com.beltelor.LORVARELLib.Data;
@@ -241,7 +239,7 @@ namespace Assets.Code.Init {
         main.gyroBackgroundParent, main.mainCamera, 
         onInitializationFinishedP, screenDataP,
         subscriptionActive,
-        new CarMaterialFactory(main.carPartShader, main.spine2ColorShader, sidewaysDecor: true),
+        new CarMaterialFactory(main.carPartShader, main.spine2ColorShader, useCache: true),
         main.defaultCarDriveAudio
       );
 
@@ -355,7 +353,7 @@ namespace Assets.Code.Init {
             Act<string> step5 = input => ModalDialog.run(
               $"Step 5\n\n{input}", TheseBuilderExts.thiz(
                 new ModalDialog.ButtonData("Close", ModalDialog.ButtonColor.GREEN)
-              ).t<ModalDialog.ButtonData>(), dialogFactory.pool
+              ).t<ModalDialog.ButtonData>(), dialogFactory.pool, ModalDialog.BA_NoOp.instance
             );
             Action step4 = () => ModalInputDialog.runInput(
               "Step 4", "Input things", F.these(
@@ -366,25 +364,25 @@ namespace Assets.Code.Init {
                     step5(input);
                   });
                 })
-              ), dialogFactory.pool
+              ), dialogFactory.pool, ModalDialog.BA_NoOp.instance
             );
             Action step3 = () => ModalDialog.run(
               "Step 3", F.these(
                 new ModalDialog.ButtonData("Close", ModalDialog.ButtonColor.ORANGE),
                 new ModalDialog.ButtonData("Next", ModalDialog.ButtonColor.GREEN, new ModalDialog.BA_Code(step4))
-              ), dialogFactory.pool
+              ), dialogFactory.pool, ModalDialog.BA_NoOp.instance
             );
             Action step2 = () => ModalDialog.run(
               "Step 2", F.these(
                 new ModalDialog.ButtonData("Close", ModalDialog.ButtonColor.ORANGE),
                 new ModalDialog.ButtonData("Next", ModalDialog.ButtonColor.GREEN, new ModalDialog.BA_Code(step3))
-              ), dialogFactory.pool
+              ), dialogFactory.pool, ModalDialog.BA_NoOp.instance
             );
             ModalDialog.run(
               "Step 1", F.these(
                 new ModalDialog.ButtonData("Close", ModalDialog.ButtonColor.ORANGE),
                 new ModalDialog.ButtonData("Next", ModalDialog.ButtonColor.GREEN, new ModalDialog.BA_Code(step2))
-              ), dialogFactory.pool
+              ), dialogFactory.pool, ModalDialog.BA_NoOp.instance
             );
           }
         );

@@ -6,6 +6,7 @@
  * whose binding may render a one-time snapshot), the menu ground material and the music. Opening
  * the start screen comes last, after every subscription is in place.
  */
+using System;
 using System.Collections;
 using System.Collections.Immutable;
 using Assets.Code.Ads.GreedyGame;
@@ -14,7 +15,6 @@ using Assets.Code.GameType;
 using Assets.Code.Models;
 using Assets.Code.Screens.Bindings;
 using Assets.Code.Screens.enums;
-using Assets.Code.Settings2;
 using Assets.modules.code_events.Events;
 using com.beltelor.LORVARELGame.Data;
 using com.beltelor.LORVARELLib.dispose;
@@ -24,6 +24,7 @@ using com.beltelor.LORVARELLib.GyroInput;
 using com.beltelor.LORVARELLib.Reactive;
 using com.beltelor.LORVARELLib.Utilities;
 using UnityEngine;
+using Object = UnityEngine.Object;
 using static com.beltelor.LORVARELLib.Functional.F;
 
 // ReSharper disable PossibleNullReferenceException
@@ -211,7 +212,7 @@ namespace Assets.Code.Init {
           ImmutableHashSet<ScreensEnum>.Empty
         ),
         (selectedWorld, adsPart) => new ScreensInitPartAdvanced(new ScreensInitPartArgs(
-          args, gameData, selectedWorld, adsPart, gameConfig, None, false, false,
+          args, gameData, selectedWorld, adsPart, gameConfig, None._, false, false,
           args.commonArgs.mainCamera, args.commonArgs.modelsInitPart.allCars
         ), gameData, gameModel),
         screensPart => new PurchasesInitPart(new PurchasesInitPartArgs(

@@ -13,7 +13,6 @@ using System;
 using System.Collections;
 using System.Collections.Immutable;
 using System.Linq;
-using Application.Code.Game;
 using Assets.Code.Configuration;
 using Assets.Code.Currency;
 using Assets.Code.Daily;

@@ -6,7 +6,6 @@
  */
 using System.Collections;
 using System.Collections.Immutable;
-using Application.Code.Game;
 using Assets.Code.Ads.GreedyGame;
 using Assets.Code.Configuration;
 using Assets.Code.GameType;

@@ -30,7 +30,7 @@ namespace Assets.Code.Init {
 
     public ModelsInitPart(
       DataForGameType gameData,
-      Option<IAPStateProvider> iab, IRxVal<bool> additionalSomethingEverPurchased, TLPAnalytics analytics, ITiming timing,
+      Option<IAPStateProvider> iab, IRxVal<bool> additionalSomethingEverPurchased, LORVARELAnalytics analytics, ITiming timing,
       Option<GreedyGamePromotion.Init> ggPromotion,
       UnlockedFeatures unlockedFeatures,
       IImmediateConfig gameCfg
@@ -112,7 +112,7 @@ namespace Assets.Code.Init {
 
     static ImmutableArray<WorldModel> createWorldModels(
       Option<IAPStateProvider> iab, IEnumerable<WorldBinding> bindings,
-      TLPAnalytics analytics, ITiming timing, CarsSkinModel.Factory createModel
+      LORVARELAnalytics analytics, ITiming timing, CarsSkinModel.Factory createModel
     ) => bindings.Select(w => { timing.scopeIteration(); return new WorldModel(iab, w, analytics, createModel); }).ToImmutableArray();
 
     public struct AllCars {

@@ -2,7 +2,6 @@ using com.beltelor.LORVARELGame.Analytics;
 using com.beltelor.LORVARELGame.AdNetworks;
 using com.beltelor.LORVARELGame.tlpiab;
 using com.beltelor.LORVARELGame.tlpiab.subscriptions;
-using com.beltelor.LORVARELGame.unity.asyncTexture;
 using com.beltelor.LORVARELLib.Concurrent;
 using com.beltelor.LORVARELLib.Functional;
 using com.beltelor.LORVARELLib.Reactive;
@@ -11,7 +10,6 @@ using Assets.Code.GameType;
 using Assets.Code.Models;
 using com.beltelor.LORVARELLib.Components;
 using Assets.Code.Screens.Factories;
-using Assets.Code.Screens.ScreensBinding;
 
 namespace Assets.Code.Init {
 	public class PurchasesInitPartArgs {

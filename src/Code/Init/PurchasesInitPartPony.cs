@@ -9,7 +9,6 @@ using System.Collections.Immutable;
 using Assets.Code.Models;
 using Assets.Code.Screens;
 using Assets.Code.Screens.Unlock;
-using Assets.Code.Sound;
 using com.beltelor.LORVARELLib.Components;
 using com.beltelor.LORVARELLib.Components.dispose;
 using com.beltelor.LORVARELLib.Concurrent;
@@ -17,7 +16,6 @@ using com.beltelor.LORVARELLib.dispose;
 using com.beltelor.LORVARELGame.Analytics;
 using com.beltelor.LORVARELGame.tlpiab;
 using com.beltelor.LORVARELGame.tlpiab.subscriptions;
-using com.beltelor.LORVARELLib.extensions;
 using com.beltelor.LORVARELLib.Functional;
 using com.beltelor.LORVARELLib.Reactive;
 

@@ -41,6 +41,7 @@ using com.beltelor.LORVARELGame.AdNetworks;
 using com.beltelor.LORVARELGame.Components.MouseCursor;
 using com.beltelor.LORVARELGame.Configuration;
 using com.beltelor.LORVARELGame.Init;
+using com.beltelor.LORVARELLib.Net;
 using com.beltelor.LORVARELGame.tlpiab;
 using com.beltelor.LORVARELLib.Collection;
 using com.beltelor.LORVARELLib.Components;
@@ -1000,9 +1001,8 @@ namespace Assets.Code.Init {
     /// </summary>
     public SubscriptionBinding.Init initSubscriptions(IRxVal<bool> subscriptionActive, IRxVal<bool> contactingServer) {
       var subscription = new SubscriptionBinding.Init(
-        screens.subscriptionPrefab.clone(parent: additionalButtonsPanel), args.lorvarelXPromoConfig, subscriptionActive,
-        contactingServer, args.gameConfigCommon.subscriptionData, analytics,
-        args.gameConfigCommon.useAccelerometerToMoveSubscriptionKey
+        screens.subscriptionPrefab.clone(parent: additionalButtonsPanel), new Subscribers(args.lorvarelXPromoConfig, subscriptionActive,
+        contactingServer), args.gameConfigCommon.subscriptionData, new Subscriptions(), analytics
       );
 
       // The more-games screen's top bar is visible while a subscription is active.

@@ -5,6 +5,7 @@
  * the base load succeeds. Refill clicks are handled here by mode, and every other event goes to
  * the base handler.
  */
+using System;
 using System.Collections.Immutable;
 using Assets.Code.GameType;
 using Assets.Code.Models;

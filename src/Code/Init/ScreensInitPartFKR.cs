@@ -8,6 +8,7 @@
  * button and back button and plays voice-over. inBuyScreenPromise is completed only inside init,
  * so anything waiting on it gets its value only after init runs.
  */
+using System;
 using System.Linq;
 using System.Collections.Immutable;
 using Assets.Code.Currency;

@@ -1,3 +1,4 @@
+using System;
 using com.beltelor.LORVARELGame;
 using com.beltelor.LORVARELGame.Analytics;
 using com.beltelor.LORVARELGame.Components.MouseCursor;

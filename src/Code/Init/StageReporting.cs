@@ -1,4 +1,4 @@
-using com.beltelor.LORVARELLib.Functional;
+using System;
 
 namespace Assets.Code.Init {
   public struct StageReporting<A> {

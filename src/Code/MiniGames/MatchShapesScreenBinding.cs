@@ -8,7 +8,6 @@ using Assets.Code.Screens;
 using Assets.Code.Screens.enums;
 using Assets.Code.Screens.Events;
 using Assets.modules.code_events.Events;
-using Assets.modules.code_events.Serialization;
 using DG.Tweening;
 using JetBrains.Annotations;
 using Spine.Unity;
@@ -24,10 +23,9 @@ using com.beltelor.LORVARELLib.Extensions;
 using com.beltelor.LORVARELLib.Functional;
 using com.beltelor.LORVARELLib.Logger;
 using com.beltelor.LORVARELLib.unity_serialization;
-using com.beltelor.LORVARELLib.Validation;
 using com.beltelor.LORVARELLib.validations;
 using com.beltelor.LORVARELLib.Reactive;
-using Rackspace.Collections.Immutable;
+using System.Collections.Immutable;
 
 namespace Assets.Code.MiniGames {
 	public class MatchShapesScreenBinding : ScreenBehaviour {

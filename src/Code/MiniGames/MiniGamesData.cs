@@ -3,7 +3,6 @@ using UnityEngine;
 using com.beltelor.LORVARELLib.Components;
 using com.beltelor.LORVARELLib.unity_serialization;
 using JetBrains.Annotations;
-using NotNull = JetBrains.Annotations.NotNullAttribute;
 
 namespace Assets.Code.MiniGames {
     [CreateAssetMenu(menuName = "Game/Mini Games Data")]

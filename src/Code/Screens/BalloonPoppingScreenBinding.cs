@@ -87,7 +87,7 @@ namespace Assets.Code.Screens {
       ) : base(ScreensEnum.MiniGameBalloonPopping) {
         this.backing = backing;
         this.carMaterialFactory = carMaterialFactory;
-        associatedScene = new ScreenAssociatedScene(sceneRef).some();
+        associatedScene = F.some<IScreenAssociatedScene>(new ScreenAssociatedScene(sceneRef));
 
         backing.backButton.onClick.subscribe(gameObject, _ => eventStream.push(ScreenEventBackClicked.default_));
 

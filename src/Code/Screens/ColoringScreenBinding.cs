@@ -36,7 +36,7 @@ namespace Assets.Code.Screens {
         RuntimeSceneRef sceneRef
       ) : base(ScreensEnum.MiniGameColoring) {
         this.backing = backing;
-        associatedScene = new ScreenAssociatedScene(sceneRef).some();
+        associatedScene = F.some<IScreenAssociatedScene>(new ScreenAssociatedScene(sceneRef));
         lastPickedColor = backing.clickableColors
           .map(color => color.colorClicked).joinAll().toRxVal(backing.clickableColors[0].color);
 

@@ -14,7 +14,6 @@ using System.Collections.Immutable;
 using System.Linq;
 using Assets.Code.Advanced;
 using Assets.Code.Cars.Customizable;
-using Assets.Code.Endless;
 using Assets.Code.GamePlugins;
 using Assets.Code.Models;
 using static Assets.Code.Models.WorldModel;
@@ -149,7 +148,7 @@ namespace Assets.Code.Screens {
 
       public Init(
         Camera camera, PlayScreen backing, TagPrefab<PausePanelBinding> pausePanelPrefab,
-        Option<TagPrefab<RevivePopupBinding>> revivePrefab, Future<TLPAds> ads, CarMaterialFactory carMaterialFactory
+        Option<TagPrefab<RevivePopupBinding>> revivePrefab, Future<LORVARELAds> ads, CarMaterialFactory carMaterialFactory
       ) : base(ScreensEnum.Play, null) {
         this.camera = camera;
         this.backing = backing;

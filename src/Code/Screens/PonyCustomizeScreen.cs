@@ -112,15 +112,15 @@ namespace Assets.Code.Screens {
       public readonly com.beltelor.LORVARELLib.Reactive.IObservable<Unit> onLockedItemClick;
 
       private readonly List<List<ItemWithColor>> allTabItems = new List<List<ItemWithColor>>();
-      private readonly TLPAnalytics analytics;
-      private readonly IRxVal<Option<TLPAds>> adsRx;
+      private readonly LORVARELAnalytics analytics;
+      private readonly IRxVal<Option<LORVARELAds>> adsRx;
       private bool hasIncentivized;
       private ISubscription incentivizedAdSubscription = Subscription.empty;
       private const int ITEMS_PER_PANEL = 6;
       private readonly Action refreshSelection;
 
       public Init(
-        PonyCustomizeScreen backing, IRxVal<bool> unlockedAll, Future<TLPAds> adsF, Option<ITLPIAB> iabOpt, TLPAnalytics analytics
+        PonyCustomizeScreen backing, IRxVal<bool> unlockedAll, Future<LORVARELAds> adsF, Option<ITLPIAB> iabOpt, LORVARELAnalytics analytics
       ): base(ScreensEnum.PonyCustomize, null) {
         this.backing = backing;
         this.analytics = analytics;
@@ -319,7 +319,7 @@ namespace Assets.Code.Screens {
         incentivizedAdSubscription = IncentivizedScreenHelper.hasIncentivized(adsRx).subscribe(
           NoOpDisposableTracker.instance,
           hasInc => {
-            analytics.report(new AE_TLPAds_IncentivizedButtonRender(hasInc, this.analyticsScreenName()));
+            analytics.report(new AE_LORVARELAds_IncentivizedButtonRender(hasInc, this.analyticsScreenName()));
             hasIncentivized = hasInc || TestingShortcuts.enabled;
             refreshSelection();
           }

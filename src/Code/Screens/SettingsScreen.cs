@@ -30,7 +30,7 @@ namespace Assets.Code.Screens
             public UIClickForwarder noAds => backing.noAds;
 
             public Init(
-                SettingsScreen backing, Option<ITLPIAB> iabOpt, TLPAnalytics analytics,
+                SettingsScreen backing, Option<ITLPIAB> iabOpt, LORVARELAnalytics analytics,
                 IObserver<ScreenEvent> eventStream
             ) : base(ScreensEnum.Settings)
             {

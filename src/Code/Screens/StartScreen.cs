@@ -56,7 +56,7 @@ namespace Assets.Code.Screens
 
             public Init(
                 StartScreen backing, IDelayedInitSubsystem<TLPXPromoStatefulConfig> tlpXPromoConfig, Option<LogoUIBinding> logoUiPrefab,
-                Sprite playIcon, TLPAnalytics analytics, IObserver<ScreenEvent> eventStream, Option<GreedyGamePromotion.Init> ggPromotion, Option<CreateMiniGameButton> createMiniGamesButtonFn,
+                Sprite playIcon, LORVARELAnalytics analytics, IObserver<ScreenEvent> eventStream, Option<GreedyGamePromotion.Init> ggPromotion, Option<CreateMiniGameButton> createMiniGamesButtonFn,
                 UnlockedFeatures unlockedFeatures
             ) : base(ScreensEnum.Start, null)
             {
@@ -265,7 +265,7 @@ namespace Assets.Code.Screens
 
         StartScreen() { }
 
-        public static void openUrl(string url, TLPAnalytics analytics)
+        public static void openUrl(string url, LORVARELAnalytics analytics)
         {
             Application.OpenURL(url);
             analytics.report(new AE_LinkClicked(url));

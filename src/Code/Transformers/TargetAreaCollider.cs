@@ -5,7 +5,6 @@ using com.beltelor.LORVARELLib.Functional;
 using com.beltelor.LORVARELLib.dispose;
 using com.beltelor.LORVARELLib.Logger;
 using UnityEngine;
-using LogLvl = com.beltelor.LORVARELLib.Logger.LogLvl;
 using static com.beltelor.LORVARELLib.Reactive.ObservableOps;
 
 namespace Assets.Code.Transformers {

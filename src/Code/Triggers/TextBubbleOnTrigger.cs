@@ -18,6 +18,7 @@ using UnityEngine;
 using UnityEngine.Events;
 using EObject = UnityEngine.Object;
 using ActType = com.beltelor.LORVARELLib.Concurrent.TimeScale;
+using Coroutine = UnityEngine.Coroutine;
 
 namespace Assets.Code.Triggers {
   [RequireComponent(typeof(Collider2D))]

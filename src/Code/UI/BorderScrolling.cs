@@ -1,6 +1,5 @@
 using com.beltelor.LORVARELLib.Components.Interfaces;
 using com.beltelor.LORVARELLib.Reactive;
-using strange.extensions.mediation.impl;
 using UnityEngine;
 using com.beltelor.LORVARELLib.dispose;
 using com.beltelor.LORVARELLib.Functional;
@@ -8,7 +7,6 @@ using UnityEngine.EventSystems;
 using com.beltelor.LORVARELLib.Components;
 using com.beltelor.LORVARELLib.Data;
 using UnityEngine.UI;
-using strange.extensions.pool.api;
 
 namespace Assets.Code.UI
 {

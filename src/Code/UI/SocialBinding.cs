@@ -14,7 +14,6 @@ using com.beltelor.LORVARELLib.Extensions;
 using com.beltelor.LORVARELLib.Functional;
 using com.beltelor.LORVARELLib.Reactive;
 using com.beltelor.LORVARELGame.Analytics;
-using com.beltelor.LORVARELGame.Utils;
 using Assets.Code.Screens;
 using UnityEngine;
 using UnityEngine.UI;

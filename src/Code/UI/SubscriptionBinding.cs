@@ -11,7 +11,6 @@ using com.beltelor.LORVARELLib.Components;
 using com.beltelor.LORVARELLib.Components.animations;
 using com.beltelor.LORVARELLib.Components.Swiping;
 using com.beltelor.LORVARELLib.Concurrent;
-using com.beltelor.LORVARELLib.Config;
 using com.beltelor.LORVARELLib.Data;
 using com.beltelor.LORVARELLib.Extensions;
 using com.beltelor.LORVARELLib.Functional;

@@ -1,7 +1,5 @@
 using System;
 using AdvancedInspector;
-using Assets.Code.Sounds.module_game_sfx;
-using Assets.Code.Sounds.module_game_sfx.support;
 using JetBrains.Annotations;
 using UnityEngine;
 

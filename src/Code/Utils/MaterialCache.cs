@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using com.beltelor.LORVARELLib.Functional;
 
 namespace Assets.Code.Utils {
   public class MaterialCache<A> {

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using com.beltelor.LORVARELLib.Pools;
-using Smooth.Collections;
 using Smooth.Dispose;
 using UnityEngine;
 using Unit = com.beltelor.LORVARELLib.Functional.Unit;

@@ -4,6 +4,7 @@ namespace Assets.Code.Utils
     using com.beltelor.LORVARELLib.Components.Interfaces;
     using com.beltelor.LORVARELLib.Data;
     using UnityEngine;
+    using Range = com.beltelor.LORVARELLib.Data.Range;
 
     /// <summary>
     /// Generates objects given the prefabs, counts and positions.

@@ -10,7 +10,7 @@ namespace Assets.Code.events {
     [SerializeField] private float gravityScale;
 
     public override void onEvent() {
-      var maybeCar = PlayScreen.carInstance;
+      var maybeCar = Screens.PlayScreen.carInstance;
       foreach (var car in maybeCar) car.setGravityScale( gravityScale );
     }
   }

@@ -1,7 +1,6 @@
 using Assets.Code.Models;
 using static Assets.Code.Screens.PlayScreen;
 using static Assets.Code.Screens.PlayScreen.Init;
-using Assets.Code.Tilts;
 using Assets.modules.code_events.Events;
 using com.beltelor.LORVARELLib.Components.Interfaces;
 using com.beltelor.LORVARELLib.Reactive;
@@ -14,7 +13,7 @@ namespace Assets.Code.events {
     [SerializeField] private int valueToAdd;
     private IRxRef<uint> countable;
     public void Awake() {
-      PlayScreen.onPlayScreenInitialized(playScreen => countable = playScreen.getCollectable( collectible ));
+      Screens.PlayScreen.onPlayScreenInitialized(playScreen => countable = playScreen.getCollectable( collectible ));
     }
     public override void onEvent() {
       var sum = (int)countable.value +valueToAdd;

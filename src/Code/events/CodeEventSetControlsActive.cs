@@ -14,7 +14,7 @@ namespace Assets.Code.events {
     [SerializeField] private bool actionsEnabled;
 
     public override void onEvent() {
-      var maybeLevelInit = PlayScreen.instance;
+      var maybeLevelInit = Screens.PlayScreen.instance;
       foreach (var level in maybeLevelInit) level.setControlsActive( goEnabled, tiltEnabled, actionsEnabled );
     }
   }

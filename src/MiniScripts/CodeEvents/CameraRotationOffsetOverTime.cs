@@ -11,7 +11,7 @@ namespace Assets.MiniScripts.CodeEvents {
 		[SerializeField] Ease easeType = Ease.Linear;
 
 		public override void onEvent() {
-			foreach (var levelInit in PlayScreen.instance) {
+			foreach (var levelInit in Code.Screens.PlayScreen.instance) {
 				levelInit.setRotationOffset(rotation, duration, easeType);
 			}
 		}

@@ -3,6 +3,7 @@ using com.beltelor.LORVARELLib.Concurrent;
 using com.beltelor.LORVARELLib.Data;
 using com.beltelor.LORVARELLib.Extensions;
 using UnityEngine;
+using Coroutine = UnityEngine.Coroutine;
 
 namespace Assets.MiniScripts.CodeEvents {
     class TweenAlphaCutoff : MonoBehaviour {

@@ -2,7 +2,6 @@ using Assets.modules.code_events.Events;
 using com.beltelor.LORVARELLib.Components.Interfaces;
 using com.beltelor.LORVARELLib.Logger;
 using JetBrains.Annotations;
-using TLPUnityCommon.code.tlp_types;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.Serialization;

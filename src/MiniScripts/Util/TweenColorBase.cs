@@ -13,6 +13,7 @@ using AdvancedInspector;
 using UnityEngine;
 using com.beltelor.LORVARELLib.Concurrent;
 using com.beltelor.LORVARELLib.Data;
+using Coroutine = UnityEngine.Coroutine;
 
 namespace Assets.MiniScripts.Util {
     

@@ -6,6 +6,7 @@ using System.Linq;
 using AdvancedInspector;
 using com.beltelor.LORVARELLib.Concurrent;
 using com.beltelor.LORVARELLib.Data;
+using Coroutine = UnityEngine.Coroutine;
 
 namespace Assets.MiniScripts.Util {
 	/**

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using x_asset;
 using com.beltelor.LORVARELLib.Components;
 using com.beltelor.LORVARELLib.Concurrent;
 using com.beltelor.LORVARELLib.Data;
@@ -13,7 +12,6 @@ using AdvancedInspector;
 using Assets.modules.code_events.Events;
 using com.beltelor.LORVARELLib.Extensions;
 using com.beltelor.LORVARELLib.unity_serialization;
-using Com.TinyLabProductions.TLPLib.Utilities;
 using DG.Tweening;
 using UnityEngine;
 using UnityEngine.UI;

@@ -16,8 +16,9 @@ namespace com.beltelor.LORVARELLib.Components {
     readonly Subject<Unit> _onDown = new Subject<Unit>(), _onUp = new Subject<Unit>();
     public IObservable<Unit> onDown => _onDown;
     public IObservable<Unit> onUp => _onUp;
-    public void OnPointerDown(PointerEventData eventData) => _onDown.push(F.unit);
-    public void OnPointerUp(PointerEventData eventData) => _onUp.push(F.unit);
+    public bool isDown { get; private set; }
+    public void OnPointerDown(PointerEventData eventData) { isDown = true; _onDown.push(F.unit); }
+    public void OnPointerUp(PointerEventData eventData) { isDown = false; _onUp.push(F.unit); }
   }
 
   // While a pointer is held on it: isHeldDown holds the pointer's screen position and
@@ -46,4 +47,13 @@ namespace com.beltelor.LORVARELLib.Extensions {
     }
     public static IObservable<Unit> uiClick(this Component c) => c.gameObject.uiClick();
   }
+}
+
+namespace com.beltelor.LORVARELLib.Components {
+  // A pressable UI zone: a down/up forwarder placed in the scene.
+  public class UIDownUp : UIDownUpForwarder { }
+
+  // The field may only point at a prefab asset, not at an object in the scene.
+  [System.AttributeUsage(System.AttributeTargets.Field)]
+  public class DontAllowSceneObjectAttribute : System.Attribute { }
 }

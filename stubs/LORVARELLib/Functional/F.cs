@@ -16,10 +16,10 @@ namespace com.beltelor.LORVARELLib.Functional {
     public static These<A, B> these<A, B>(A a, B b) => These<A, B>.both(a, b);
     public static These<A, B> thiz<A, B>(A a) => These<A, B>.a(a);
 
-    public static Tpl<P1, P2> t<P1, P2>(P1 p1, P2 p2) => new Tpl<P1, P2>(p1, p2);
+    public static Tpl<P1, P2> t<P1, P2>(P1 obj, P2 _2) => new Tpl<P1, P2>(obj, _2);
     public static Tpl<P1, P2, P3> t<P1, P2, P3>(P1 p1, P2 p2, P3 p3) => new Tpl<P1, P2, P3>(p1, p2, p3);
+    public static Tpl<P1, P2, P3, P4> t<P1, P2, P3, P4>(P1 p1, P2 p2, P3 p3, P4 p4) => new Tpl<P1, P2, P3, P4>(p1, p2, p3, p4);
 
-    public static LazyVal<A> lazy<A>(Func<A> f) => new LazyValImpl<A>(f);
     public static LazyVal<A> lazy<A>(Fn<A> f) => new LazyValImpl<A>(() => f());
     public static LazyVal<A> loggedLazy<A>(string name, Func<A> f) => new LazyValImpl<A>(() => {
       Console.WriteLine($"[lazy] computing {name}");
@@ -28,6 +28,9 @@ namespace com.beltelor.LORVARELLib.Functional {
     public static LazyValLifted<A> lazyLift<A>(A a) => new LazyValLifted<A>(a);
 
     public static A id<A>(A a) => a;
+    public static bool and2(bool a, bool b) => a && b;
+    public static bool or2(bool a, bool b) => a || b;
+    public static float add2F(float a, float b) => a + b;
     public static A throws<A>(Exception e) => throw e;
     public static A[] emptyArray<A>() => Array.Empty<A>();
     public static List<A> list<A>(params A[] items) => new List<A>(items);
@@ -40,6 +43,10 @@ namespace com.beltelor.LORVARELLib.Functional {
     sealed class EmptyDisposable : IDisposable { public void Dispose() { } }
   }
 
-  // F.none_() turns into a None of whichever Option type it is given to.
+  // F.none_() and None._ turn into a None of whichever Option type they are given to.
   public readonly struct NoneBuilder { }
+
+  public static class None {
+    public static readonly NoneBuilder _ = default;
+  }
 }

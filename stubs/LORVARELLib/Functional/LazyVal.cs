@@ -44,5 +44,8 @@ namespace com.beltelor.LORVARELLib.Functional {
 
   public static class LazyValExts {
     public static LazyVal<B> upcast<A, B>(this LazyVal<A> l) where A : B => F.lazy(() => (B) l.strict);
+    public static LazyVal<B> upcast<B>(this LazyVal<B> l) => l;
+    // A lazy value computed from this one when first needed.
+    public static LazyVal<B> project<A, B>(this LazyVal<A> l, Func<A, B> f) => F.lazy(() => f(l.strict));
   }
 }

@@ -1,28 +1,16 @@
-// Stand-in for the maker's library (com.beltelor.LORVARELLib.Functional): These, this value, that value, or both.
-using System;
-
+// Stand-in for the maker's library (com.beltelor.LORVARELLib.Functional): These, this value, or this and that value.
 namespace com.beltelor.LORVARELLib.Functional {
   public readonly struct These<A, B> {
     readonly A _this;
     readonly B _that;
-    readonly byte kind; // 0 this, 1 that, 2 both
+    readonly bool hasThat;
 
-    These(A a, B b, byte kind) { _this = a; _that = b; this.kind = kind; }
-    public static These<A, B> a(A a) => new These<A, B>(a, default, 0);
-    public static These<A, B> b(B b) => new These<A, B>(default, b, 1);
-    public static These<A, B> both(A a, B b) => new These<A, B>(a, b, 2);
+    These(A a, B b, bool hasThat) { _this = a; _that = b; this.hasThat = hasThat; }
+    public static These<A, B> a(A a) => new These<A, B>(a, default, false);
+    public static These<A, B> both(A a, B b) => new These<A, B>(a, b, true);
 
-    public bool isThis => kind == 0;
-    public bool isThat => kind == 1;
-    public bool isBoth => kind == 2;
-    public Option<A> thisValue => kind != 1 ? new Option<A>(_this) : Option<A>.None;
-    public Option<B> thatValue => kind != 0 ? new Option<B>(_that) : Option<B>.None;
-
-    public C fold<C>(Func<A, C> onThis, Func<B, C> onThat, Func<A, B, C> onBoth) =>
-      kind == 0 ? onThis(_this) : kind == 1 ? onThat(_that) : onBoth(_this, _that);
-    public void voidFold(Action<A> onThis, Action<B> onThat, Action<A, B> onBoth) {
-      if (kind == 0) onThis(_this); else if (kind == 1) onThat(_that); else onBoth(_this, _that);
-    }
+    public Option<A> thisValue => new Option<A>(_this);
+    public Option<B> thatValue => hasThat ? new Option<B>(_that) : Option<B>.None;
   }
 
   public readonly struct TheseThisBuilder<A> {

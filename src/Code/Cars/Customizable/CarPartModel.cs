@@ -2,15 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.Collections.Immutable;
 using System.Linq;
-using Code.Pickup;
 using com.beltelor.LORVARELLib.Data;
 using com.beltelor.LORVARELLib.Extensions;
 using com.beltelor.LORVARELLib.Functional;
 using com.beltelor.LORVARELLib.Reactive;
 using Assets.Code.Configuration;
 using Assets.Code.Models;
-using Vendor.TLPLib.Extensions;
-using Plugins.com.beltelor.LORVARELLib.Extensions;
 
 namespace Assets.Code.Cars.Customizable {
   public class CarPartModel<Binding> : IEquatable<CarPartModel<Binding>>, CarPartModel where Binding : CarPartBinding {

@@ -6,9 +6,6 @@ using AdvancedInspector;
 using Assets.Code.CarVisuals;
 using Assets.Code.Cars.assets;
 using Assets.Code.Utils;
-using Collections;
-using Collections.Special;
-using Code.Lib;
 using com.beltelor.LORVARELLib.Components;
 using com.beltelor.LORVARELLib.Concurrent;
 using com.beltelor.LORVARELLib.Extensions;
@@ -17,8 +14,6 @@ using com.beltelor.LORVARELLib.unity_serialization;
 using JetBrains.Annotations;
 using Smooth.Dispose;
 using Smooth.Pools;
-using Plugins.Vendor.TLPLib.Components;
-using Vendor.TLPLib.Extensions;
 using Assets.Code.Models;
 
 namespace Assets.Code.Cars.Customizable {

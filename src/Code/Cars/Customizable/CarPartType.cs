@@ -1,6 +1,5 @@
 using com.beltelor.LORVARELLib.Logger;
 using AdvancedInspector;
-using Assets.Code.Cars.backend;
 using Assets.Code.Cars.Customizable;
 using com.beltelor.LORVARELLib.Components;
 using com.beltelor.LORVARELLib.Functional;

@@ -1,7 +1,6 @@
 /*
  * Abstract palette asset whose subclasses supply a non-empty array of colour entries.
  */
-using Code.render;
 using com.beltelor.LORVARELLib.Collection;
 using com.beltelor.LORVARELLib.validations;
 using JetBrains.Annotations;

@@ -19,7 +19,6 @@ using Code.Extensions;
 using JetBrains.Annotations;
 using Assets.Code.Spine;
 using Debug = UnityEngine.Debug;
-using Collections = com.beltelor.LORVARELLib.Extensions.Collections;
 using Spine.Unity;
 using Spine;
 using AdvancedInspector;

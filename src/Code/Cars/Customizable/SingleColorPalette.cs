@@ -2,7 +2,6 @@
  * Palette of one-colour entries; colors converts the serialized array, which NonEmpty requires to
  * hold entries, and unwraps the result directly.
  */
-using Code.render;
 using com.beltelor.LORVARELLib.Collection;
 using com.beltelor.LORVARELLib.validations;
 using JetBrains.Annotations;

@@ -25,13 +25,13 @@ namespace Assets.Code.Screens.Bindings {
     public class Init {
       const string ANALYTICS_NAME = "revive-popup";
 
-      readonly Future<TLPAds> adsF;
+      readonly Future<LORVARELAds> adsF;
       readonly RevivePopupBinding backing;
       readonly Subject<Unit> handleBackSub = new Subject<Unit>();
       readonly TweenManager popupAnimation;
       bool isActive;
 
-      public Init(RevivePopupBinding backing, Future<TLPAds> adsF) {
+      public Init(RevivePopupBinding backing, Future<LORVARELAds> adsF) {
         this.backing = backing;
         this.adsF = adsF;
         var durS = backing.popupAnimDuration.seconds;

@@ -33,6 +33,7 @@ using com.beltelor.LORVARELLib.Utilities;
 using unity_setting_handles;
 using ScrollRect = UnityEngine.UI.ScrollRect;
 using Rng = com.beltelor.LORVARELLib.Data.Rng;
+using Range = com.beltelor.LORVARELLib.Data.Range;
 
 namespace Assets.Code.Screens.CarCustomization {
   public class CarCustomizationScreen : MonoBehaviour, IMB_LateUpdate {

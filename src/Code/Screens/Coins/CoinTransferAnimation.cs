@@ -6,7 +6,6 @@ using com.beltelor.LORVARELLib.Data;
 using com.beltelor.LORVARELLib.Functional;
 using com.beltelor.LORVARELLib.Pools;
 using com.beltelor.LORVARELLib.Reactive;
-using com.beltelor.LORVARELLib.Utilities.UI;
 using Assets.Code.Utils;
 
 namespace Assets.Code.Screens.Coins {

@@ -1,3 +1,4 @@
+using System;
 using com.beltelor.LORVARELLib.Functional;
 using com.beltelor.LORVARELLib.Pools;
 using UnityEngine;

@@ -45,7 +45,7 @@ namespace Assets.Code.Screens.Factories {
           text,
           new ModalDialog.ButtonData(yesText, ModalDialog.ButtonColor.GREEN, new ModalDialog.BA_Code(() => p.tryComplete(true))),
           new ModalDialog.ButtonData(noText, ModalDialog.ButtonColor.ORANGE, new ModalDialog.BA_Code(() => p.tryComplete(false))),
-          closeAction ?? ModalDialog.BA_NoOp.instance,
+          closeAction,
           yesOnTheRightSide,
           size
         );

@@ -5,11 +5,9 @@ using Assets.Code.Configuration;
 using Assets.Code.Models;
 using Assets.Code.Screens.enums;
 using Assets.Code.Screens.Events;
-using Assets.Code.Screens.Utils;
 using Assets.Code.UI;
 using com.beltelor.LORVARELGame.AdNetworks;
 using com.beltelor.LORVARELGame.Analytics;
-using modules.log;
 using com.beltelor.LORVARELLib.Components.ui;
 using com.beltelor.LORVARELLib.Concurrent;
 using com.beltelor.LORVARELLib.Data;
@@ -19,7 +17,6 @@ using com.beltelor.LORVARELLib.Reactive;
 using JetBrains.Annotations;
 using UnityEngine;
 using Code.Screens.Forwarded;
-using Code.Screens.Utils;
 using com.beltelor.LORVARELGame.Components.Controller;
 
 namespace Assets.Code.Screens.Forwarded {

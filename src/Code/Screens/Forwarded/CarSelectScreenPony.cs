@@ -6,13 +6,10 @@
 using Assets.Code.Ads.GreedyGame;
 using Assets.Code.Cars.Customizable;
 using Assets.Code.Configuration;
-using Assets.Code.Data;
 using Assets.Code.Models;
-using Assets.Code.Models.Player_data;
+using Assets.Code.Screens.Forwarded;
 using com.beltelor.LORVARELGame.AdNetworks;
 using com.beltelor.LORVARELGame.Analytics;
-using com.beltelor.LORVARELGame.Models;
-using com.beltelor.LORVARELGame.ScreensManager;
 using com.beltelor.LORVARELLib.Concurrent;
 using com.beltelor.LORVARELLib.Data;
 using com.beltelor.LORVARELLib.Functional;

@@ -8,12 +8,9 @@
 using System;
 using System.Linq;
 using Assets.Code.Configuration;
-using Assets.Code.Configuration.Hacks;
 using Assets.Code.Init.LocalNotification;
-using Assets.Code.Models.Hacks;
 using com.beltelor.LORVARELGame.Analytics;
 using com.beltelor.LORVARELGame.LocalNotifications;
-using com.beltelor.LORVARELGame.Models;
 using com.beltelor.LORVARELLib.Components.DebugConsole;
 using com.beltelor.LORVARELLib.Data;
 using com.beltelor.LORVARELLib.dispose;

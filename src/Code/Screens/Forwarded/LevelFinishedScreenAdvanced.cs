@@ -1,15 +1,10 @@
 using System;
-using Code.Screens.Utils;
 using Assets.Code.Cars.Customizable;
 using Assets.Code.Configuration;
 using Assets.Code.Models;
 using Assets.Code.Screens.Bindings;
 using Assets.Code.Screens.Events;
-using Assets.Code.Screens.predicate;
-using Assets.Code.Screens.ProgressBar;
-using Assets.Code.Screens.Utils;
 using com.beltelor.LORVARELGame.Analytics;
-using modules.log;
 using Assets.modules.module_sounds;
 using com.beltelor.LORVARELLib.Concurrent;
 using com.beltelor.LORVARELLib.Functional;
@@ -19,7 +14,6 @@ using com.beltelor.LORVARELLib.Data;
 using DG.Tweening;
 using UnityEngine;
 using UnityEngine.UI;
-using Assets.Code.Models.currency;
 
 namespace Assets.Code.Screens.Forwarded {
   public class LevelFinishedScreenAdvanced : LevelFinishedScreenBase {

@@ -13,8 +13,8 @@ namespace Assets.Code.Screens.Forwarded {
   public class LevelFinishedScreenNoCoins: LevelFinishedScreen {
     public override LevelFinishedScreenBase.Init createScreen(
       IObserver<ScreenEvent> eventStream, WorldModel world, IGameSpecificConfig config,
-      GameConfigCommon commonConfig, TLPAnalytics analytics, Option<GameCoinsModel> coinsModelOpt,
-      Option<SoundInfo> watchAdToGetMoreCoinsSound, Future<TLPAds> adsF,
+      GameConfigCommon commonConfig, LORVARELAnalytics analytics, Option<GameCoinsModel> coinsModelOpt,
+      Option<SoundInfo> watchAdToGetMoreCoinsSound, Future<LORVARELAds> adsF,
       CarMaterialFactory carMaterialFactory
     ) => new Init(this, eventStream, world.binding, adsF);
 
@@ -22,7 +22,7 @@ namespace Assets.Code.Screens.Forwarded {
       protected override ScreenEvent onHomeClicked { get => ScreenEventHomeClicked.instance; }
       public Init(
         LevelFinishedScreenNoCoins backing, IObserver<ScreenEvent> eventStream, WorldBinding world,
-        Future<TLPAds> adsF
+        Future<LORVARELAds> adsF
     ) : base(backing, eventStream, world, adsF) { }
 
       public override void prepareForShowing(

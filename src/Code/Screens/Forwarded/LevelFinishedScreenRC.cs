@@ -33,7 +33,7 @@ namespace Assets.Code.Screens.Forwarded {
     /// InvalidCastException.
     /// </summary>
     public override LevelFinishedScreenBase.Init createScreen(
-        com.beltelor.LORVARELLib.Reactive.IObserver<ScreenEvent> eventStream, WorldModel world, IGameSpecificConfig config, GameConfigCommon commonConfig, LORVARELAnalytics analytics, 
+        IObserver<ScreenEvent> eventStream, WorldModel world, IGameSpecificConfig config, GameConfigCommon commonConfig, LORVARELAnalytics analytics, 
         Option<Assets.Code.Models.GameCoinsModel> coinsModelOpt, Option<Assets.modules.module_sounds.SoundInfo> watchAdToGetMoreCoinsSound, 
         Future<LORVARELAds> adsF, CarMaterialFactory carMaterialFactory
     ) => new Init(
@@ -48,7 +48,7 @@ namespace Assets.Code.Screens.Forwarded {
 
       public Init(
           LevelFinishedScreenRC backing,
-          com.beltelor.LORVARELLib.Reactive.IObserver<ScreenEvent> eventStream, WorldModel world, FKRsGameConfig config, GameConfigCommon commonConfig, LORVARELAnalytics analytics, Option<GameCoinsModel> coinsModelOpt, 
+          IObserver<ScreenEvent> eventStream, WorldModel world, FKRsGameConfig config, GameConfigCommon commonConfig, LORVARELAnalytics analytics, Option<GameCoinsModel> coinsModelOpt, 
           Option<Assets.modules.module_sounds.SoundInfo> watchAdToGetMoreCoinsSound, Future<LORVARELAds> adsF, CarMaterialFactory carMaterialFactory
       ) : base(backing, eventStream, world, config, commonConfig, analytics, coinsModelOpt, watchAdToGetMoreCoinsSound, adsF, carMaterialFactory) {
         this.backing = backing;

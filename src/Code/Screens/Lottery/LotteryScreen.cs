@@ -15,7 +15,6 @@ using Assets.Code.Cars.Customizable;
 using Assets.Code.Configuration;
 using Assets.Code.Currency;
 using Assets.Code.Models;
-using Assets.Code.Screens.Common;
 using Assets.Code.Screens.enums;
 using Assets.Code.Screens.Events;
 using com.beltelor.LORVARELLib.Components.Interfaces;
@@ -82,7 +81,7 @@ namespace Assets.Code.Screens.Lottery {
 
         backing.onUpdate += onUpdate;
         for (var b = 0; b < backing.targets.Length; b++) {
-          boxes.Add(backing.prefab.clone(target: backing.targets[b]));
+          boxes.Add(backing.prefab.clone(parent: backing.targets[b]));
           var lotteryBoxBinding = boxes[b];
           // Copies b because a for-loop variable is shared by every iteration, so each closure
           // needs its own index.

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Assets.Code.GameSettings.startup_settings;
 using com.beltelor.LORVARELGame.Analytics;
 using com.beltelor.LORVARELGame.Configuration;
 using com.beltelor.LORVARELGame.Data;
@@ -17,7 +16,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Serialization;
 using NotNullAttribute = JetBrains.Annotations.NotNullAttribute;
-using static com.beltelor.LORVARELLib.dispose.UnityDisposableExts;
 using static com.beltelor.LORVARELLib.Data.typeclasses.Str;
 using static com.beltelor.LORVARELLib.Logger.Log;
 

@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using System.Diagnostics.CodeAnalysis;
 using AdvancedInspector;
 using Assets.Code.Screens.Bindings;
 using Assets.Code.Screens.Forwarded;

@@ -259,7 +259,7 @@ public sealed class MinecraftPlayUI : StandardPlayUI {
         case BlockInteractionState.Invalid:
           return Invalid;
         case BlockInteractionState.Cancelled:
-          return Cancelled;
+          return BlockActionIndicator.ActionState.Cancelled;
         case BlockInteractionState.Stopped:
           return Stopped;
         default:

@@ -21,7 +21,6 @@ using com.beltelor.LORVARELLib.Functional;
 using com.beltelor.LORVARELLib.Reactive;
 using com.beltelor.LORVARELLib.unity_serialization;
 using com.beltelor.LORVARELLib.Utilities;
-using com.beltelor.LORVARELGame.Components.Car;
 using com.beltelor.LORVARELGame.Components.Controller;
 using DG.Tweening;
 using InControl;

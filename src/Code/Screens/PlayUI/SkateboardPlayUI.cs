@@ -1,7 +1,5 @@
 using System;
 using Assets.Code.Cars;
-using Assets.Code.Modules;
-using Assets.Code.Modules.UI;
 using com.beltelor.LORVARELLib.Components;
 using com.beltelor.LORVARELLib.Components.Interfaces;
 using com.beltelor.LORVARELLib.Concurrent;
@@ -9,7 +7,6 @@ using com.beltelor.LORVARELLib.Extensions;
 using com.beltelor.LORVARELLib.Functional;
 using com.beltelor.LORVARELLib.Logger;
 using com.beltelor.LORVARELLib.Reactive;
-using com.beltelor.LORVARELLib.Tweens;
 using com.beltelor.LORVARELGame.Components.Controller;
 using static com.beltelor.LORVARELGame.Components.Controller.InputController;
 using DG.Tweening;

@@ -8,7 +8,6 @@
 using AdvancedInspector;
 using Assets.modules.code_events.Events;
 using com.beltelor.LORVARELGame.Components.Controller;
-using com.beltelor.LORVARELGame.Leafs;
 using com.beltelor.LORVARELLib.Components;
 using com.beltelor.LORVARELLib.dispose;
 using com.beltelor.LORVARELLib.Functional;

@@ -1,6 +1,4 @@
 using System;
-using Assets.Code.Components.Binding;
-using Assets.Code.Utility;
 using com.beltelor.LORVARELGame;
 using com.beltelor.LORVARELGame.Components.Controller;
 using com.beltelor.LORVARELLib;

@@ -1,5 +1,4 @@
 using System;
-using Assets.Code.Game.Cars;
 using Assets.Code.Models;
 using Assets.Code.UI;
 using com.beltelor.LORVARELGame.Components;

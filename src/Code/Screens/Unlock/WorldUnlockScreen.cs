@@ -1,7 +1,5 @@
-using Assets.Code.Screens.Unlock.base_screen;
 using com.beltelor.LORVARELGame.AdNetworks;
 using com.beltelor.LORVARELGame.Analytics;
-using com.beltelor.LORVARELGame.Iap;
 using com.beltelor.LORVARELGame.tlpiab;
 using com.beltelor.LORVARELLib.Components;
 using com.beltelor.LORVARELLib.Concurrent;

@@ -1,0 +1,98 @@
+// Stand-in for the Unity engine (UnityEngine): particle systems and the Animator; they keep state and show nothing.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine {
+  public enum ParticleSystemTriggerEventType { Inside, Outside, Enter, Exit }
+  public enum ParticleSystemCurveMode { Constant, Curve, TwoCurves, TwoConstants }
+
+  /// <summary>Emitted particles are counted and age with Time, each living main's start lifetime. A system plays from its
+  /// creation (play on awake) or Play until Stop, or, not looping, until its duration and its particles' lives have passed.</summary>
+  public sealed class ParticleSystem : Component {
+    [Serializable] public struct MinMaxCurve {
+      public ParticleSystemCurveMode mode { get; set; }
+      public float constantMin { get; set; }
+      public float constantMax { get; set; }
+      public MinMaxCurve(float constant) : this() { constantMin = constantMax = constant; }
+      public float constant { get => constantMax; set => constantMin = constantMax = value; }
+      public float Evaluate(float time) => mode == ParticleSystemCurveMode.TwoConstants ? Mathf.Lerp(constantMin, constantMax, time) : constantMax;
+      public static implicit operator MinMaxCurve(float constant) => new MinMaxCurve(constant);
+    }
+    public struct Particle {
+      public Vector3 position { get; set; }
+      public Vector3 velocity { get; set; }
+      public float remainingLifetime { get; set; }
+      public Color32 startColor { get; set; }
+    }
+    public struct MainModule {
+      readonly ParticleSystem s;
+      internal MainModule(ParticleSystem s) { this.s = s; }
+      public float duration { get => s.duration; set => s.duration = value; }
+      public bool loop { get => s.loop; set => s.loop = value; }
+      public MinMaxCurve startLifetime { get => s.startLifetime; set => s.startLifetime = value; }
+      public MinMaxCurve startSpeed { get => s.startSpeed; set => s.startSpeed = value; }
+      public MinMaxCurve startRotation { get => s.startRotation; set => s.startRotation = value; }
+      public int maxParticles { get => s.maxParticles; set => s.maxParticles = value; }
+    }
+    public struct EmissionModule {
+      readonly ParticleSystem s;
+      internal EmissionModule(ParticleSystem s) { this.s = s; }
+      public bool enabled { get => s.emissionEnabled; set => s.emissionEnabled = value; }
+      public MinMaxCurve rateOverTime { get => s.rateOverTime; set => s.rateOverTime = value; }
+      public MinMaxCurve rateOverDistance { get => s.rateOverDistance; set => s.rateOverDistance = value; }
+    }
+
+    float duration = 5;
+    bool loop = true, emissionEnabled = true;
+    MinMaxCurve startLifetime = 5, startSpeed = 5, startRotation = 0, rateOverTime = 10, rateOverDistance = 0;
+    int maxParticles = 1000;
+    [NonSerialized] float playStart = Time.time;
+    [NonSerialized] bool playing = true;
+    readonly List<(float born, Particle p)> particles = new List<(float, Particle)>();
+    public MainModule main => new MainModule(this);
+    public EmissionModule emission => new EmissionModule(this);
+
+    float now => Time.time;
+    float life => startLifetime.constantMax;
+    void age() => particles.RemoveAll(x => now - x.born > x.p.remainingLifetime);
+    public int particleCount { get { age(); return particles.Count; } }
+    public bool isPlaying => playing && (loop || now - playStart <= duration || particleCount > 0);
+    /// <summary>Seconds since the system started playing.</summary>
+    public float time { get => playing ? now - playStart : 0; set => playStart = now - value; }
+    IEnumerable<ParticleSystem> family(bool withChildren) => withChildren ? GetComponentsInChildren<ParticleSystem>() : new[] { this };
+
+    public void Play(bool withChildren = true) {
+      foreach (var p in family(withChildren)) { if (!p.isPlaying) p.playStart = now; p.playing = true; }
+    }
+    public void Pause(bool withChildren = true) { foreach (var p in family(withChildren)) p.playing = false; }
+    public void Stop(bool withChildren = true) { foreach (var p in family(withChildren)) p.playing = false; }
+    public void Clear(bool withChildren = true) { foreach (var p in family(withChildren)) p.particles.Clear(); }
+    public void Emit(int count) {
+      age();
+      for (var i = 0; i < count && particles.Count < maxParticles; i++)
+        particles.Add((now, new Particle { position = transform.position, remainingLifetime = life, startColor = Color.white }));
+    }
+    /// <summary>The living particles, their remaining lifetime counted down by Time.</summary>
+    public int GetParticles(Particle[] into) {
+      age();
+      var n = Math.Min(into.Length, particles.Count);
+      for (var i = 0; i < n; i++) { var (born, p) = particles[i]; p.remainingLifetime -= now - born; into[i] = p; }
+      return n;
+    }
+    public void SetParticles(Particle[] ps, int size) {
+      particles.Clear();
+      foreach (var p in ps.Take(size)) if (p.remainingLifetime > 0) particles.Add((now, p));
+    }
+    /// <summary>No particle meets a trigger here: nothing collides.</summary>
+    public int GetTriggerParticles(ParticleSystemTriggerEventType type, List<Particle> into) { into.Clear(); return 0; }
+    public void SetTriggerParticles(ParticleSystemTriggerEventType type, List<Particle> ps) { }
+  }
+
+  /// <summary>Keeps the parameters set on it.</summary>
+  public sealed class Animator : Behaviour {
+    readonly Dictionary<string, float> floats = new Dictionary<string, float>();
+    public void SetFloat(string name, float value) => floats[name] = value;
+    public float GetFloat(string name) => floats.TryGetValue(name, out var v) ? v : 0;
+  }
+}
