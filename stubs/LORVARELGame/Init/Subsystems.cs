@@ -30,8 +30,9 @@ namespace com.beltelor.LORVARELGame.Init {
 
     public Option<A> tryInit() {
       if (result.isNone) {
-        result = initializer();
-        foreach (var a in result) promise.complete(a);
+        // The initializer may itself complete this subsystem (through a mapped one): first result wins.
+        var r = initializer();
+        if (result.isNone && r.isSome) { result = r; promise.complete(r.get); }
       }
       return result;
     }
