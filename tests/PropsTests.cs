@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using Assets.Code.Utils;
 using UnityEngine;
@@ -154,5 +155,23 @@ public class PropsTests : LevelTest {
     near(new Vector3(3, 1, 1), sprite.transform.localScale);
     Host.stepSeconds(2);
     near(new Vector3(2, 2, 1), sprite.transform.localScale, 0.01f);
+  }
+
+  [Fact]
+  public void animateSpritesCyclesItsSpritesAtItsPace() {
+    var sprites = new[] { "a", "b", "c" }.Select(n => { var s = Sprite.Create(new Texture2D(2, 2), new Rect(0, 0, 2, 2), Vector2.zero); s.name = n; return s; }).ToArray();
+    var torch = new GameObject("torch");
+    Host.build(() => {
+      var a = add(torch, "Assets.Textures.Props.Zombie_Race.miniScripts.AnimateSprites");
+      TestUtil.set(a, "sprites", sprites);
+      TestUtil.set(a, "seconds", 0.2f);
+    });
+    var shown = new List<Sprite>();
+    var sr = torch.GetComponent<SpriteRenderer>();
+    for (var i = 0; i < 60; i++) {
+      Host.step();
+      if (sr.sprite != null && (shown.Count == 0 || shown[shown.Count - 1] != sr.sprite)) shown.Add(sr.sprite);
+    }
+    Assert.Equal(new[] { sprites[0], sprites[1], sprites[2], sprites[0] }, shown);
   }
 }

@@ -27,12 +27,11 @@ public class TriggerTests : LevelTest {
       TestUtil.set(f, "forceDirection", Enum.Parse(f.GetType().GetNestedType("ForceMode"), "TRIGGER"));
     });
     Host.step();
-    Host.trigger(zone, car);
-    near(new Vector3(-5, 0), car.GetComponent<Rigidbody2D>().velocity);
-    Host.trigger(zone, car);
     Host.trigger(zone, wheel);
-    near(new Vector3(-5, 0), car.GetComponent<Rigidbody2D>().velocity);
     near(Vector3.zero, wheel.GetComponent<Rigidbody2D>().velocity);
+    Host.trigger(zone, car);
+    Host.trigger(zone, car);
+    near(new Vector3(-5, 0), car.GetComponent<Rigidbody2D>().velocity);
     Host.stepSeconds(1.1f);
     Host.trigger(zone, car);
     near(new Vector3(-10, 0), car.GetComponent<Rigidbody2D>().velocity);

@@ -25,4 +25,20 @@ public class TweenTests : LevelTest {
     Host.stepSeconds(1);
     near(new Vector3(4, 0, 0), platform.transform.localPosition);
   }
+
+  [Fact]
+  public void tweensUnderDOTweenFixedUpdateMoveOnlyInFixedSteps() {
+    var door = new GameObject("door");
+    Host.build(() => {
+      var anim = door.AddComponent<DOTweenAnimation>();
+      anim.animationType = DOTweenAnimationType.LocalMove;
+      anim.endValueV3 = new Vector3(1, 0, 0);
+      anim.easeType = Ease.Linear;
+      door.AddComponent<Assets.Code.Utils.DOTweenFixedUpdate>();
+    });
+    Host.step();
+    near(Vector3.zero, door.transform.localPosition);
+    Host.step();
+    near(new Vector3(0.02f, 0, 0), door.transform.localPosition);
+  }
 }

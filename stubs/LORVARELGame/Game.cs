@@ -42,7 +42,10 @@ namespace com.beltelor.LORVARELGame {
   }
 
   public static class TLPGameAnalytics {
-    public static readonly bool firstSession = isFirst();
+    // Decided once a session: a reset of the player starts a new one.
+    static bool? first;
+    public static bool firstSession => first ??= isFirst();
+    static TLPGameAnalytics() { UnityEngine.Host.onReset += () => first = null; }
 
     static bool isFirst() {
       const string key = "tlp-game-first-session";

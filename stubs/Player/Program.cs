@@ -26,9 +26,11 @@ namespace Player {
   public class Run {
     public const int maxFrames = 60 * 60;
 
-    /// <summary>Loads the loader scene and runs frames until a screen is open (or a minute has passed).</summary>
-    public static Run start() {
+    /// <summary>Loads the loader scene and runs frames until a screen is open (or a minute has passed);
+    /// `saved` first writes what earlier sessions left in PlayerPrefs.</summary>
+    public static Run start(Action saved = null) {
       Host.reset();
+      saved?.Invoke();
       Scenes.register();
       UnityEngine.SceneManagement.SceneManager.LoadScene(Scenes.loader);
       var run = new Run();

@@ -19,12 +19,11 @@ namespace Assets.Code.Init {
   public class PurchasesInitPart {
     protected readonly PurchasesInitPartArgs args;
     protected readonly DisposableTracker tracker = new DisposableTracker();
-    readonly IRxRef<bool> _contactingServer = RxRef.a(false);
 
     public PurchasesInitPart(PurchasesInitPartArgs args) { this.args = args; }
 
-    // True while the store is being asked whether billing works.
-    public IRxVal<bool> contactingServer => _contactingServer;
+    // True while the subscription handler asks the store; false when there is none.
+    public IRxVal<bool> contactingServer => args.subscriptions.fold(RxVal.cached(false), s => s.contactingServer);
     protected ScreensBinding.Init screens => args.screens;
     protected LORVARELAnalytics analytics => args.analytics;
     protected ScreensInitPart screensInitPart => args.screensInitPart;
@@ -37,9 +36,7 @@ namespace Assets.Code.Init {
 
     public virtual void init() {
       foreach (var iab in tlpIabOpt) {
-        _contactingServer.value = true;
         iab.billingSupported.onComplete(supported => {
-          _contactingServer.value = false;
           foreach (var s in supported) onBillingSupported(args.subscriptions, s, args.wModels, args.noAds);
         });
       }

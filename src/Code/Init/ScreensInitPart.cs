@@ -1029,6 +1029,9 @@ namespace Assets.Code.Init {
           }
         });
 
+      // A grown-up authorizes the subscription offer by passing the parental gate.
+      subscription.authorizeClicked.subscribe(subscription.tracker, _ =>
+        sc.goToNextScreen(screens.parentalGate.strict.show(subscription.authorize, "subscription")));
       // Stored so the back-press filter and the screen info can see the prompt.
       subscriptionOpt = subscription.some();
       return subscription;

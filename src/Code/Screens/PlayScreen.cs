@@ -171,7 +171,7 @@ namespace Assets.Code.Screens {
       /// One play of one level. Its DisposableTracker collects every subscription, reference and
       /// hook made in the constructor, so a single Dispose call tears the level down.
       /// </summary>
-      public sealed class LevelInit : ForwardedScreen<Init>, IDisposable {
+      public sealed class LevelInit : ForwardedScreen<Init>, IEphemeralScreen {
         readonly DisposableTracker tracker = new DisposableTracker();
         readonly CameraChaseController chaseController = new CameraChaseController();
 

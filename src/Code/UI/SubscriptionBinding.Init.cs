@@ -66,6 +66,7 @@ namespace Assets.Code.UI {
         backing.subscribeOpenButton.onClick
           .subscribe(_ => expanded.value = true)
           .track(tracker);
+        backing.authorizeButton.onClick.subscribe(_ => _authorizeClicked.push(F.unit)).track(tracker);
 
         subButton2 = newSubButton();
         subButton3 = newSubButton();

@@ -1,4 +1,4 @@
-// Stand-in for the maker's game framework (com.beltelor.LORVARELGame.Components.MouseCursor): the controller-driven cursor and the init stages.
+// Stand-in for the maker's game framework (com.beltelor.LORVARELGame.Components.MouseCursor): the controller-driven cursor.
 using com.beltelor.LORVARELGame.Components.Controller;
 using com.beltelor.LORVARELLib.Data;
 using com.beltelor.LORVARELLib.dispose;
@@ -21,6 +21,4 @@ namespace com.beltelor.LORVARELGame.Components.MouseCursor {
       }
     }
   }
-
-  public enum InitStageName : byte { MiscInit, InitLORVARELGame, ModelsInit, LORVARELAdsInit }
 }

@@ -67,11 +67,14 @@ namespace com.beltelor.LORVARELGame.tlpiab {
 namespace com.beltelor.LORVARELGame.tlpiab.subscriptions {
   public interface ISubscriptionHandler {
     IRxVal<bool> subscriptionActive { get; }
+    // True while it asks the store about the subscription.
+    IRxVal<bool> contactingServer { get; }
   }
 
-  // No subscription can be bought here, so none is ever active.
+  // No subscription can be bought here, so none is ever active, and there is no store to ask.
   public class SubscriptionHandler : ISubscriptionHandler {
     public IRxVal<bool> subscriptionActive { get; } = RxVal.cached(false);
+    public IRxVal<bool> contactingServer { get; } = RxVal.cached(false);
 
     public static readonly Option<Func<ITLPIAB, string, ImmutableList<SubscriptionIAP>, LORVARELAnalytics, SubscriptionHandler>>
       factory = F.some<Func<ITLPIAB, string, ImmutableList<SubscriptionIAP>, LORVARELAnalytics, SubscriptionHandler>>(

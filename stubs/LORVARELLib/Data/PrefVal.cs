@@ -52,19 +52,28 @@ namespace com.beltelor.LORVARELLib.Data {
     public static IPrefValueRW<Option<A>> opt<A>(ISerializedRW<A> rw) => custom(SerializedRW.opt(rw));
   }
 
-  // Starts with the stored value (or the default) and stores each new value it takes.
+  // Starts with the stored value (or the default) and stores each new value it takes; when the player
+  // starts again (Host.reset) it holds the stored value again, as after a restart.
   public class PrefVal<A> : RxRef<A> {
     public readonly string key;
+    A stored;
 
-    public PrefVal(string key, A initial, IPrefValueRW<A> rw, bool update) : base(initial) {
+    public PrefVal(string key, Func<A> read, IPrefValueRW<A> rw, bool update) : base(read()) {
       this.key = key;
-      var stored = initial;
+      stored = value;
+      reloadOnReset(new WeakReference<PrefVal<A>>(this), read);
       subscribe(NoOpDisposableTracker.instance, a => {
         if (EqualityComparer<A>.Default.Equals(a, stored)) return;
         stored = a;
         rw.write(key, a);
         if (update) PlayerPrefs.Save();
       });
+    }
+
+    static void reloadOnReset(WeakReference<PrefVal<A>> self, Func<A> read) {
+      Action reload = null;
+      reload = () => { if (self.TryGetTarget(out var p)) p.reset(p.stored = read()); else Host.onReset -= reload; };
+      Host.onReset += reload;
     }
 
     public override string ToString() => $"PrefVal({key}: {value})";
@@ -79,7 +88,7 @@ namespace com.beltelor.LORVARELLib.Data {
       public PrefVal<A> create<A>(
         string key, A defaultVal, IPrefValueRW<A> rw, bool update = true,
         OnDeserializeFailure onDeserializeFailure = OnDeserializeFailure.ReturnDefault
-      ) => new PrefVal<A>(key, rw.read(key, defaultVal, onDeserializeFailure), rw, update);
+      ) => new PrefVal<A>(key, () => rw.read(key, defaultVal, onDeserializeFailure), rw, update);
 
       public PrefVal<bool> boolean(string key, bool defVal, bool update = true) => create(key, defVal, PrefValRW.boolean, update);
       public PrefVal<int> integer(string key, int defVal, bool unlockEverything = true) => create(key, defVal, PrefValRW.integer, unlockEverything);

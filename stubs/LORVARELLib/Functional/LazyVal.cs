@@ -42,10 +42,20 @@ namespace com.beltelor.LORVARELLib.Functional {
     IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
   }
 
+  // A view of another lazy value: forcing it forces the source, and it completes when the source does.
+  sealed class LazyValView<A, B> : LazyVal<B> {
+    readonly LazyVal<A> source;
+    readonly Func<A, B> f;
+    public LazyValView(LazyVal<A> source, Func<A, B> f) { this.source = source; this.f = f; }
+    public bool isCompleted => source.isCompleted;
+    public B strict => f(source.strict);
+    public void onComplete(Action<B> g) => source.onComplete(a => g(f(a)));
+  }
+
   public static class LazyValExts {
-    public static LazyVal<B> upcast<A, B>(this LazyVal<A> l) where A : B => F.lazy(() => (B) l.strict);
+    public static LazyVal<B> upcast<A, B>(this LazyVal<A> l) where A : B => new LazyValView<A, B>(l, a => a);
     public static LazyVal<B> upcast<B>(this LazyVal<B> l) => l;
-    // A lazy value computed from this one when first needed.
-    public static LazyVal<B> project<A, B>(this LazyVal<A> l, Func<A, B> f) => F.lazy(() => f(l.strict));
+    // A part of this lazy value, there once this one is.
+    public static LazyVal<B> project<A, B>(this LazyVal<A> l, Func<A, B> f) => new LazyValView<A, B>(l, f);
   }
 }

@@ -41,6 +41,8 @@ namespace com.beltelor.LORVARELLib.Reactive {
       return sub;
     }
 
+    internal void reset(A a) => _value = a;
+
     public override string ToString() => $"RxRef({_value})";
   }
 
