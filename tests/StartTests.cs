@@ -11,4 +11,18 @@ public class StartTests {
     Assert.True(run.click("confirm"));
     Assert.StartsWith("start", run.openScreen);
   }
+
+  [Theory]
+  [InlineData(GameFlavor.Pony)]
+  [InlineData(GameFlavor.Advanced)]
+  public void eachFlavorOpensItsStartScreenAfterTheGates(GameFlavor flavor) {
+    FKRsGeneratedBuildInfo.flavor = flavor;
+    try {
+      var run = Run.start();
+      Assert.True(run.click("agree"));
+      Assert.True(run.click("confirm"));
+      Assert.Equal("start", run.openScreen);
+    }
+    finally { FKRsGeneratedBuildInfo.flavor = GameFlavor.FKR; }
+  }
 }

@@ -1,12 +1,18 @@
 // Stand-in for the game's content (its prefabs and data assets) in its plainest form: the data of the
-// flavor the build chose, with two worlds of a few levels and a car.
+// flavor the build chose, with two worlds of a few levels and two cars.
+using System;
+using System.Collections;
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using Assets.Code;
 using Assets.Code.Cars;
+using Assets.Code.Cars.assets;
 using Assets.Code.Daily;
 using Assets.Code.Cars.Customizable;
 using Assets.Code.GameType;
+using Assets.Code.Screens;
+using Assets.Code.Screens.Forwarded;
 using UnityEngine;
 
 namespace Player {
@@ -24,6 +30,11 @@ namespace Player {
       var data = (DataForGameType) Placeholders.prefab(type, "GameData");
       data.worlds = worlds.Select(world).ToArray();
       menus(data);
+      if (data is DataForGameTypePony p) pony(p);
+      if (data is DataForGameTypeAdvanced) advanced(data);
+      race(data);
+      if (data is DataForGameTypeFKR fkr) MiniGames.add(fkr);
+      if (data is DataForGameTypeFKR f) customization(f);
       return data;
     }
 
@@ -34,6 +45,85 @@ namespace Player {
       data.worlds = data.worlds.Append(second).ToArray();
       if (data is DataForGameTypeFKR fkr) dailyRewards(fkr.currencyModule.dailyRewards);
       data.gamePrefabs.dialogPrefab.gameObject.AddComponent<RectTransform>();
+    }
+
+    // The pony screen: its skeleton (a blank one), the two colours its default skin names, a tab of one item.
+    static void pony(DataForGameTypePony data) {
+      var screen = data.ponyScreenPrefab;
+      screen.ponyAnimation.skeletonDataAsset.skeletonJSON = new TextAsset("{}");
+      screen.colorTabData.AddRange(new[] { new PonyCustomizeScreen.ColorTabData(), new PonyCustomizeScreen.ColorTabData() });
+      var tab = Activator.CreateInstance(typeof(PonyCustomizeScreen).GetNestedType("TabData", BindingFlags.NonPublic), true);
+      Placeholders.fill(tab);
+      Scenes.set(tab, "items", new List<PonyCustomizeScreen.ItemData> { new PonyCustomizeScreen.ItemData { name = "akis_1" } });
+      ((IList) typeof(PonyCustomizeScreen).GetField("tabsData", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(screen)).Add(tab);
+    }
+
+    // Each world's level select screen is the advanced variant.
+    static void advanced(DataForGameType data) {
+      foreach (var w in data.worlds)
+        Scenes.set(w, "_levelSelectScreenPrefab", Placeholders.prefab<Assets.Code.Screens.Forwarded.LevelSelectScreenAdvanced>("levelSelectScreenPrefab"));
+    }
+
+    // What a race needs around it: each world has a second car, locked; each car loads its assets.
+    static void race(DataForGameType data) {
+      foreach (var w in data.worlds) {
+        var cars = new[] { w.cars.a[0], car() };
+        for (var i = 0; i < cars.Length; i++) {
+          Scenes.set(cars[i], "_uniqueIdentifier", $"{w.prefix}-car{i + 1}");
+          Scenes.set(cars[i], "_title", $"Car {i + 1}");
+          var assets = ScriptableObject.CreateInstance<CarAssetsReference>();
+          Scenes.set(assets, "_reference", Placeholders.asset<CarAssetsSO>());
+          Host.registerResource($"CarAssets/{cars[i].uniqueIdentifier}", assets);
+        }
+        Scenes.set(w, "_cars", cars);
+        if (data is DataForGameTypeFKR) Scenes.set(w, "_finishScreenPrefab", finishScreen());
+      }
+    }
+
+    // Car customisation: each car's body comes in a second colour, sold for coins; each world has the screen's background.
+    static void customization(DataForGameTypeFKR data) {
+      var custom = new CustomizationData();
+      Scenes.set(custom, "_customizationPrefabs", Placeholders.asset<CarCustomizationPrefabs>());
+      Scenes.set(data, "_customizableCarData", optionOf(new UnityOptionCustomizationData(), custom));
+      var shared = ScriptableObject.CreateInstance<CarPartGroup>();
+      Scenes.set(shared, "_parts", new CarPartBinding[0]);
+      Host.registerResource("CustomizableCarParts", shared);
+      foreach (var body in data.worlds.SelectMany(w => w.cars.a).Select(c => c.sprites.defaultCarParts().body).Distinct()) {
+        Scenes.set(body.binding.specificType, "_selectionTab", CarPartSelectionTab.Body);
+        foreach (var color in body.colorOpt) Scenes.set(color, "_guid", new Guid(++partCount, 1, 0, new byte[8]).ToByteArray());
+        var second = Placeholders.asset<SingleColorData>();
+        Scenes.set(second, "_guid", new Guid(++partCount, 1, 0, new byte[8]).ToByteArray());
+        Scenes.set(body.binding, "_additionalColors", new ColorData[] { second });
+      }
+      foreach (var w in data.worlds)
+        Scenes.set(w, "_customizationBackgroundData", optionOf(new WorldBinding.UnityOptionCustomizationBackgroundData(), new WorldBinding.CustomizationBackgroundData()));
+    }
+
+    // A serialized option holding value.
+    static object optionOf(object option, object value) {
+      Scenes.set(option, "_isSome", true);
+      Scenes.set(option, "_value", value);
+      return option;
+    }
+
+    // A level with an achievement star on the way to the finish.
+    static void levelWithStar() {
+      Scenes.buildLevel();
+      var star = new GameObject("star", typeof(Assets.Code.Advanced.AchievementStar));
+      star.transform.SetParent(GameObject.Find("Level").transform, false);
+      star.transform.localPosition = new Vector2(50, 1);
+      star.AddComponent<CircleCollider2D>().isTrigger = true;
+    }
+
+    // The finish screen with coins and a prize box, showing up to three stars.
+    static LevelFinishedScreenWithCoins finishScreen() {
+      var screen = Placeholders.prefab<LevelFinishedScreenWithCoins>("finishScreenPrefab");
+      Scenes.set(screen, "stars", Enumerable.Range(1, 3).Select(i => {
+        var star = new GameObject($"star{i}");
+        star.transform.SetParent(screen.transform.Find("starsParent"), false);
+        return star;
+      }).ToArray());
+      return screen;
     }
 
     // The daily rewards screen, saved hidden; its day card shows one tier of coins and one of boxes.
@@ -54,7 +144,7 @@ namespace Player {
       var levelData = new WorldBinding.LevelData[levels];
       for (var i = 0; i < levels; i++) {
         levelData[i] = new WorldBinding.LevelData { sceneName = levelScene(title, i + 1) };
-        Host.registerScene(levelData[i].sceneName, Scenes.buildLevel);
+        Host.registerScene(levelData[i].sceneName, levelWithStar);
       }
       Scenes.set(world, "_levels", levelData);
       Scenes.set(world, "_cars", new[] { car() });

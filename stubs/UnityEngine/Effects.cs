@@ -60,7 +60,7 @@ namespace UnityEngine {
     public bool isPlaying => playing && (loop || now - playStart <= duration || particleCount > 0);
     /// <summary>Seconds since the system started playing.</summary>
     public float time { get => playing ? now - playStart : 0; set => playStart = now - value; }
-    IEnumerable<ParticleSystem> family(bool withChildren) => withChildren ? GetComponentsInChildren<ParticleSystem>() : new[] { this };
+    IEnumerable<ParticleSystem> family(bool withChildren) => withChildren ? GetComponentsInChildren<ParticleSystem>(true) : new[] { this };
 
     public void Play(bool withChildren = true) {
       foreach (var p in family(withChildren)) { if (!p.isPlaying) p.playStart = now; p.playing = true; }

@@ -9,7 +9,7 @@ namespace Assets.MiniScripts.CodeEventsGO {
 		ObjectHealthManager ohm;
 
 		public override void onEvent(GameObject go) {
-			if (ohm == null) ohm = go.GetComponent<ObjectHealthManager>();
+			ohm = go.GetComponent<ObjectHealthManager>();
 			if (ohm) ohm.AddHealth(-damageToDeal);
 		}
 	}

@@ -22,9 +22,7 @@ namespace Assets.MiniScripts.Util {
 		}
 
 		public void StartReverseTween(float seconds) {
-			UpdateStartingValue();
-
-			StartCoroutine(Tween(seconds, false));
+			StartCoroutine(Tween(seconds, true));
 		}
 
 		IEnumerator Tween(float seconds, bool reverse = false) {

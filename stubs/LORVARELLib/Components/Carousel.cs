@@ -41,6 +41,7 @@ namespace com.beltelor.LORVARELLib.Components.ui {
 
     public void editElements(System.Act<List<A>> edit, bool updateNow = true) {
       edit(elements);
+      foreach (var e in elements) if (e.gameObject) e.gameObject.transform.SetParent(transform, false);
       setPage(_page.value);
       if (updateNow) forceUpdate();
     }
