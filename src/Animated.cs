@@ -17,7 +17,7 @@ using System.Collections.Generic;
 // per second.
 public class Animated : MonoBehaviour { 
      
-    static int lastTick = int.MinValue;
+    int lastTick = int.MinValue;
      
     // These are private because they are setup on start up by the script.
      

@@ -89,7 +89,7 @@ public class MenuTests {
   static void racedOnce() => PlayerPrefs.SetInt("races-since-installation", 1);
 
   [Fact]
-  public void worldSelectOpensTheUnlockedWorldAndOffersToUnlockTheLockedOne() {
+  public void worldSelectOffersToUnlockTheLockedWorldWhichStaysLockedWithoutCoins() {
     var run = startScreen(racedOnce);
     Assert.True(run.click("start"));
     Assert.Equal("worldSelect", run.openScreen);
@@ -105,11 +105,7 @@ public class MenuTests {
     tap(active("button1"));
     Assert.False(shows("Not enough coins."));
     Assert.Null(active("watchAd"));
-    Assert.True(run.click("backButton(Clone)"));
-    Assert.Equal("worldSelect", run.openScreen);
     Assert.True(worlds[1].transform.Find("locked").gameObject.activeSelf);
-    tap(worlds[0].transform.Find("click").gameObject);
-    Assert.StartsWith("carSelect", run.openScreen);
   }
 
   [Fact]

@@ -30,11 +30,13 @@ namespace Player {
       var data = (DataForGameType) Placeholders.prefab(type, "GameData");
       data.worlds = worlds.Select(world).ToArray();
       menus(data);
-      if (data is DataForGameTypePony p) pony(p);
+      if (data is DataForGameTypePony p) { pony(p); ponyItems(p); }
       if (data is DataForGameTypeAdvanced) advanced(data);
       race(data);
+      level(data);
       if (data is DataForGameTypeFKR fkr) MiniGames.add(fkr);
       if (data is DataForGameTypeFKR f) customization(f);
+      if (data is DataForGameTypeFKR l) lottery(l);
       return data;
     }
 
@@ -56,6 +58,14 @@ namespace Player {
       Placeholders.fill(tab);
       Scenes.set(tab, "items", new List<PonyCustomizeScreen.ItemData> { new PonyCustomizeScreen.ItemData { name = "akis_1" } });
       ((IList) typeof(PonyCustomizeScreen).GetField("tabsData", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(screen)).Add(tab);
+    }
+
+    // The pony screen's tab also holds a second eye; its second colour is the fourth item, locked at first.
+    static void ponyItems(DataForGameTypePony data) {
+      var tab = ((IList) typeof(PonyCustomizeScreen).GetField("tabsData", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(data.ponyScreenPrefab))[0];
+      var items = (List<PonyCustomizeScreen.ItemData>) tab.GetType().GetField("items").GetValue(tab);
+      items.Add(new PonyCustomizeScreen.ItemData { name = "akis_2" });
+      items.ForEach(Placeholders.fill);
     }
 
     // Each world's level select screen is the advanced variant.
@@ -97,6 +107,40 @@ namespace Player {
       }
       foreach (var w in data.worlds)
         Scenes.set(w, "_customizationBackgroundData", optionOf(new WorldBinding.UnityOptionCustomizationBackgroundData(), new WorldBinding.CustomizationBackgroundData()));
+    }
+
+    // In a level: the revive popup; two hit points, shown on the play UI's health bar; its tilt buttons; the car's body and wheels on their layers, braking when go is released.
+    static void level(DataForGameType data) {
+      optionOf(field(data.gamePrefabs, "_revivePopupPrefab"), Placeholders.prefab<Assets.Code.Screens.Bindings.RevivePopupBinding>("revivePopup"));
+      foreach (var w in data.worlds) {
+        Scenes.set(w, "_hasPlayerStartingHp", true);
+        w.playerStartingHp.get.hp = 2;
+        if (w.playUIPrefab is Assets.Code.Screens.PlayUI.StandardPlayUI ui) {
+          optionOf(field(ui, "tiltPrefab"), Placeholders.prefab<Assets.Code.Screens.PlayUI.DualButtonModule>("tilt"));
+          var bar = Placeholders.prefab<Assets.modules.legacy_block_bar.BlockBar>("healthBar");
+          bar.transform.SetParent(ui.transform, false);
+          var health = new Assets.Code.Screens.PlayUI.HealthBarBinding();
+          Scenes.set(health, "bar", bar);
+          optionOf(field(ui, "healthBar"), health);
+        }
+        if (!(w.carPhysics is Car car)) continue;
+        car.body.gameObject.layer = (int) unity_setting_handles.Layers.Body;
+        car.leftWheel.gameObject.layer = car.rightWheel.gameObject.layer = (int) unity_setting_handles.Layers.Wheel;
+        Scenes.set(car, "brakeWhenReleased", true);
+      }
+    }
+
+    static object field(object o, string name) => o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(o);
+
+    // The mystery box: its button stands at the panel's corner; its screen has three places for boxes.
+    static void lottery(DataForGameTypeFKR data) {
+      data.currencyModule.lotteryButton.transform.localPosition = new Vector3(300, -200);
+      var screen = data.currencyModule.lotteryScreenPrefab.prefab;
+      Scenes.set(screen, "targets", new[] { 1, 2, 3 }.Select(i => {
+        var t = new GameObject($"target{i}").transform;
+        t.SetParent(screen.transform, false);
+        return t;
+      }).ToArray());
     }
 
     // A serialized option holding value.

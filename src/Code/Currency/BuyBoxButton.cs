@@ -38,7 +38,7 @@ namespace Assets.Code.Currency {
           backing.gameObject, tpl => {
             var (active, c, boxes) = tpl;
             var freeBoxesAvailable = boxes > 0;
-            var enoughCoinsOrBoxAvailable = c > lotteryBoxPrice || freeBoxesAvailable;
+            var enoughCoinsOrBoxAvailable = c >= lotteryBoxPrice || freeBoxesAvailable;
             backing.gameObject.SetActive(active);
 
             if (active && !enoughCoinsOrBoxAvailable)

@@ -58,7 +58,7 @@ public class BuyBoxScreen : ScreenBehaviour {
 
     private readonly BuyBoxScreen backing;
     private readonly int lotteryBoxPrice;
-    private readonly Transform stopAnimationPosition;
+    private readonly Vector3 stopAnimationPosition;
     private readonly IObserver<ScreenEvent> eventStream;
 
     public override GameObject gameObject { get { return backing.gameObject; } }
@@ -79,7 +79,7 @@ public class BuyBoxScreen : ScreenBehaviour {
       backing.buySupriseBoxBinding.gameObject.SetActive(false);
       backing.buySupriseBoxBinding.delayStuff.SetActive(false);
 
-      stopAnimationPosition = backing.buySupriseBoxBinding.boxGameObject.transform;
+      stopAnimationPosition = backing.buySupriseBoxBinding.boxGameObject.transform.localPosition;
       backing.buySupriseBoxBinding.closeButton.onClick.subscribe(gameObject, _ => hideAnimated());
     }
 
@@ -100,7 +100,7 @@ public class BuyBoxScreen : ScreenBehaviour {
 
       backing.buySupriseBoxBinding.delayStuff.gameObject.SetActive(false);
 
-      backing.buySupriseBoxBinding.boxGameObject.transform.localPosition = stopAnimationPosition.localPosition;
+      backing.buySupriseBoxBinding.boxGameObject.transform.localPosition = stopAnimationPosition;
       backing.buySupriseBoxBinding.boxGameObject.transform.localScale = Vector3.one;
       backing.buySupriseBoxBinding.boxGameObject.transform.DOLocalMove(startAnimationPositionParam.localPosition, 1f).From();
       backing.buySupriseBoxBinding.boxGameObject.transform.DOScale(Vector3.one * 0.11f, 1f).From().OnComplete(() => {
