@@ -1,7 +1,7 @@
 /*
  * Sets up a level scene: layers and rotations of the terrain, revive points, camera bounds and
  * finish options, and a static lookup for the current Level. The level can stay inactive from
- * Awake until afterInit is called. Start normalizes every terrain and then fires onLevelStart.
+ * Start until afterInit is called. Start normalizes every terrain and then fires onLevelStart.
  * Revive points come from an optional path, converted to world space and ordered left to right.
  * onObjectValidate reports the errors the path-progress validator finds in that path.
  */
@@ -68,10 +68,8 @@ namespace Assets.Code {
 		
 		[JetBrains.Annotations.UsedImplicitly]
 		public void Awake() {
-			// Paired with afterInit, which turns the object back on.
-			if (disableWhileLoading) {
-				gameObject.SetActive(false);
-			}
+			// Start switches the object off: an object switched off here never reaches Start, so
+			// the level would never signal its start.
 		}
 
 		private static Level _instance;
@@ -137,6 +135,8 @@ namespace Assets.Code {
 				}
 			}
 			
+			// Paired with afterInit, which turns the object back on.
+			if (disableWhileLoading) gameObject.SetActive(false);
 			// Fires after the terrain pass, so listeners see the corrected layers and rotations.
 			onLevelStart?.Invoke(this);
 		}

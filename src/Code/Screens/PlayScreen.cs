@@ -450,8 +450,8 @@ namespace Assets.Code.Screens {
           camera.farClipPlane = world.cameraFarClip;
 
           GameObject levelGo;
-          // Prefers the root object named Level. Otherwise it searches the active scene's root
-          // objects and throws when none of them has a Level.
+          // Prefers the active root object named Level. Otherwise it searches the active scene's
+          // root objects, inactive ones too, and throws when none of them has a Level.
           Level level = (levelGo = GameObject.Find("/Level"))
             ? levelGo.GetComponent<Level>()
             : SceneManager.GetActiveScene().findComponentOnRootGameObjects<Level>().rightOrThrow;
@@ -462,6 +462,7 @@ namespace Assets.Code.Screens {
           worldLp = UnityRef.a(level.worldBindingLp);
           tracker.track(worldLp);
           level.afterInit();
+          levelGo = level.gameObject;
 
           WaterSplash.initWorld(worldLp.reference.splashParticles);
 
