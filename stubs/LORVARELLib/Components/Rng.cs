@@ -11,7 +11,10 @@ namespace com.beltelor.LORVARELLib.Data {
     readonly ulong state;
     public Rng(Seed seed) { state = seed.seed == 0 ? 0x9E3779B97F4A7C15UL : seed.seed; }
 
-    public static Seed nowSeed => new Seed((ulong) DateTime.Now.Ticks);
+    // A fresh seed, drawn from the engine's random state (seeded when the player starts), so that a run
+    // of the engine stand-in is the same every time.
+    public static Seed nowSeed =>
+      new Seed(((ulong) (uint) UnityEngine.Random.Range(int.MinValue, int.MaxValue) << 32) | (uint) UnityEngine.Random.Range(int.MinValue, int.MaxValue));
     public static Rng now => new Rng(nowSeed);
 
     // xorshift64*: returns 64 random bits and the generator that follows this one.
