@@ -61,18 +61,25 @@ namespace com.beltelor.LORVARELLib.Data {
     public PrefVal(string key, Func<A> read, IPrefValueRW<A> rw, bool update) : base(read()) {
       this.key = key;
       stored = value;
-      reloadOnReset(new WeakReference<PrefVal<A>>(this), read);
-      subscribe(NoOpDisposableTracker.instance, a => {
-        if (EqualityComparer<A>.Default.Equals(a, stored)) return;
-        stored = a;
-        rw.write(key, a);
-        if (update) PlayerPrefs.Save();
-      });
+      reloadOnReset(new WeakReference<PrefVal<A>>(this), read, rw, update);
+      store(rw, update);
     }
 
-    static void reloadOnReset(WeakReference<PrefVal<A>> self, Func<A> read) {
+    void store(IPrefValueRW<A> rw, bool update) => subscribe(NoOpDisposableTracker.instance, a => {
+      if (EqualityComparer<A>.Default.Equals(a, stored)) return;
+      stored = a;
+      rw.write(key, a);
+      if (update) PlayerPrefs.Save();
+    });
+
+    // The earlier start's subscribers go with it.
+    static void reloadOnReset(WeakReference<PrefVal<A>> self, Func<A> read, IPrefValueRW<A> rw, bool update) {
       Action reload = null;
-      reload = () => { if (self.TryGetTarget(out var p)) p.reset(p.stored = read()); else Host.onReset -= reload; };
+      reload = () => {
+        if (!self.TryGetTarget(out var p)) { Host.onReset -= reload; return; }
+        p.reset(p.stored = read());
+        p.store(rw, update);
+      };
       Host.onReset += reload;
     }
 

@@ -19,7 +19,7 @@ namespace com.beltelor.LORVARELLib.Reactive {
   }
 
   public class RxRef<A> : Observable<A>, IRxRef<A> {
-    readonly Subject<A> changes = new Subject<A>();
+    Subject<A> changes = new Subject<A>();
     A _value;
 
     public RxRef(A initial) { _value = initial; }
@@ -41,7 +41,8 @@ namespace com.beltelor.LORVARELLib.Reactive {
       return sub;
     }
 
-    internal void reset(A a) => _value = a;
+    // Holds `a` again with no subscribers, as a static value does when the player starts again.
+    internal void reset(A a) { _value = a; changes = new Subject<A>(); }
 
     public override string ToString() => $"RxRef({_value})";
   }
