@@ -29,8 +29,7 @@ namespace Player {
     /// <summary>Loads the loader scene and runs frames until a screen is open (or a minute has passed);
     /// `saved` first writes what earlier sessions left in PlayerPrefs.</summary>
     public static Run start(Action saved = null) {
-      Host.reset();
-      saved?.Invoke();
+      Host.reset(saved);
       Scenes.register();
       UnityEngine.SceneManagement.SceneManager.LoadScene(Scenes.loader);
       var run = new Run();

@@ -21,13 +21,15 @@ namespace UnityEngine {
     public static IEnumerable<GameObject> allObjects() =>
       roots.ToArray().SelectMany(r => r.selfAndDescendants(true)).Where(g => g);
 
-    /// <summary>Quits (OnApplicationQuit, then every object is destroyed) and starts again: no scenes, Time at 0, empty PlayerPrefs.</summary>
-    public static void reset() {
+    /// <summary>Quits (OnApplicationQuit, then every object is destroyed) and starts again: no scenes, Time at 0, empty PlayerPrefs,
+    /// then `saved` writes what earlier sessions left in PlayerPrefs, before the start reads them.</summary>
+    public static void reset(Action saved = null) {
       foreach (var b in allObjects().Where(g => g.live).SelectMany(g => g.components.OfType<Behaviour>()).ToList()) call(b, "OnApplicationQuit");
       for (int i = 0; i < 3 && roots.Count > 0; i++) foreach (var r in roots.ToArray()) destroyNow(r);
       roots.Clear(); coroutines.Clear(); toDestroy.Clear(); deferred.Clear(); exceptions.Clear();
       prefabDepth = deferDepth = 0;
       SceneManager.reset(); Time.reset(); PlayerPrefs.reset(); Random.reset(); Resources.reset(); Application.reset();
+      saved?.Invoke();
       onReset?.Invoke();
     }
 
