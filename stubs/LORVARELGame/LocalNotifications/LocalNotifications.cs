@@ -14,8 +14,11 @@ namespace com.beltelor.LORVARELGame.LocalNotifications {
     public override string ToString() => $"LocalNotificationId({id})";
   }
 
+  // A notification's title and text, as a scene sets them.
+  [Serializable]
   public class NotificationTexts {
-    public readonly string title, text;
+    public string title, text;
+    public NotificationTexts() { }
     public NotificationTexts(string title, string text) { this.title = title; this.text = text; }
     public override string ToString() => $"NotificationTexts({title}, {text})";
   }

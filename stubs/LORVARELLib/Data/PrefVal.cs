@@ -52,7 +52,7 @@ namespace com.beltelor.LORVARELLib.Data {
     public static IPrefValueRW<Option<A>> opt<A>(ISerializedRW<A> rw) => custom(SerializedRW.opt(rw));
   }
 
-  // Starts with the stored value (or the default) and stores each new value it takes; when the player
+  // Starts with the stored value (or the default, which it stores) and stores each new value it takes; when the player
   // starts again (Host.reset) it holds the stored value again, as after a restart.
   public class PrefVal<A> : RxRef<A> {
     public readonly string key;
@@ -61,6 +61,7 @@ namespace com.beltelor.LORVARELLib.Data {
     public PrefVal(string key, Func<A> read, IPrefValueRW<A> rw, bool update) : base(read()) {
       this.key = key;
       stored = value;
+      if (!PlayerPrefs.HasKey(key)) rw.write(key, value);
       reloadOnReset(new WeakReference<PrefVal<A>>(this), read);
       subscribe(NoOpDisposableTracker.instance, a => {
         if (EqualityComparer<A>.Default.Equals(a, stored)) return;
