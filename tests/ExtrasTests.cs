@@ -52,7 +52,7 @@ public class ExtrasTests {
     Assert.Equal(freeBoxes > 0 ? "Free!" : "500", active("boxPriceText").GetComponent<Text>().text);
     Assert.True(run.click("buyBoxButton"));
     if (!opens) {
-      Assert.True(shows("Not enough coins."));
+      Assert.True(shows("Not enough coins.\nDo you want to buy more?"));
       Assert.Equal("buyBoxScreen(Clone)", run.openScreen);
       return;
     }
@@ -109,7 +109,7 @@ public class ExtrasTests {
       tap(items[3].gameObject);
       Assert.Equal(new[] { true, false, false, false }, new[] { 0, 1, 2, 3 }.Select(equipped));
       Assert.True(locked(3));
-      Assert.Equal("ponyScreenPrefab(Clone)", run.openScreen);
+      Assert.Equal("parentalGate", run.openScreen);
       Assert.StartsWith("akis_1:0|", PlayerPrefs.GetString("pony-skin"));
     }
     finally { FKRsGeneratedBuildInfo.flavor = GameFlavor.FKR; }

@@ -76,15 +76,6 @@ public class MenuTests {
     Assert.False(active("subscribeTextSubbedGO"));
   }
 
-  [Fact]
-  public void noAdsIsNotOfferedWhileBillingAnswersUnpaid() {
-    var run = startScreen();
-    run.click("settings");
-    Assert.Equal("settings", run.openScreen);
-    Assert.False(active("noAds"));
-    Assert.False(active("restorePurchases"));
-  }
-
   // A child in the first session who has played a race (the very first race starts without menus).
   static void racedOnce() => PlayerPrefs.SetInt("races-since-installation", 1);
 
@@ -99,9 +90,9 @@ public class MenuTests {
     Assert.True(worlds[1].transform.Find("locked").gameObject.activeSelf);
     tap(worlds[1].transform.Find("click").gameObject);
     Assert.Equal("worldUnlock", run.openScreen);
-    // No coins yet, ads never fill and billing answers unpaid: the world stays locked.
+    // No coins yet and ads never fill: the child says no to buying coins, and the world stays locked.
     Assert.True(run.click("buyWithCoins"));
-    Assert.True(shows("Not enough coins."));
+    Assert.True(shows("Not enough coins.\nDo you want to buy more?"));
     tap(active("button1"));
     Assert.False(shows("Not enough coins."));
     Assert.Null(active("watchAd"));

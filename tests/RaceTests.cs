@@ -77,7 +77,7 @@ public class RaceTests {
   public void carSelectShowsNotEnoughCoinsToAChildWithout() {
     var run = carSelect(() => PlayerPrefs.SetInt("game-coins", 1000));
     tap(active("buyWithCoins"));
-    Assert.Equal("Not enough coins.", text("text"));
+    Assert.Equal("Not enough coins.\nDo you want to buy more?", text("text"));
     tap(active("button1"));
     Assert.Equal("1000", text("currencyText"));
     Assert.Single(all("buttonPrefab(Clone)"));

@@ -13,6 +13,8 @@ using Assets.Code.Cars.Customizable;
 using Assets.Code.GameType;
 using Assets.Code.Screens;
 using Assets.Code.Screens.Forwarded;
+using com.beltelor.LORVARELGame.android_billing;
+using com.beltelor.LORVARELGame.Purchases;
 using UnityEngine;
 
 namespace Player {
@@ -37,6 +39,7 @@ namespace Player {
       if (data is DataForGameTypeFKR fkr) MiniGames.add(fkr);
       if (data is DataForGameTypeFKR f) customization(f);
       if (data is DataForGameTypeFKR l) lottery(l);
+      if (data is DataForGameTypeFKR c) coinPacks(c);
       return data;
     }
 
@@ -141,6 +144,21 @@ namespace Player {
         t.SetParent(screen.transform, false);
         return t;
       }).ToArray());
+    }
+
+    // The buy-coins screen sells two packs of coins, a button each.
+    static void coinPacks(DataForGameTypeFKR data) {
+      var packs = new[] { (100, 0, 99), (500, 100, 399) }.Select((p, i) => {
+        var iap = new VirtualCurrencyIAP();
+        Scenes.set(iap, "_sku", $"coins{i + 1}");
+        Scenes.set(iap, "_price", new Price(p.Item3));
+        Scenes.set(iap, "_amount", p.Item1);
+        Scenes.set(iap, "_extraAmount", p.Item2);
+        return iap;
+      }).ToList();
+      Scenes.set(data.currencyModule, "_buyCoins", packs);
+      var dialog = (Component) field(data.currencyModule.buyCoinsScreen, "buyCoinsDialog");
+      Scenes.set(dialog, "_buyCoinsButtons", packs.Select((_, i) => Placeholders.add<Assets.Code.Currency.BuyCoinsButton>($"coinPack{i + 1}", dialog.transform)).ToList());
     }
 
     // A serialized option holding value.

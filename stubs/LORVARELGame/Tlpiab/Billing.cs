@@ -1,8 +1,10 @@
-// Stand-in for the maker's game framework (com.beltelor.LORVARELGame.tlpiab): billing that is never supported; nothing is owned and no purchase completes.
+// Stand-in for the maker's game framework (com.beltelor.LORVARELGame.tlpiab): billing that answers unpaid. It is
+// supported for its store and shows each IAP's declared price, but no purchase is ever paid and nothing is owned.
 using System;
 using System.Collections.Generic;
 using System.Collections.Immutable;
 using com.beltelor.LORVARELGame.Analytics;
+using com.beltelor.LORVARELGame.android_billing;
 using com.beltelor.LORVARELGame.Purchases;
 using com.beltelor.LORVARELGame.sweet_pricing;
 using com.beltelor.LORVARELLib.Concurrent;
@@ -15,9 +17,10 @@ namespace com.beltelor.LORVARELGame.tlpiab {
     public StorePrice(string price) { this.price = price; }
   }
 
-  // The store never answers, so the price stays unknown.
+  // The store's price is the one the game declares for the IAP.
   public class IAPState {
-    public readonly Future<StorePrice> storePrice = Future<StorePrice>.async(out _);
+    public readonly Future<StorePrice> storePrice;
+    public IAPState(Price price) { storePrice = Future.successful(new StorePrice($"${price.cents / 100}.{price.cents % 100:00}")); }
     // Nothing is ever bought here.
     public IRxVal<bool> isPurchasedBool() => RxVal.cached(false);
   }
@@ -31,7 +34,7 @@ namespace com.beltelor.LORVARELGame.tlpiab {
     Future<Option<ITLPSupportedIAB>> billingSupported { get; }
   }
 
-  // Billing that works on this device; the stand-in never has one.
+  // Billing that works on this device.
   public interface ITLPSupportedIAB : IAPStateProvider {
     IAP.Store store { get; }
     void trackStoreView();
@@ -41,13 +44,15 @@ namespace com.beltelor.LORVARELGame.tlpiab {
 
   public class IABOptions { }
 
-  public class TLPIAB : ITLPIAB {
+  public class TLPIAB : ITLPSupportedIAB, ITLPIAB {
     readonly Dictionary<IAP, IAPState> states = new Dictionary<IAP, IAPState>();
-    readonly IAP.Store store;
-    public Future<Option<ITLPSupportedIAB>> billingSupported { get; } =
-      Future.successful(Option<ITLPSupportedIAB>.None);
+    public IAP.Store store { get; }
+    public Future<Option<ITLPSupportedIAB>> billingSupported { get; }
 
-    TLPIAB(IAP.Store store) { this.store = store; }
+    TLPIAB(IAP.Store store) {
+      this.store = store;
+      billingSupported = Future.successful(F.some<ITLPSupportedIAB>(this));
+    }
 
     public static ITLPIAB create(
       LORVARELAnalytics analytics, IABOptions options, ImmutableArray<IAP> iaps,
@@ -55,12 +60,22 @@ namespace com.beltelor.LORVARELGame.tlpiab {
     ) => new TLPIAB(store);
 
     public IAPState getState(IAP iap) {
-      if (!states.TryGetValue(iap, out var s)) states[iap] = s = new IAPState();
+      if (!states.TryGetValue(iap, out var s)) states[iap] = s = new IAPState(iap.price(store.storeKind));
       return s;
     }
 
     public IRxVal<bool> isPurchased(IAP iap) => getState(iap).isPurchasedBool();
-    public override string ToString() => $"TLPIAB({store}, billing unsupported)";
+    public void trackStoreView() { }
+
+    // The store takes no payment: every purchase ends unpaid.
+    public Future<Either<string, Unit>> purchase(IAP iap) {
+      UnityEngine.Debug.Log($"Billing: {iap.sku} not paid");
+      return Future.successful(F.left<string, Unit>("The payment was not completed."));
+    }
+
+    // Nothing was ever paid, so there is nothing to restore.
+    public void restorePurchases() => UnityEngine.Debug.Log("Billing: no purchases to restore");
+    public override string ToString() => $"TLPIAB({store}, answers unpaid)";
   }
 }
 
