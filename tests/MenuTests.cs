@@ -105,6 +105,7 @@ public class MenuTests {
     Assert.True(run.click("start"));
     Assert.StartsWith("dailyRewards", run.openScreen);
     Assert.True(shows("Day 1") && shows("+ 50"));
+    Assert.Equal(5, Host.allObjects().Count(g => g.activeInHierarchy && g.GetComponent<Assets.Code.Daily.DailyRewardBinding>()));
     Assert.True(run.click("collect"));
     Assert.Equal("worldSelect", run.openScreen);
     var coins = Host.allObjects().Single(g => g.name == "currencyText").GetComponent<Text>();

@@ -188,16 +188,24 @@ namespace Player {
       return screen;
     }
 
-    // The daily rewards screen, saved hidden; its day card shows one tier of coins and one of boxes.
+    // The daily rewards screen, saved hidden with its day card template hidden; the card shows one tier of coins and one of boxes;
+    // its reminder has one title and one text.
     static void dailyRewards(DailyRewards rewards) {
       rewards.gameObject.SetActive(false);
-      var day = (DailyRewardBinding) typeof(DailyRewards).GetField("bindings", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(rewards);
+      var day = (DailyRewardBinding) field(rewards, "bindings");
+      day.gameObject.SetActive(false);
+      notificationTexts(field(rewards, "localNotificationTexts"), "A gift is waiting!", "Come back and collect today's reward.");
       foreach (var tiers in new[] { day.coinRewardTiers, day.boxesRewardTiers }) {
         var tier = Host.prefab("tier");
         tier.transform.SetParent(day.transform, false);
         tier.SetActive(false);
         tiers.Add(tier);
       }
+    }
+
+    static void notificationTexts(object lists, string title, string text) {
+      Scenes.set(lists, "titles", new List<string> { title });
+      Scenes.set(lists, "texts", new List<string> { text });
     }
 
     static WorldBinding world(string title) {
