@@ -1,10 +1,17 @@
 using System;
 using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
 using Player;
+using UnityEngine;
 using Xunit;
 
 // What the Player's content gives each job from the start, used as a child would.
 public class ContentTests {
+  static GameObject active(string name) => Host.allObjects().LastOrDefault(g => g.activeInHierarchy && g.name == name);
+  static void tap(string name) { Assert.True(Host.click(active(name))); Host.step(60); }
+  static bool on(string toggle) => active(toggle).transform.Find("whenEnabled").gameObject.activeSelf;
+
   // The start past the gates, with what it logged.
   static string startLog(Action<Run> then = null) {
     var log = new StringWriter();
@@ -22,4 +29,21 @@ public class ContentTests {
   // The daily reward reminder has its title and text.
   [Fact]
   public void aStartPastTheGatesLogsNoError() => Assert.DoesNotContain("Error:", startLog());
+
+  // Settings: notifications off cancels the daily reminder and on schedules it again; the accelerometer toggles
+  // pick tilting or the buttons.
+  [Fact]
+  public void settingsTurnTheRemindersOffAndOnAndPickTiltOrButtons() {
+    var log = startLog(run => {
+      Assert.True(run.click("settings"));
+      tap("notifications");
+      Assert.False(on("notifications"));
+      tap("notifications");
+      Assert.True(on("notifications"));
+      Assert.True(on("accelerometerOff") && !on("accelerometerOn"));
+      tap("accelerometerOn");
+      Assert.True(on("accelerometerOn") && !on("accelerometerOff"));
+    });
+    Assert.Equal(2, Regex.Matches(log, @"local_notification_scheduled \{id=2,").Count);
+  }
 }

@@ -29,7 +29,7 @@ public class MenuTests {
     var playing = music.isPlaying;
     tap(active("music"));
     Assert.Equal(!playing, music.isPlaying);
-    Assert.Equal(!playing, (bool) active("whenEnabled"));
+    Assert.Equal(!playing, active("music").transform.Find("whenEnabled").gameObject.activeSelf);
     tap(active("music"));
     Assert.Equal(playing, music.isPlaying);
     Assert.True(run.click("close"));

@@ -15,7 +15,8 @@ namespace Player {
 
     /// <summary>A new object named `name` under `parent` with a component of type T, its references filled.</summary>
     public static T add<T>(string name, Transform parent = null) where T : Component =>
-      (T) add(typeof(T), name, parent, 0, new HashSet<Type>());
+      (T) add(typeof(T), name, parent);
+    public static Component add(Type type, string name, Transform parent) => add(type, name, parent, 0, new HashSet<Type>());
 
     /// <summary>A prefab (an object outside every scene) with a component of type T, its references filled.</summary>
     public static T prefab<T>(string name) where T : Component => (T) prefab(typeof(T), name);
