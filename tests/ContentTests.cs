@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
+using Assets.Code.Screens;
 using Player;
 using UnityEngine;
 using Xunit;
@@ -46,4 +47,35 @@ public class ContentTests {
     });
     Assert.Equal(2, Regex.Matches(log, @"local_notification_scheduled \{id=2,").Count);
   }
+
+  static void advanced(Action test) {
+    FKRsGeneratedBuildInfo.flavor = GameFlavor.Advanced;
+    try { test(); } finally { FKRsGeneratedBuildInfo.flavor = GameFlavor.FKR; }
+  }
+
+  // A world of the advanced game opens the car select that the advanced game builds.
+  [Fact]
+  public void anAdvancedWorldOpensItsCarSelect() => advanced(() => {
+    var run = Run.start(() => PlayerPrefs.SetInt("races-since-installation", 1));
+    Assert.True(run.click("agree") && run.click("confirm") && run.click("start"));
+    Assert.True(Host.click(active("worldSelect").GetComponentInChildren<WorldButton>().transform.Find("click").gameObject));
+    Host.step(120);
+    Assert.Equal("carSelectScreenPrefab(Clone)", run.openScreen);
+    Assert.Empty(Host.exceptions);
+  });
+
+  // The advanced game's first race drives the trick car with its play UI: the perfect run shows, and a back flip
+  // in the air pops up its trick.
+  [Fact]
+  public void theAdvancedFirstRaceShowsThePerfectRunAndPopsUpABackFlip() => advanced(() => {
+    var run = Run.start();
+    Assert.True(run.click("agree") && run.click("confirm") && run.click("start"));
+    Assert.Equal("play", run.openScreen);
+    Assert.True(active("perfectRun"));
+    var flip = active("backFlipAnim").transform.Find("textGraphic").gameObject;
+    Assert.False(flip.activeSelf);
+    PlayScreen.carInstance.__unsafeGetValue.body.angularVelocity = 900;
+    Host.step(30);
+    Assert.True(flip.activeSelf);
+  });
 }

@@ -5,10 +5,11 @@ using UnityEngine;
 namespace Player {
   public static class Cars {
     /// <summary>A car prefab as the world binding holds it: Car on the root, its body and wheels below.</summary>
-    public static Car car(string name = "car") {
-      Car car = null;
+    public static Car car(string name = "car") => car<Car>(name);
+    public static T car<T>(string name = "car") where T : Car {
+      T car = null;
       Host.prefab(name, go => {
-        car = go.AddComponent<Car>();
+        car = go.AddComponent<T>();
         var body = new GameObject("body").AddComponent<Rigidbody2D>();
         body.transform.SetParent(go.transform, false);
         body.gameObject.AddComponent<BoxCollider2D>().size = new Vector2(3, 1);

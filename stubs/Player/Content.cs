@@ -71,10 +71,27 @@ namespace Player {
       items.ForEach(Placeholders.fill);
     }
 
-    // Each world's level select screen is the advanced variant.
+    // Each world's level select and finish screens are the advanced variants, its car select the one the advanced game builds;
+    // its car is the trick car, with the advanced play UI (a star for each achievement and the perfect run, the tricks pop-ups);
+    // the first world styles the pop-ups.
     static void advanced(DataForGameType data) {
-      foreach (var w in data.worlds)
-        Scenes.set(w, "_levelSelectScreenPrefab", Placeholders.prefab<Assets.Code.Screens.Forwarded.LevelSelectScreenAdvanced>("levelSelectScreenPrefab"));
+      foreach (var w in data.worlds) {
+        Scenes.set(w, "_levelSelectScreenPrefab", Placeholders.prefab<LevelSelectScreenAdvanced>("levelSelectScreenPrefab"));
+        Scenes.set(w, "_finishScreenPrefab", Placeholders.prefab<LevelFinishedScreenAdvanced>("finishScreenPrefab"));
+        Scenes.set(w, "_carSelectScreenPrefab", Placeholders.prefab<Code.Screens.Forwarded.CarSelectScreenPony>("carSelectScreenPrefab"));
+        Scenes.set(w, "_carPhysics", Cars.car<AdvancedCar>());
+        var ui = Placeholders.prefab<Assets.Code.Screens.PlayUI.AdvancedPlayUI>("playUI");
+        Scenes.set(ui, "stars", Enumerable.Range(0, 4).Select(i => {
+          var star = Placeholders.prefab<Assets.Code.Screens.Bindings.SmallStarBinding>($"star{i}");
+          star.transform.SetParent(ui.transform, false);
+          return star;
+        }).ToArray());
+        var tricks = Placeholders.prefab<Assets.Code.Screens.PlayUI.TricksBinding>("tricks");
+        tricks.transform.SetParent(ui.transform, false);
+        optionOf(field(ui, "tricksBindingOpt"), tricks);
+        Scenes.set(w, "_playUIPrefab", ui);
+      }
+      optionOf(field(data.worlds[0], "_tricksGraphicStyleOpt"), new com.beltelor.LORVARELLib.Utilities.GraphicStyle());
     }
 
     // What a race needs around it: each world has a second car, locked; each car loads its assets.
@@ -133,7 +150,10 @@ namespace Player {
       }
     }
 
-    static object field(object o, string name) => o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(o);
+    static object field(object o, string name) {
+      for (var t = o.GetType(); ; t = t.BaseType)
+        if (t.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.DeclaredOnly) is FieldInfo f) return f.GetValue(o);
+    }
 
     // The mystery box: its button stands at the panel's corner; its screen has three places for boxes.
     static void lottery(DataForGameTypeFKR data) {
