@@ -27,9 +27,14 @@ public class ContentTests {
     return log.ToString();
   }
 
-  // The daily reward reminder has its title and text.
+  // The start past the gates logs no error and schedules the reminders of the daily reward and of next week's free world.
   [Fact]
-  public void aStartPastTheGatesLogsNoError() => Assert.DoesNotContain("Error:", startLog());
+  public void aStartPastTheGatesSchedulesTheRemindersAndLogsNoError() {
+    var log = startLog();
+    Assert.DoesNotContain("Error:", log);
+    Assert.Contains("local_notification_scheduled {id=2,", log);
+    Assert.Contains("local_notification_scheduled {id=3,", log);
+  }
 
   // Settings: notifications off cancels the daily reminder and on schedules it again; the accelerometer toggles
   // pick tilting or the buttons.

@@ -85,10 +85,12 @@ public class MenuTests {
     Assert.True(run.click("start"));
     Assert.Equal("worldSelect", run.openScreen);
     var worlds = active("worldSelect").GetComponentsInChildren<Assets.Code.Screens.WorldButton>();
-    Assert.Equal(2, worlds.Length);
+    Assert.Equal(3, worlds.Length);
     Assert.False(worlds[0].transform.Find("locked").gameObject.activeSelf);
-    Assert.True(worlds[1].transform.Find("locked").gameObject.activeSelf);
-    tap(worlds[1].transform.Find("click").gameObject);
+    // Of three worlds, the second is free this week.
+    Assert.False(worlds[1].transform.Find("locked").gameObject.activeSelf);
+    Assert.True(worlds[2].transform.Find("locked").gameObject.activeSelf);
+    tap(worlds[2].transform.Find("click").gameObject);
     Assert.Equal("worldUnlock", run.openScreen);
     // No coins yet and ads never fill: the child says no to buying coins, and the world stays locked.
     Assert.True(run.click("buyWithCoins"));
@@ -96,7 +98,7 @@ public class MenuTests {
     tap(active("button1"));
     Assert.False(shows("Not enough coins."));
     Assert.Null(active("watchAd"));
-    Assert.True(worlds[1].transform.Find("locked").gameObject.activeSelf);
+    Assert.True(worlds[2].transform.Find("locked").gameObject.activeSelf);
   }
 
   [Fact]

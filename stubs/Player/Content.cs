@@ -1,5 +1,5 @@
 // Stand-in for the game's content (its prefabs and data assets) in its plainest form: the data of the
-// flavor the build chose, with two worlds of a few levels and two cars.
+// flavor the build chose, with three worlds of a few levels and two cars.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -14,6 +14,7 @@ using Assets.Code.GameType;
 using Assets.Code.Screens;
 using Assets.Code.Screens.Forwarded;
 using com.beltelor.LORVARELGame.android_billing;
+using com.beltelor.LORVARELGame.LocalNotifications;
 using com.beltelor.LORVARELGame.Purchases;
 using UnityEngine;
 
@@ -43,11 +44,14 @@ namespace Player {
       return data;
     }
 
-    // What the menus need: a second world, locked, with its own saved progress; the daily rewards screen; the dialog is a UI object.
+    // What the menus need: a second and a third world, locked, each with its own saved progress (with three, one is free each
+    // week); the daily rewards screen; the dialog is a UI object.
     static void menus(DataForGameType data) {
-      var second = world("World 2");
-      Scenes.set(second, "_prefix", "w2");
-      data.worlds = data.worlds.Append(second).ToArray();
+      data.worlds = data.worlds.Concat(new[] { 2, 3 }.Select(i => {
+        var w = world($"World {i}");
+        Scenes.set(w, "_prefix", $"w{i}");
+        return w;
+      })).ToArray();
       if (data is DataForGameTypeFKR fkr) dailyRewards(fkr.currencyModule.dailyRewards);
       data.gamePrefabs.dialogPrefab.gameObject.AddComponent<RectTransform>();
     }
@@ -231,6 +235,7 @@ namespace Player {
     static WorldBinding world(string title) {
       var world = Placeholders.prefab<WorldBinding>(title);
       Scenes.set(world, "_title", title);
+      Scenes.set(world, "_notificationTexts", new NotificationTexts("A new world is open!", $"Drive in {title} for free this week."));
       var levelData = new WorldBinding.LevelData[levels];
       for (var i = 0; i < levels; i++) {
         levelData[i] = new WorldBinding.LevelData { sceneName = levelScene(title, i + 1) };
