@@ -22,6 +22,8 @@ namespace UnityEngine {
 
   [Serializable] public class AnimationCurve {
     [SerializeField] Keyframe[] m_Curve;
+    /// <summary>An empty curve (no keys; it evaluates to 0), as a scene holds one nobody edited.</summary>
+    public AnimationCurve() : this(new Keyframe[0]) { }
     public AnimationCurve(params Keyframe[] keys) { m_Curve = keys.OrderBy(k => k.time).ToArray(); }
     public Keyframe[] keys { get => m_Curve.ToArray(); set => m_Curve = value.OrderBy(k => k.time).ToArray(); }
     public static AnimationCurve EaseInOut(float t0, float v0, float t1, float v1) => new AnimationCurve(new Keyframe(t0, v0), new Keyframe(t1, v1));
