@@ -45,4 +45,16 @@ public class PlayTests {
     Assert.False(PlayScreen.instance.isSome);
     Assert.False(car);
   }
+
+  [Fact]
+  public void inADevelopmentBuildFOnThePlayScreenFinishesTheLevelAtOnce() {
+    Debug.isDebugBuild = true;
+    try {
+      var (run, _) = play();
+      Host.setKey(KeyCode.F, true);
+      Host.stepSeconds(1);
+      Assert.True(Scenes.openScreens()[0].GetComponent<LevelFinishedScreenBase>(), run.openScreen);
+    }
+    finally { Debug.isDebugBuild = false; }
+  }
 }

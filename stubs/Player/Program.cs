@@ -9,6 +9,7 @@ namespace Player {
     public static int Main(string[] args) {
       var flavor = Environment.GetEnvironmentVariable("GAME_FLAVOR");
       if (!string.IsNullOrEmpty(flavor)) FKRsGeneratedBuildInfo.flavor = Enum.Parse<GameFlavor>(flavor);
+      Debug.isDebugBuild = Environment.GetEnvironmentVariable("DEVELOPMENT_BUILD") == "1";
       var run = Run.start();
       Console.WriteLine($"Open screen: {run.openScreen}");
       foreach (var name in args) {

@@ -1,13 +1,13 @@
 // Stand-in for the Unity engine (UnityEngine): Debug, Application, PlayerPrefs, TextAsset, Resources; UnityEngine.Assertions.
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.IO;
 using System.Linq;
 
 namespace UnityEngine {
   public static class Debug {
-    public static bool isDebugBuild => false;
+    /// <summary>False in a release build; the player sets it for a development build.</summary>
+    public static bool isDebugBuild { get; set; }
     static void write(string type, object message) => Console.WriteLine(type + (message?.ToString() ?? "Null"));
     public static void Log(object message) => write("", message);
     public static void Log(object message, Object context) => write("", message);
@@ -36,7 +36,6 @@ namespace UnityEngine {
 
   public static class PlayerPrefs {
     static readonly Dictionary<string, object> values = new Dictionary<string, object>();
-    public static string file => Path.Combine(Application.persistentDataPath, "PlayerPrefs.txt");
     internal static void reset() => values.Clear();
     static T get<T>(string key, T d) => values.TryGetValue(key, out var v) && v is T t ? t : d;
     public static int GetInt(string key, int defaultValue = 0) => get(key, defaultValue);
@@ -46,11 +45,8 @@ namespace UnityEngine {
     public static void SetFloat(string key, float value) => values[key] = value;
     public static void SetString(string key, string value) => values[key] = value;
     public static bool HasKey(string key) => values.ContainsKey(key);
-    public static void Save() {
-      Directory.CreateDirectory(Application.persistentDataPath);
-      File.WriteAllLines(file, values.OrderBy(kv => kv.Key, StringComparer.Ordinal)
-        .Select(kv => $"{kv.Key}\t{kv.Value.GetType().Name}\t{Convert.ToString(kv.Value, CultureInfo.InvariantCulture).Replace("\n", "\\n")}"));
-    }
+    /// <summary>Values stay in memory only, as the rest of the stand-in keeps its state: a run leaves no file behind.</summary>
+    public static void Save() { }
   }
 
   public class TextAsset : Object {
