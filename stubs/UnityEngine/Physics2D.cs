@@ -1,4 +1,5 @@
-// Stand-in for the Unity engine (UnityEngine): 2D physics; bodies integrate forces and velocities each fixed step, no collision detection.
+// Stand-in for the Unity engine (UnityEngine): 2D physics; bodies integrate forces and velocities each fixed step, no collision detection;
+// queries (ray and line casts, point and circle overlaps) test the colliders' shapes.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -68,7 +69,7 @@ namespace UnityEngine {
     }
   }
 
-  /// <summary>A shape: OverlapPoint tests it; it touches what the host delivered a collision or trigger with, until the exit.</summary>
+  /// <summary>A shape: OverlapPoint and the casts test it; it touches what the host delivered a collision or trigger with, until the exit.</summary>
   public abstract class Collider2D : Behaviour {
     internal readonly HashSet<Collider2D> touching = new HashSet<Collider2D>();
     public bool isTrigger { get; set; }
@@ -87,6 +88,8 @@ namespace UnityEngine {
       }
     }
     public virtual bool OverlapPoint(Vector2 point) => Physics2D.inPolygon(worldOutline(), point);
+    /// <summary>Where a ray (a unit direction) first meets the outline within `max`: the distance and the outline's normal there.</summary>
+    internal virtual (float distance, Vector2 normal)? cast(Vector2 origin, Vector2 dir, float max) => Physics2D.castPath(worldOutline(), true, origin, dir, max);
     public bool IsTouchingLayers(int layerMask = -1) => touching.Any(t => t && (layerMask & (1 << t.gameObject.layer)) != 0);
   }
 
@@ -101,11 +104,23 @@ namespace UnityEngine {
     public float radius { get; set; } = 0.5f;
     protected override Vector2[] outline() =>
       Enumerable.Range(0, 16).Select(i => new Vector2(Mathf.Cos(i * Mathf.PI / 8), Mathf.Sin(i * Mathf.PI / 8)) * radius).ToArray();
+    Vector2 center => transform.TransformPoint(offset);
+    float worldRadius { get { var s = transform.lossyScale; return radius * Mathf.Max(Mathf.Abs(s.x), Mathf.Abs(s.y)); } }
+    public override bool OverlapPoint(Vector2 point) => (point - center).sqrMagnitude < worldRadius * worldRadius;
+    internal override (float distance, Vector2 normal)? cast(Vector2 origin, Vector2 dir, float max) {
+      Vector2 f = origin - center;
+      float b = Vector2.Dot(f, dir), disc = b * b - f.sqrMagnitude + worldRadius * worldRadius;
+      if (disc < 0) return null;
+      var t = -b - Mathf.Sqrt(disc);
+      if (t < 0 || t > max) return null;
+      return (t, (origin + dir * t - center).normalized);
+    }
   }
   public class EdgeCollider2D : Collider2D {
     public Vector2[] points { get; set; } = { new Vector2(-0.5f, 0), new Vector2(0.5f, 0) };
     protected override Vector2[] outline() => points;
     public override bool OverlapPoint(Vector2 point) => false;
+    internal override (float distance, Vector2 normal)? cast(Vector2 origin, Vector2 dir, float max) => Physics2D.castPath(worldOutline(), false, origin, dir, max);
   }
 
   public struct ContactPoint2D {
@@ -129,6 +144,7 @@ namespace UnityEngine {
     public Vector2 point { get; set; }
     public Vector2 normal { get; set; }
     public float distance { get; set; }
+    public float fraction { get; set; }
     public Collider2D collider { get; set; }
     public static implicit operator bool(RaycastHit2D hit) => hit.collider != null;
   }
@@ -208,7 +224,7 @@ namespace UnityEngine {
       foreach (var b in active<Rigidbody2D>()) b.integrate(dt);
     }
 
-    // Queries: ray and line casts hit nothing (there is no collision geometry); point and circle overlaps test the colliders' shapes.
+    // Queries test the colliders' shapes (triggers too, as Unity's queriesHitTriggers does by default).
     static IEnumerable<Collider2D> colliders(int layerMask) =>
       active<Collider2D>().Where(c => c.enabled && (layerMask & (1 << c.gameObject.layer)) != 0);
     internal static bool inPolygon(Vector2[] poly, Vector2 p) {
@@ -220,7 +236,35 @@ namespace UnityEngine {
     public static Collider2D OverlapPoint(Vector2 point, int layerMask = DefaultRaycastLayers) => colliders(layerMask).FirstOrDefault(c => c.OverlapPoint(point));
     public static Collider2D[] OverlapCircleAll(Vector2 point, float radius, int layerMask = DefaultRaycastLayers) =>
       colliders(layerMask).Where(c => c.OverlapPoint(point) || Vector2.Distance(c.bounds.ClosestPoint(point), point) <= radius).ToArray();
-    public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers) => default;
-    public static RaycastHit2D Linecast(Vector2 start, Vector2 end, int layerMask = DefaultRaycastLayers) => default;
+    public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers) =>
+      cast(origin, direction.normalized, distance, layerMask);
+    public static RaycastHit2D Linecast(Vector2 start, Vector2 end, int layerMask = DefaultRaycastLayers) =>
+      cast(start, (end - start).normalized, (end - start).magnitude, layerMask);
+
+    /// <summary>The nearest collider on the ray. One the ray starts in is hit where it starts (normal against the ray) or,
+    /// with queriesStartInColliders off, skipped.</summary>
+    static RaycastHit2D cast(Vector2 origin, Vector2 dir, float max, int layerMask) {
+      var best = default(RaycastHit2D);
+      foreach (var c in colliders(layerMask)) {
+        var h = c.OverlapPoint(origin) ? (queriesStartInColliders ? (0, -dir) : null) : c.cast(origin, dir, max);
+        if (h is var (d, n) && (!best || d < best.distance))
+          best = new RaycastHit2D { point = origin + dir * d, normal = n, distance = d, fraction = float.IsInfinity(max) ? 0 : d / max, collider = c };
+      }
+      return best;
+    }
+    /// <summary>Where a ray first crosses a path of segments (closed: the last point joins the first), with the normal facing the ray.</summary>
+    internal static (float, Vector2)? castPath(Vector2[] path, bool closed, Vector2 origin, Vector2 dir, float max) {
+      (float, Vector2)? best = null;
+      for (var i = closed ? 0 : 1; i < path.Length; i++) {
+        Vector2 a = path[i == 0 ? path.Length - 1 : i - 1], e = path[i] - a, ao = a - origin;
+        var den = dir.x * e.y - dir.y * e.x;
+        if (Mathf.Abs(den) < 1e-9f) continue;
+        float t = (ao.x * e.y - ao.y * e.x) / den, u = (ao.x * dir.y - ao.y * dir.x) / den;
+        if (t < 0 || t > max || u < 0 || u > 1 || best?.Item1 <= t) continue;
+        var n = new Vector2(-e.y, e.x).normalized;
+        best = (t, Vector2.Dot(n, dir) > 0 ? -n : n);
+      }
+      return best;
+    }
   }
 }
