@@ -1,7 +1,9 @@
 // The game's daily rewards: a streak of days in a row on which the reward was claimed, and each day's reward.
 using System;
 using Assets.Code.Daily;
+using Assets.Code.Init;
 using Assets.Code.Screens;
+using com.beltelor.LORVARELGame.Analytics;
 using com.beltelor.LORVARELLib.Components.DebugConsole;
 using com.beltelor.LORVARELLib.Data;
 using com.beltelor.LORVARELLib.Functional;
@@ -29,6 +31,9 @@ namespace Assets.Code.Models {
 
     readonly PrefVal<DateTime> lastClaim = PrefVal.player.dateTime("daily-reward-last-claim", DateTime.MinValue);
     readonly PrefVal<uint> streak = PrefVal.player.uinteger("daily-reward-streak", 0);
+    readonly LORVARELAnalytics analytics;
+
+    public DailyRewardsModel(LORVARELAnalytics analytics) { this.analytics = analytics; }
 
     static DateTime today => DateTime.Now.Date;
 
@@ -51,6 +56,7 @@ namespace Assets.Code.Models {
       if (!isDailyRewardAvailable) return;
       streak.value = streakLength + 1;
       lastClaim.value = DateTime.Now;
+      analytics.report(new AE_ClaimDailyReward(streak.value));
     }
 
     public void registerDConsole(DConsoleRegistrar registrar, LazyVal<DailyRewards.Init> screen, ScreenController sc) {
@@ -64,10 +70,11 @@ namespace Assets.Code.Models {
   public class FKRsStateModel {
     public readonly GameCoinsModel gameCoins;
     public readonly GameFreeBoxesModel gameFreeBoxes = new GameFreeBoxesModel();
-    public readonly DailyRewardsModel dailyRewardsModel = new DailyRewardsModel();
+    public readonly DailyRewardsModel dailyRewardsModel;
 
     public FKRsStateModel(IRxVal<bool> rewardedAdAvailable, com.beltelor.LORVARELGame.Analytics.LORVARELAnalytics analytics) {
       gameCoins = new GameCoinsModel(rewardedAdAvailable);
+      dailyRewardsModel = new DailyRewardsModel(analytics);
     }
   }
 }

@@ -18,12 +18,15 @@ namespace Assets.Code.Screens {
 
     public class Init {
       public readonly IObservable<Unit> onClick;
+      // Sets the lock as the world is now; world select calls it each time it is shown.
+      public readonly System.Action updateLocked;
 
       public Init(WorldButton backing, WorldModel world, int number, CarMaterialFactory carMaterialFactory) {
         if (backing._number) backing._number.text = number.ToString();
         if (backing._title) backing._title.text = world.name;
         if (backing._icon && world.binding.playIcon) backing._icon.sprite = world.binding.playIcon;
-        if (backing._locked) backing._locked.SetActive(!(world.isUnlocked || world.isUnlockedTimed));
+        updateLocked = () => { if (backing._locked) backing._locked.SetActive(!(world.isUnlocked || world.isUnlockedTimed)); };
+        updateLocked();
         onClick = backing._click.onClick;
         if (backing._innerElement) createWorldBounceAnimation(backing._innerElement);
       }

@@ -78,6 +78,7 @@ namespace Assets.Code.Screens {
           worldButtonBinding.onClick.subscribe(
             backing.gameObject, _ => _worldClick.push(currentWorld)
           );
+          onBecomeActiveObs.subscribe(backing.gameObject, _ => worldButtonBinding.updateLocked());
         }
 
         backing.button.gameObject.SetActive(false);
