@@ -57,6 +57,14 @@ public class MiniGameTests {
     Assert.True(balloons[1].GetComponent<Collider2D>().enabled);
     var car = Host.allObjects().Single(g => g.name == "balloonCar(Clone)");
     Assert.Equal(balloons[0].transform.position, car.transform.position);
+    // It drives only once it lands on the ground.
+    Host.step(30);
+    var driving = car.GetComponent<Assets.Code.BaseCar>();
+    Assert.Equal(Assets.Code.BaseCar.DriveMode.Nothing, driving.driveModeForSounds);
+    var ground = new GameObject("ground", typeof(BoxCollider2D)) { layer = (int) unity_setting_handles.Layers.Terrain };
+    Host.collide(driving.body.gameObject, ground);
+    Host.step(2);
+    Assert.Equal(Assets.Code.BaseCar.DriveMode.AccelerateForward, driving.driveModeForSounds);
   }
 
   [Fact]

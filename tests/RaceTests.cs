@@ -13,6 +13,8 @@ public class RaceTests {
   static GameObject active(string name) => Host.allObjects().LastOrDefault(g => g.activeInHierarchy && g.name == name);
   static GameObject[] all(string name) => Host.allObjects().Where(g => g.activeInHierarchy && g.name == name).ToArray();
   static string text(string name) => active(name).GetComponent<Text>().text;
+  // The carousel's arrows and page dots, shown while it has two pages or more.
+  static bool arrowsAndDots() => active("leftArrow").GetComponent<Canvas>().enabled && active("rightArrow").GetComponent<Canvas>().enabled && active("pagination");
   static void tap(GameObject go) { Assert.True(Host.click(go)); Host.step(120); }
 
   // A child who has raced before opens the first world's car select (with what earlier sessions saved).
@@ -59,6 +61,7 @@ public class RaceTests {
   public void carSelectKeepsTheSecondCarLockedUntilTheChildPaysItsCoins() {
     var run = carSelect(() => PlayerPrefs.SetInt("game-coins", 2000));
     Assert.Single(all("buttonPrefab(Clone)"));
+    Assert.True(arrowsAndDots());
     Assert.Equal("NEW VEHICLE IN:", text("newCarInTextField"));
     Assert.Equal("1500", text("coinUnlockText"));
     tap(active("buyWithCoins"));
@@ -70,6 +73,7 @@ public class RaceTests {
     Host.stepSeconds(5);
     Assert.Equal(2, all("buttonPrefab(Clone)").Length);
     Assert.Null(active("carUnlockPrefab(Clone)"));
+    Assert.False(arrowsAndDots());
     pickCar(run, 1);
   }
 
@@ -118,10 +122,12 @@ public class RaceTests {
 
   [Fact]
   public void theFinishShowsTheStarAndTheCoinsWonAndTheNextLevelOpens() {
-    // The second car already belongs to the child, so the prize box holds coins.
-    var run = levelSelect(() => PlayerPrefs.SetInt("car-permanent|w-car2", 1));
+    // The second car already belongs to the child, so the prize box holds coins; the level was once won in a second.
+    var run = levelSelect(() => { PlayerPrefs.SetInt("car-permanent|w-car2", 1); PlayerPrefs.SetInt("world|w|level-0|best-time-ms", 1000); });
     play(run, 1);
     finish(run);
+    Assert.NotEqual("0:01.00", text("timeText"));
+    Assert.Equal("0:01.00", text("bestTimeText"));
     Assert.Equal(new[] { true, false, false }, new[] { "star1", "star2", "star3" }.Select(s => (bool) active(s)));
     var won = int.Parse(text("coinAmount"));
     Assert.True(won > 0);

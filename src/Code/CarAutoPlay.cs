@@ -6,7 +6,7 @@ using UnityEngine;
 namespace Assets.Code {
   public class CarAutoPlay : MonoBehaviour {
     public BaseCar car;
-    public bool go = true;
+    public bool go;
     readonly IRxRef<bool> _finished = RxRef.a(false);
     // Turns true when the car reaches the finish.
     public IRxVal<bool> finished => _finished;

@@ -241,14 +241,10 @@ namespace Assets.Code.Screens.Forwarded {
         // or above ten.
         if (pagination) {
           pageCount.subscribe(tracker, count => {
-            if (count < 2) {
-              backing.leftArrow.enabled = false;
-              backing.rightArrow.enabled = false;
-            }
+            backing.leftArrow.enabled = count >= 2;
+            backing.rightArrow.enabled = count >= 2;
             pagination.maxActions = (uint) count;
-            if (count > 10 || count < 2) {
-              pagination.gameObject.SetActive(false);
-            }
+            pagination.gameObject.SetActive(!(count > 10 || count < 2));
           });
         }
 

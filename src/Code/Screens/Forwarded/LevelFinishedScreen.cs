@@ -19,15 +19,16 @@ namespace Assets.Code.Screens.Forwarded {
 
     public new abstract class Init : LevelFinishedScreenBase.Init {
       readonly LevelFinishedScreen backing;
-      readonly WorldBinding world;
+      readonly WorldModel world;
       // Runs the showing's steps; prepareForShowing sets it, onEnter starts it.
       protected Fn<Future<Unit>> workflow = () => Future.successful(F.unit);
       // Counter tweens, advanced every frame until done.
       protected readonly List<LinearTweenData> numbers = new List<LinearTweenData>();
       int starCount;
+      float bestTime;
 
       protected Init(
-        LevelFinishedScreen backing, IObserver<ScreenEvent> eventStream, WorldBinding world, Future<LORVARELAds> adsF
+        LevelFinishedScreen backing, IObserver<ScreenEvent> eventStream, WorldModel world, Future<LORVARELAds> adsF
       ) : base(backing, eventStream, adsF) {
         this.backing = backing;
         this.world = world;
@@ -44,6 +45,7 @@ namespace Assets.Code.Screens.Forwarded {
         base.prepareForShowing(levelId, data, advancedResult, firstPlayExperience);
         numbers.Clear();
         starCount = data.won ? data.stars : 0;
+        bestTime = world.bestTime(levelId);
         foreach (var star in backing.stars) star.SetActive(false);
         setActive(backing.completeScreen, false);
         setActive(backing.failedScreen, false);
@@ -79,7 +81,7 @@ namespace Assets.Code.Screens.Forwarded {
 
       protected Future<Unit> refreshTimers(LevelCompletedData data) {
         if (backing.timeText) backing.timeText.text = time(data.time);
-        if (backing.bestTimeText) backing.bestTimeText.text = data.won ? time(data.time) : "";
+        if (backing.bestTimeText) backing.bestTimeText.text = data.won ? time(bestTime) : "";
         return done;
       }
 

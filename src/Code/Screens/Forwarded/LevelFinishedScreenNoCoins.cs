@@ -16,12 +16,12 @@ namespace Assets.Code.Screens.Forwarded {
       GameConfigCommon commonConfig, LORVARELAnalytics analytics, Option<GameCoinsModel> coinsModelOpt,
       Option<SoundInfo> watchAdToGetMoreCoinsSound, Future<LORVARELAds> adsF,
       CarMaterialFactory carMaterialFactory
-    ) => new Init(this, eventStream, world.binding, adsF);
+    ) => new Init(this, eventStream, world, adsF);
 
     public new class Init: LevelFinishedScreen.Init {
       protected override ScreenEvent onHomeClicked { get => ScreenEventHomeClicked.instance; }
       public Init(
-        LevelFinishedScreenNoCoins backing, IObserver<ScreenEvent> eventStream, WorldBinding world,
+        LevelFinishedScreenNoCoins backing, IObserver<ScreenEvent> eventStream, WorldModel world,
         Future<LORVARELAds> adsF
     ) : base(backing, eventStream, world, adsF) { }
 

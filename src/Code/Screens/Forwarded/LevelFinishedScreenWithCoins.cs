@@ -122,7 +122,7 @@ namespace Assets.Code.Screens.Forwarded {
                 Option<SoundInfo> watchAdToGetMoreCoinsSound,
                 Future<LORVARELAds> adsF,
                 CarMaterialFactory carMaterialFactory
-            ) : base(backing, eventStream, world.binding, adsF) {
+            ) : base(backing, eventStream, world, adsF) {
                 this.world = world;
                 this.config = config;
                 this.commonConfig = commonConfig;
