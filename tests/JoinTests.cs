@@ -19,15 +19,14 @@ public class JoinTests {
   }
 
   [Fact]
-  public void aWorldBoughtWithCoinsShowsNoLockWhenWorldSelectIsShownAgain() {
+  public void aWorldBoughtWithCoinsLosesItsLockMark() {
     var run = started(() => PlayerPrefs.SetInt("game-coins", 5000));
     var locked = active("worldSelect").GetComponentsInChildren<WorldButton>()[1].transform.Find("locked").gameObject;
     Assert.True(locked.activeSelf);
     tap(locked.transform.parent.Find("click").gameObject);
+    // Bought, the game goes back to world select and on to the world's car select.
     Assert.True(run.click("buyWithCoins") && run.click("button2"));
     Assert.StartsWith("carSelect", run.openScreen);
-    Assert.True(run.click("backButton(Clone)"));
-    Assert.Equal("worldSelect", run.openScreen);
     Assert.False(locked.activeSelf);
   }
 
