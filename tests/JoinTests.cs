@@ -2,11 +2,13 @@ using System;
 using System.IO;
 using System.Linq;
 using Assets.Code.Screens;
+using Assets.Code.UI;
 using Player;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
-// Parts of the game's own jobs that are joined to the rest: world select's lock marks, the daily reward's report.
+// Parts of the game's own jobs joined to the rest: world select's lock marks and buy-all, the daily reward's report, the subscription plans.
 public class JoinTests {
   static GameObject active(string name) => Host.allObjects().LastOrDefault(g => g.activeInHierarchy && g.name == name);
   static void tap(GameObject go) { Assert.True(Host.click(go)); Host.step(120); }
@@ -42,5 +44,40 @@ public class JoinTests {
     }
     finally { Console.SetOut(console); }
     Assert.Contains("claim_daily_reward {day_number=1}", log.ToString());
+  }
+  static bool shows(string text) => Host.allObjects().Any(g => g.activeInHierarchy && g.GetComponent<Text>()?.text == text);
+
+  // Billing answers unpaid: the failure is told, and closed.
+  static void paidForByNobody() {
+    Gate.answer();
+    Assert.True(shows("Purchase failed: The payment was not completed."));
+    tap(active("button1"));
+  }
+
+  [Fact]
+  public void aGrownUpSeesTheSubscriptionPlansAndATappedPlanIsAskedOfBilling() {
+    var run = Run.start();
+    Assert.True(run.click("agree") && run.click("confirm"));
+    tap(active("subscribeOpenButton"));
+    Assert.True(run.click("authorizeButton"));
+    Gate.answer();
+    tap(active("openSubscriptionsButton"));
+    var plans = Host.allObjects().Select(g => g.GetComponent<SubscriptionWindowSubscribeButton>()).Where(b => b && b.gameObject.activeInHierarchy).ToArray();
+    Assert.Equal(new[] { "Month $1.49/", "6 Months $3.99/", "Year $5.99/" },
+      plans.Select(p => $"{p.transform.Find("period").GetComponent<Text>().text} {p.transform.Find("price").GetComponent<Text>().text}"));
+    tap(plans[2].clickForwarder.gameObject);
+    Assert.Equal("parentalGate", run.openScreen);
+    paidForByNobody();
+    Assert.True(active("subscribeTextNormalGO"));
+  }
+
+  [Fact]
+  public void worldSelectOffersTheWholeGameAndATapAsksBillingForIt() {
+    var run = started(() => { });
+    Assert.Equal("worldSelect", run.openScreen);
+    tap(active("buyAll"));
+    Assert.Equal("parentalGate", run.openScreen);
+    paidForByNobody();
+    Assert.True(active("worldSelect").GetComponentsInChildren<WorldButton>()[1].transform.Find("locked").gameObject.activeSelf);
   }
 }

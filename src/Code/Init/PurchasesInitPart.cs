@@ -60,6 +60,10 @@ namespace Assets.Code.Init {
         screen.buyAllContent.onClick.subscribe(tracker, _ => buyAllClicked(iab, false));
         screen.setAllContentPrice(iab.getState(args.iaps.fullGame));
       });
+      screens.worldSelect.onComplete(screen => {
+        screen.buyAllContentActive = true;
+        screen.buyAllContent.onClick.subscribe(tracker, _ => buyAllClicked(iab, false));
+      });
       noAdsButton.onComplete(button => button.onClick.subscribe(tracker, _ =>
         purchaseItem(sc, useParentalGate, analytics, iab, args.iaps.noAds, screens, dialogFactory)
       ));

@@ -1032,6 +1032,17 @@ namespace Assets.Code.Init {
       // A grown-up authorizes the subscription offer by passing the parental gate.
       subscription.authorizeClicked.subscribe(subscription.tracker, _ =>
         sc.goToNextScreen(screens.parentalGate.strict.show(subscription.authorize, "subscription")));
+      // Each plan button shows its plan's period and store price; a tap asks billing for that plan.
+      foreach (var iab in iabOpt) iab.billingSupported.onComplete(supported => {
+        foreach (var s in supported)
+        foreach (var (button, plan) in new[] { subscription.subButton1, subscription.subButton2, subscription.subButton3 }
+          .Zip(gameData.gameIAPs.subscriptionPlans.plans)) {
+          button.setPeriod(plan.billingPeriod);
+          s.getState(plan).storePrice.onComplete(price => button.setPriceText(price.price));
+          button.clickForwarder.onClick.subscribe(subscription.tracker, _ =>
+            PurchasesInitPart.purchaseItem(sc, useParentalGate, analytics, s, plan, screens, dialogFactory));
+        }
+      });
       // Stored so the back-press filter and the screen info can see the prompt.
       subscriptionOpt = subscription.some();
       return subscription;

@@ -52,6 +52,8 @@ namespace Assets.Code.Screens {
         Option<CreateMiniGamesWorldFn> createMiniGamesWorldFn, CarMaterialFactory carMaterialFactory
       ) : base(ScreensEnum.WorldSelect) {
         this.backing = backing;
+        // Shown once purchases are possible.
+        backing.buyAll.gameObject.SetActive(false);
 
         var controllerScrollingBinding = new ControllerScrollingGameObject.Init(
           backing.controllerScrolling, canvasCamera, mouse, some(backing.customScrollRect)

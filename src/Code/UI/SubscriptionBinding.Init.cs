@@ -67,6 +67,7 @@ namespace Assets.Code.UI {
           .subscribe(_ => expanded.value = true)
           .track(tracker);
         backing.authorizeButton.onClick.subscribe(_ => _authorizeClicked.push(F.unit)).track(tracker);
+        backing.openSubscriptionsButton.onClick.subscribe(_ => isSubscribeStep.value = true).track(tracker);
 
         subButton2 = newSubButton();
         subButton3 = newSubButton();
