@@ -52,6 +52,8 @@ namespace Assets.Code.Screens {
         Option<CreateMiniGamesWorldFn> createMiniGamesWorldFn, CarMaterialFactory carMaterialFactory
       ) : base(ScreensEnum.WorldSelect) {
         this.backing = backing;
+        // Shown once purchases are possible.
+        backing.buyAll.gameObject.SetActive(false);
 
         var controllerScrollingBinding = new ControllerScrollingGameObject.Init(
           backing.controllerScrolling, canvasCamera, mouse, some(backing.customScrollRect)
@@ -78,6 +80,7 @@ namespace Assets.Code.Screens {
           worldButtonBinding.onClick.subscribe(
             backing.gameObject, _ => _worldClick.push(currentWorld)
           );
+          onBecomeActiveObs.subscribe(backing.gameObject, _ => worldButtonBinding.updateLocked());
         }
 
         backing.button.gameObject.SetActive(false);
