@@ -29,6 +29,7 @@ public class BillingTests {
     Assert.Equal("parentalGate", run.openScreen);
     Gate.answer();
     Assert.True(shows("Purchase failed: The payment was not completed."));
+    tap(active("button1"));
     Assert.Equal("50", text("currencyText"));
     Assert.Equal(50, PlayerPrefs.GetInt("game-coins"));
   }
@@ -40,6 +41,7 @@ public class BillingTests {
     tap(active("noAds"));
     Gate.answer();
     Assert.True(shows("Purchase failed: The payment was not completed."));
+    tap(active("button1"));
     Assert.True(active("noAds"));
   }
 

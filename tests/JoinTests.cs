@@ -23,7 +23,7 @@ public class JoinTests {
   [Fact]
   public void aWorldBoughtWithCoinsLosesItsLockMark() {
     var run = started(() => PlayerPrefs.SetInt("game-coins", 5000));
-    var locked = active("worldSelect").GetComponentsInChildren<WorldButton>()[1].transform.Find("locked").gameObject;
+    var locked = active("worldSelect").GetComponentsInChildren<WorldButton>().Last().transform.Find("locked").gameObject;
     Assert.True(locked.activeSelf);
     tap(locked.transform.parent.Find("click").gameObject);
     // Bought, the game goes back to world select and on to the world's car select.
@@ -78,6 +78,6 @@ public class JoinTests {
     tap(active("buyAll"));
     Assert.Equal("parentalGate", run.openScreen);
     paidForByNobody();
-    Assert.True(active("worldSelect").GetComponentsInChildren<WorldButton>()[1].transform.Find("locked").gameObject.activeSelf);
+    Assert.True(active("worldSelect").GetComponentsInChildren<WorldButton>().Last().transform.Find("locked").gameObject.activeSelf);
   }
 }
