@@ -58,14 +58,24 @@ public class ContentTests {
     try { test(); } finally { FKRsGeneratedBuildInfo.flavor = GameFlavor.FKR; }
   }
 
-  // A world of the advanced game opens the car select that the advanced game builds.
+  // The advanced game: world, car, the fuel refill panel, then a level, its info panel and play.
   [Fact]
-  public void anAdvancedWorldOpensItsCarSelect() => advanced(() => {
+  public void anAdvancedWorldLeadsThroughItsCarAndLevelToPlay() => advanced(() => {
     var run = Run.start(() => PlayerPrefs.SetInt("races-since-installation", 1));
     Assert.True(run.click("agree") && run.click("confirm") && run.click("start"));
     Assert.True(Host.click(active("worldSelect").GetComponentInChildren<WorldButton>().transform.Find("click").gameObject));
     Host.step(120);
     Assert.Equal("carSelectScreenPrefab(Clone)", run.openScreen);
+    Assert.True(run.click("buttonPrefab(Clone)"));
+    Assert.Equal("levelSelectScreenPrefab(Clone)", run.openScreen);
+    tap("refillButton");
+    Assert.True(active("gasRefillPanel"));
+    tap("closeButton");
+    Assert.True(Host.click(active("label").transform.parent.gameObject));
+    Host.step(60);
+    Assert.True(active("levelInfoPanel"));
+    Assert.True(run.click("playButton"));
+    Assert.Equal("play", run.openScreen);
     Assert.Empty(Host.exceptions);
   });
 

@@ -82,7 +82,7 @@ namespace Player {
       foreach (var w in data.worlds) {
         Scenes.set(w, "_levelSelectScreenPrefab", Placeholders.prefab<LevelSelectScreenAdvanced>("levelSelectScreenPrefab"));
         Scenes.set(w, "_finishScreenPrefab", Placeholders.prefab<LevelFinishedScreenAdvanced>("finishScreenPrefab"));
-        Scenes.set(w, "_carSelectScreenPrefab", Placeholders.prefab<Code.Screens.Forwarded.CarSelectScreenPony>("carSelectScreenPrefab"));
+        Scenes.set(w, "_carSelectScreenPrefab", Placeholders.prefab<CarSelectScreenAdvanced>("carSelectScreenPrefab"));
         Scenes.set(w, "_carPhysics", Cars.car<AdvancedCar>());
         var ui = Placeholders.prefab<Assets.Code.Screens.PlayUI.AdvancedPlayUI>("playUI");
         Scenes.set(ui, "stars", Enumerable.Range(0, 4).Select(i => {
