@@ -107,6 +107,14 @@ public class RaceTests {
     Assert.Equal(1900, PlayerPrefs.GetInt("game-coins"));
     Assert.True(run.click("playButton"));
     Assert.StartsWith("levelSelect", run.openScreen);
+    // The next session shows the colour as it was left: unlocked and set.
+    run = Run.start(TestUtil.nextSession());
+    Assert.True(run.click("start") && run.click("collect"));
+    tap(active("worldSelect").GetComponentInChildren<WorldButton>().transform.Find("click").gameObject);
+    tap(active("buttonPrefab(Clone)"));
+    colours = all("partLayoutItemPrefab(Clone)").Select(g => g.transform).ToArray();
+    Assert.Equal(new[] { false, false }, colours.Select(c => c.Find("lockedGO").gameObject.activeSelf));
+    Assert.Single(colours, c => c.Find("setPartGO").gameObject.activeSelf);
   }
 
   [Fact]

@@ -26,6 +26,7 @@ namespace Player {
     public static string levelScene(string world, int level) => $"{world} level {level}";
 
     public static DataForGameType gameData() {
+      partCount = 0; // the parts keep their GUIDs from one session to the next, as the assets do
       var type =
         FKRsGeneratedBuildInfo.flavor == GameFlavor.Pony ? typeof(DataForGameTypePony) :
         FKRsGeneratedBuildInfo.flavor == GameFlavor.Advanced ? typeof(DataForGameTypeAdvanced) :

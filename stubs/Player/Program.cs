@@ -1,7 +1,10 @@
 // Stand-in for the Unity player: loads the loader scene, runs frames until the first screen is open,
 // prints the game's log and the open screen, then clicks each UI object named on the command line in turn.
 using System;
+using System.Collections;
 using System.Linq;
+using System.Reflection;
+using Assets.Code.Cars.Customizable;
 using UnityEngine;
 
 namespace Player {
@@ -28,9 +31,12 @@ namespace Player {
     public const int maxFrames = 60 * 60;
 
     /// <summary>Loads the loader scene and runs frames until a screen is open (or a minute has passed);
-    /// `saved` first writes what earlier sessions left in PlayerPrefs.</summary>
+    /// `saved` first writes what earlier sessions left in PlayerPrefs. Like a new process, it starts with the game's
+    /// cache of car part models empty.</summary>
     public static Run start(Action saved = null) {
       Host.reset(saved);
+      foreach (var t in typeof(CarPartBinding).Assembly.GetTypes().Where(typeof(CarPartBinding).IsAssignableFrom))
+        ((IDictionary) typeof(CarPartModel<>).MakeGenericType(t).GetField("cache", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
       Scenes.register();
       UnityEngine.SceneManagement.SceneManager.LoadScene(Scenes.loader);
       var run = new Run();
