@@ -64,7 +64,6 @@ namespace UnityEngine {
         while (s.triggerColliders.Count <= index) s.triggerColliders.Add(null);
         s.triggerColliders[index] = collider;
       }
-      public Component GetCollider(int index) => index < s.triggerColliders.Count ? s.triggerColliders[index] : null;
     }
 
     float duration = 5;

@@ -144,7 +144,6 @@ namespace UnityEngine {
     public Vector2 point { get; set; }
     public Vector2 normal { get; set; }
     public float distance { get; set; }
-    public float fraction { get; set; }
     public Collider2D collider { get; set; }
     public static implicit operator bool(RaycastHit2D hit) => hit.collider != null;
   }
@@ -248,7 +247,7 @@ namespace UnityEngine {
       foreach (var c in colliders(layerMask)) {
         var h = c.OverlapPoint(origin) ? (queriesStartInColliders ? (0, -dir) : null) : c.cast(origin, dir, max);
         if (h is var (d, n) && (!best || d < best.distance))
-          best = new RaycastHit2D { point = origin + dir * d, normal = n, distance = d, fraction = float.IsInfinity(max) ? 0 : d / max, collider = c };
+          best = new RaycastHit2D { point = origin + dir * d, normal = n, distance = d, collider = c };
       }
       return best;
     }
