@@ -58,9 +58,8 @@ public class ContentTests {
     try { test(); } finally { FKRsGeneratedBuildInfo.flavor = GameFlavor.FKR; }
   }
 
-  // The advanced game: world, car, the fuel refill panel, then a level, its info panel and play.
-  [Fact]
-  public void anAdvancedWorldLeadsThroughItsCarAndLevelToPlay() => advanced(() => {
+  // The advanced game: world, car, the fuel refill panel, then level 1's info panel, which names the level's goals.
+  static Run levelInfo() {
     var run = Run.start(() => PlayerPrefs.SetInt("races-since-installation", 1));
     Assert.True(run.click("agree") && run.click("confirm") && run.click("start"));
     Assert.True(Host.click(active("worldSelect").GetComponentInChildren<WorldButton>().transform.Find("click").gameObject));
@@ -74,9 +73,46 @@ public class ContentTests {
     Assert.True(Host.click(active("label").transform.parent.gameObject));
     Host.step(60);
     Assert.True(active("levelInfoPanel"));
+    Assert.Equal(new[] { "Finish in 20 seconds", "Do 1 backflips" }, new[] { "achievement2", "achievement3" }.Select(a => active(a).GetComponentInChildren<UnityEngine.UI.Text>().text));
+    return run;
+  }
+
+  // The car reaches the finish, the finish screen shows its stars and then its buttons, and next opens level select with level 2's info panel.
+  static void winThenNext(Run run) {
+    Host.trigger(PlayScreen.carInstance.__unsafeGetValue.body.gameObject, GameObject.Find("Level/Finish"));
+    Host.stepSeconds(4);
+    Assert.True(run.click("next"), run.openScreen);
+    Assert.Equal("Level 2", active("levelName").GetComponent<UnityEngine.UI.Text>().text);
+  }
+
+  // Level 1 played and won: its button on level select shows its star.
+  [Fact]
+  public void anAdvancedWorldLeadsThroughItsCarAndLevelToPlayAndAWonLevelsButtonShowsItsStar() => advanced(() => {
+    var run = levelInfo();
     Assert.True(run.click("playButton"));
     Assert.Equal("play", run.openScreen);
+    winThenNext(run);
+    var level1 = active("levelSelectScreenPrefab(Clone)").GetComponentInChildren<Assets.Code.LevelButton>();
+    Assert.True(level1.transform.Find("star1").gameObject.activeSelf);
     Assert.Empty(Host.exceptions);
+  });
+
+  // A restart from the pause panel goes back to level select and plays the level again; its next is level 2.
+  [Fact]
+  public void aRestartedAdvancedLevelGoesOnToTheNextLevel() => advanced(() => {
+    var run = levelInfo();
+    Assert.True(run.click("playButton"));
+    tap("pauseButton");
+    var log = new StringWriter();
+    var console = Console.Out;
+    Console.SetOut(log);
+    try {
+      tap("restart");
+      Assert.Equal("play", run.openScreen);
+      winThenNext(run);
+    }
+    finally { Console.SetOut(console); }
+    Assert.DoesNotContain("Unable to find", log.ToString());
   });
 
   // The advanced game's first race drives the trick car with its play UI: the perfect run shows, and a back flip

@@ -47,14 +47,19 @@ public class PlayTests {
   }
 
   [Fact]
-  public void inADevelopmentBuildFOnThePlayScreenFinishesTheLevelAtOnce() {
+  public void inADevelopmentBuildKOnThePlayScreenTakesAScreenshotAndFFinishesTheLevelAtOnce() {
     Debug.isDebugBuild = true;
+    var shots = new System.IO.DirectoryInfo($"{Application.dataPath}/../Screenshots");
     try {
       var (run, _) = play();
+      Host.setKey(KeyCode.K, true);
+      Host.step(3);
+      Assert.Single(shots.GetFiles("*.png"));
+      Host.setKey(KeyCode.K, false);
       Host.setKey(KeyCode.F, true);
       Host.stepSeconds(1);
       Assert.True(Scenes.openScreens()[0].GetComponent<LevelFinishedScreenBase>(), run.openScreen);
     }
-    finally { Debug.isDebugBuild = false; }
+    finally { Debug.isDebugBuild = false; if (shots.Exists) shots.Delete(true); }
   }
 }

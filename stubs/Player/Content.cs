@@ -78,10 +78,18 @@ namespace Player {
 
     // Each world's level select and finish screens are the advanced variants, its car select the one the advanced game builds;
     // its car is the trick car, with the advanced play UI (a star for each achievement and the perfect run, the tricks pop-ups);
-    // the first world styles the pop-ups.
+    // the first world styles the pop-ups. Each level's goals: finish in 20 seconds and do one back flip; its button shows the stars won.
     static void advanced(DataForGameType data) {
       foreach (var w in data.worlds) {
-        Scenes.set(w, "_levelSelectScreenPrefab", Placeholders.prefab<LevelSelectScreenAdvanced>("levelSelectScreenPrefab"));
+        var levelSelect = Placeholders.prefab<LevelSelectScreenAdvanced>("levelSelectScreenPrefab");
+        var grid = levelSelect.GetComponentInChildren<Assets.Code.Screens.ScreenElements.LevelSelectPanelGrid>(true);
+        UnityEngine.Object.Destroy(((Component) field(grid, "button")).gameObject);
+        Scenes.set(grid, "button", Placeholders.add(typeof(LevelButton).Assembly.GetType("Assets.Code.LevelButtonAdvanced"), "button", grid.transform));
+        Scenes.set(w, "_levelSelectScreenPrefab", levelSelect);
+        foreach (var level in (WorldBinding.LevelData[]) field(w, "_levels")) {
+          (level.achievements.achievement1.type, level.achievements.achievement1.value) = (WorldBinding.AchievementType.TIME, 20);
+          (level.achievements.achievement2.type, level.achievements.achievement2.value) = (WorldBinding.AchievementType.BACKFLIPS, 1);
+        }
         Scenes.set(w, "_finishScreenPrefab", Placeholders.prefab<LevelFinishedScreenAdvanced>("finishScreenPrefab"));
         Scenes.set(w, "_carSelectScreenPrefab", Placeholders.prefab<CarSelectScreenAdvanced>("carSelectScreenPrefab"));
         Scenes.set(w, "_carPhysics", Cars.car<AdvancedCar>());
@@ -237,6 +245,8 @@ namespace Player {
       var world = Placeholders.prefab<WorldBinding>(title);
       Scenes.set(world, "_title", title);
       Scenes.set(world, "_notificationTexts", new NotificationTexts("A new world is open!", $"Drive in {title} for free this week."));
+      Scenes.set(world.iapData, "_sku", title.ToLower().Replace(" ", ""));
+      Scenes.set(world.iapData, "_price", new Price(199));
       var levelData = new WorldBinding.LevelData[levels];
       for (var i = 0; i < levels; i++) {
         levelData[i] = new WorldBinding.LevelData { sceneName = levelScene(title, i + 1) };

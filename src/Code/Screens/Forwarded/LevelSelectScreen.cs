@@ -23,7 +23,7 @@ namespace Assets.Code.Screens.Forwarded {
       public override GameObject gameObject => backing.gameObject;
       public LevelSelectPanelBase levelSelectPanel => backing.levelSelectPanel;
       public override ImmutableSortedSet<ScreenTag> tags { get; } =
-        ImmutableSortedSet.Create(ScreenTag.Menu);
+        ImmutableSortedSet.Create(ScreenTag.Menu, ScreenTag.Restart);
 
       public Init(LevelSelectScreen backing) : base(ScreensEnum.LevelSelect) {
         this.backing = backing;
