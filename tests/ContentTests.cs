@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Assets.Code.Screens;
@@ -14,18 +13,11 @@ public class ContentTests {
   static bool on(string toggle) => active(toggle).transform.Find("whenEnabled").gameObject.activeSelf;
 
   // The start past the gates, with what it logged.
-  static string startLog(Action<Run> then = null) {
-    var log = new StringWriter();
-    var console = Console.Out;
-    Console.SetOut(log);
-    try {
-      var run = Run.start();
-      Assert.True(run.click("agree") && run.click("confirm"));
-      then?.Invoke(run);
-    }
-    finally { Console.SetOut(console); }
-    return log.ToString();
-  }
+  static string startLog(Action<Run> then = null) => TestUtil.logOf(() => {
+    var run = Run.start();
+    Assert.True(run.click("agree") && run.click("confirm"));
+    then?.Invoke(run);
+  });
 
   // The start past the gates logs no error and schedules the reminders of the daily reward and of next week's free world.
   [Fact]
@@ -103,16 +95,12 @@ public class ContentTests {
     var run = levelInfo();
     Assert.True(run.click("playButton"));
     tap("pauseButton");
-    var log = new StringWriter();
-    var console = Console.Out;
-    Console.SetOut(log);
-    try {
+    var log = TestUtil.logOf(() => {
       tap("restart");
       Assert.Equal("play", run.openScreen);
       winThenNext(run);
-    }
-    finally { Console.SetOut(console); }
-    Assert.DoesNotContain("Unable to find", log.ToString());
+    });
+    Assert.DoesNotContain("Unable to find", log);
   });
 
   // The advanced game's first race drives the trick car with its play UI: the perfect run shows, and a back flip

@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using Assets.Code.Screens;
 using Assets.Code.UI;
@@ -34,16 +33,12 @@ public class JoinTests {
 
   [Fact]
   public void collectingTheDailyRewardIsReportedWithItsDay() {
-    var log = new StringWriter();
-    var console = Console.Out;
-    Console.SetOut(log);
-    try {
+    var log = TestUtil.logOf(() => {
       var run = started(() => PlayerPrefs.SetInt("tlp-game-first-session", 1));
       Assert.StartsWith("dailyRewards", run.openScreen);
       Assert.True(run.click("collect"));
-    }
-    finally { Console.SetOut(console); }
-    Assert.Contains("claim_daily_reward {day_number=1}", log.ToString());
+    });
+    Assert.Contains("claim_daily_reward {day_number=1}", log);
   }
   static bool shows(string text) => Host.allObjects().Any(g => g.activeInHierarchy && g.GetComponent<Text>()?.text == text);
 

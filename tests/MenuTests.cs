@@ -101,12 +101,7 @@ public class MenuTests {
     Assert.True(worlds[2].transform.Find("locked").gameObject.activeSelf);
     // The store offers it at its price; billing, asked for the world's SKU, answers unpaid.
     Assert.Equal("$1.99", active("oneItemPrice").GetComponent<Text>().text);
-    var log = new System.IO.StringWriter();
-    var console = System.Console.Out;
-    System.Console.SetOut(log);
-    try { tap(active("buyOneItem")); Gate.answer(); }
-    finally { System.Console.SetOut(console); }
-    Assert.Contains("Billing: world3 not paid", log.ToString());
+    Assert.Contains("Billing: world3 not paid", TestUtil.logOf(() => { tap(active("buyOneItem")); Gate.answer(); }));
     Assert.True(worlds[2].transform.Find("locked").gameObject.activeSelf);
   }
 
