@@ -72,24 +72,31 @@ public class ContentTests {
   // The car reaches the finish, the finish screen shows its stars and then its buttons, and next opens level select with level 2's info panel.
   static void winThenNext(Run run) {
     Host.trigger(PlayScreen.carInstance.__unsafeGetValue.body.gameObject, GameObject.Find("Level/Finish"));
-    Host.stepSeconds(4);
+    Host.stepSeconds(6);
     Assert.True(run.click("next"), run.openScreen);
     Assert.Equal("Level 2", active("levelName").GetComponent<UnityEngine.UI.Text>().text);
   }
 
-  // Level 1 played and won: its button on level select shows its star.
+  // Level 1's button on level select: finished, the time goal, the back flip goal, the perfect run.
+  static bool[] level1Stars() {
+    var level1 = active("levelSelectScreenPrefab(Clone)").GetComponentInChildren<Assets.Code.LevelButton>();
+    return new[] { "star1", "star2", "star3", "specialStar" }.Select(s => level1.transform.Find(s).gameObject.activeSelf).ToArray();
+  }
+
+  // Level 1 won at once with no head hit and no back flip: its button shows the finish, the time goal and the
+  // perfect run.
   [Fact]
   public void anAdvancedWorldLeadsThroughItsCarAndLevelToPlayAndAWonLevelsButtonShowsItsStar() => advanced(() => {
     var run = levelInfo();
     Assert.True(run.click("playButton"));
     Assert.Equal("play", run.openScreen);
     winThenNext(run);
-    var level1 = active("levelSelectScreenPrefab(Clone)").GetComponentInChildren<Assets.Code.LevelButton>();
-    Assert.True(level1.transform.Find("star1").gameObject.activeSelf);
+    Assert.Equal(new[] { true, true, false, true }, level1Stars());
     Assert.Empty(Host.exceptions);
   });
 
-  // A restart from the pause panel goes back to level select and plays the level again; its next is level 2.
+  // A restart from the pause panel goes back to level select and plays the level again; its next is level 2. Won
+  // at 20.5 s, the level holds the goal "Finish in 20 seconds", counted in whole seconds as the play screen shows it.
   [Fact]
   public void aRestartedAdvancedLevelGoesOnToTheNextLevel() => advanced(() => {
     var run = levelInfo();
@@ -98,9 +105,17 @@ public class ContentTests {
     var log = TestUtil.logOf(() => {
       tap("restart");
       Assert.Equal("play", run.openScreen);
+      // The stand-in physics has no ground: the car is held where it stands as it drives a little past the 20 s goal.
+      foreach (var body in PlayScreen.carInstance.__unsafeGetValue.body.transform.root.GetComponentsInChildren<Rigidbody2D>()) {
+        body.isKinematic = true;
+        body.velocity = Vector2.zero;
+      }
+      Assert.True(Host.press(active("rightButton")));
+      Host.stepSeconds(20.5f);
       winThenNext(run);
     });
     Assert.DoesNotContain("Unable to find", log);
+    Assert.True(level1Stars()[1]);
   });
 
   // The advanced game's first race drives the trick car with its play UI: the perfect run shows, and a back flip

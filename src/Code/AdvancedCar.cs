@@ -26,6 +26,6 @@ namespace Assets.Code {
     }
 
     public AdvancedCarLevelData toLevelCompletedData() =>
-      new AdvancedCarLevelData((uint) backflips.value, (uint) frontflips.value);
+      new AdvancedCarLevelData((uint) backflips.value, (uint) frontflips.value, perfectRun.value);
   }
 }

@@ -35,12 +35,14 @@ namespace Assets.Code {
       $"LevelCompletedData(won: {won}, coins: {coins}, stars: {stars}, time: {time}, place: {finishPlaceOpt})";
   }
 
-  // The tricks an advanced car did in a level.
+  // The tricks an advanced car did in a level, and whether its run was perfect.
   public class AdvancedCarLevelData {
     public readonly uint backflips, frontflips;
-    public AdvancedCarLevelData(uint backflips, uint frontflips) {
+    public readonly bool perfectRun;
+    public AdvancedCarLevelData(uint backflips, uint frontflips, bool perfectRun) {
       this.backflips = backflips;
       this.frontflips = frontflips;
+      this.perfectRun = perfectRun;
     }
   }
 }

@@ -99,7 +99,7 @@ namespace Assets.Code.Models {
     PrefVal<int> timesWon(LevelId level) => PrefVal.player.integer(levelKey(level, "won"), 0);
     // In milliseconds.
     PrefVal<int> bestTimePref(LevelId level) => PrefVal.player.integer(levelKey(level, "best-time-ms"), 0);
-    // Bits 0..3: finished, first achievement, second achievement, all three in one run.
+    // Bits 0..3: finished, first achievement, second achievement, perfect run.
     PrefVal<int> starsPref(LevelId level) => PrefVal.player.integer(levelKey(level, "stars"), 0);
 
     int stars(LevelId level) => countBits(starsPref(level).value);
@@ -116,7 +116,7 @@ namespace Assets.Code.Models {
 
     bool achieved(WorldBinding.Achievment a, LevelCompletedData data, AdvancedCarLevelData advanced) {
       switch (a.type) {
-        case WorldBinding.AchievementType.TIME: return data.time <= a.value;
+        case WorldBinding.AchievementType.TIME: return (int) data.time <= a.value;
         case WorldBinding.AchievementType.STAR: return data.stars >= 1;
         case WorldBinding.AchievementType.BACKFLIPS: return advanced.backflips >= a.value;
         default: return advanced.frontflips >= a.value;
@@ -146,7 +146,7 @@ namespace Assets.Code.Models {
         var achievements = binding.getAchievements(id);
         if (achieved(achievements.achievement1, data, advanced)) now |= 2;
         if (achieved(achievements.achievement2, data, advanced)) now |= 4;
-        if (now == 7) now |= 8;
+        if (advanced.perfectRun) now |= 8;
       }
       starsPref(id).value = before | now;
       _totalStars.value += stars(id) - countBits(before);
