@@ -37,9 +37,13 @@ namespace Assets.Code.Blocks {
       get { return _blockType; }
     }
 
+    int enableVersion;
+
     public void OnEnable() {
       // Registration waits one frame and then reads the position at that time, not at enable time.
+      var version = ++enableVersion;
       ASync.NextFrame(() => {
+        if (!this || !isActiveAndEnabled || version != enableVersion) return;
         BlockGridManager.instance.voidFold(
           () => Log.d.error(noGridManager, this),
           gridManager => {
