@@ -19,13 +19,13 @@ namespace Assets.Code.Blocks {
     [HideInInspector] static Option<Transform> playerTransformOpt = Option<Transform>.None;
 
     public void Update() {
-      if (playerTransformOpt.isNone) {
+      if (playerTransformOpt.isNone || !playerTransformOpt.__unsafeGetValue) {
         playerTransformOpt =  PlayScreen.carInstance.map(
           car => car.body.transform
         );
       }
 
-      if (playerTransformOpt.isNone) return;
+      if (playerTransformOpt.isNone || !playerTransformOpt.__unsafeGetValue) return;
 
       var playerTransform = playerTransformOpt.__unsafeGetValue;
       var renderDistanceSquared = renderDistance * renderDistance;
