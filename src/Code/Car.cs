@@ -191,7 +191,7 @@ namespace Assets.Code {
         var wheel = wheelJoints[i];
         var motor = wheel.motor;
         motor.motorSpeed = -usedWheelSpeed;
-        motor.maxMotorTorque = getWheelForce(usedWheelForce, wheel.jointSpeed, driveMode);
+        motor.maxMotorTorque = getWheelForce(usedWheelForce, -wheel.jointSpeed, driveMode);
         // JointMotor2D is a struct, so changes take effect only when it is assigned back to the
         // joint.
         wheel.motor = motor;
@@ -205,7 +205,7 @@ namespace Assets.Code {
         else {
           // With disableMotorOnHighSpeed, a wheel already spinning past the target is released
           // instead of being slowed by its motor; the brake is exempt.
-          if(!brakeOn && disableMotorOnHighSpeed && wheel.jointSpeed < -usedWheelSpeed) {
+          if(!brakeOn && disableMotorOnHighSpeed && (driveMode == DriveMode.AccelerateBackward ? wheel.jointSpeed > -usedWheelSpeed : wheel.jointSpeed < -usedWheelSpeed)) {
             shouldUseMotor = false;
           }
         }
@@ -225,7 +225,7 @@ namespace Assets.Code {
           motor.motorSpeed = 0;
         }
         else {
-          if(!brakeOn && disableMotorOnHighSpeed && wheel.jointSpeed > usedWheelSpeed) {
+          if(!brakeOn && disableMotorOnHighSpeed && (driveMode == DriveMode.AccelerateBackward ? wheel.jointSpeed < usedWheelSpeed : wheel.jointSpeed > usedWheelSpeed)) {
             shouldUseMotor = false;
           }
         }
