@@ -33,7 +33,7 @@ namespace Assets.Code
 
             modelSubscription.unsubscribe();
             modelSubscription =
-                model.isUnlocked.subscribe(NoOpDisposableTracker.instance, showNameOrPrice);
+                model.isUnlocked.subscribe(gameObject, showNameOrPrice);
         }
 
         private void showNameOrPrice(bool showName)
