@@ -178,7 +178,7 @@ namespace Assets.Code {
       var carOpt = CarFunctions.carOpt;
       var dragonOpt = carOpt.map(car => car as DragonCar);
       if(dragonOpt.isNone) logNoCarError($"{nameof(setDragonActive)}({active})");
-      foreach (var dragon in dragonOpt) dragon.setMovingActive(active);
+      foreach (var dragon in dragonOpt) dragon?.setMovingActive(active);
     }
   }
 }
