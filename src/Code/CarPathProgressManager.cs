@@ -121,7 +121,7 @@ namespace Assets.Code {
                     if (pos_ > 1 && pathSegmentIdx < pathVertices.Length - 1 - 1) {
                         var p3 = pathVertices[pathSegmentIdx + 2];
                         var edge = p1-p2;
-                        var line = edge.cross(p3) > 0 ? edge.rotate90() : edge.rotate270();
+                        var line = edge.cross(p3 - p2) > 0 ? edge.rotate90() : edge.rotate270();
                         var lineAngle = Vector2.Angle(line, pos-p2);
                         pos_ = 1 + lineAngle;
                     }
