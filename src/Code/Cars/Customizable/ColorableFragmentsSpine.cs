@@ -87,6 +87,7 @@ namespace Assets.Code.Cars.Customizable {
 
         // Cleared before refilling, so overrides from an earlier setColors call do not remain next
         // to the new ones.
+        foreach (var oldMaterial in skeletonRenderer.CustomMaterialOverride.Values) Destroy(oldMaterial);
         skeletonRenderer.CustomMaterialOverride.Clear();
         skeletonRenderer.CustomMaterialOverride.addAll(allInstances.Select(originalMaterial => {
           var newMaterial = Instantiate(materialFactory.spineMaterial);
@@ -116,7 +117,9 @@ namespace Assets.Code.Cars.Customizable {
       // name.
       var colored = coloredFragments.Select(a => a.targetSlot).ToImmutableArray();
 
-      foreach (var slot in skeletonRenderer.skeleton.slots) {
+      var skeleton = skeletonRenderer.skeleton;
+      if (skeleton == null) return;
+      foreach (var slot in skeleton.slots) {
         // Don't overwritte the desired Spine Slot
         if (colored.Contains(slot.data.name)) continue;
         // Set new Color to all other/remaining Slots 
