@@ -148,9 +148,9 @@ namespace Assets.Code.Cars {
         var projectile = projectiles[currentProjectileIndex.value];
         shootProjectile(projectile, this);
 
-        var speedImpact = 1 - (currentForwardSpeed / (forwardSpeedMax - forwardSpeedMin));
+        var speedImpact = 1 - ((currentForwardSpeed - forwardSpeedMin) / (forwardSpeedMax - forwardSpeedMin));
         currentCooldown = projectile.fireCooldown * speedImpact > fireCooldownBySpeedCap
-          ? speedImpact
+          ? projectile.fireCooldown * speedImpact
           : fireCooldownBySpeedCap;
       }
 
