@@ -219,9 +219,9 @@ namespace Assets.Code.Daily
         uint streakLength = dailyRewardsModel.streakLength;
 
         // Clamps a negative result of the int cast to zero.
-        int lastDayBefore = Math.Max((int)streakLength, 0);
+        int lastDayBefore = Math.Max((int)streakLength - MID_DAY_INDEX, 0);
 
-        // The coin tier index starts at the streak length and rises with each coin day, so longer
+        // The coin tier index starts at lastDayBefore and rises with each coin day, so longer
         // streaks show higher tiers; Math.Min below pins it to the last tier.
         int rewardTier = lastDayBefore;
         int boxesRewardTier = 0;
@@ -232,8 +232,8 @@ namespace Assets.Code.Daily
             null, null, backing.horizontalLine
           );
           days.Add(newDay);
-          // Example: with streakLength 3, lastDayBefore is 3, so the cards read Day 4 to Day 8 and
-          // only i = 0 matches the streak, which makes the first card today's card.
+          // Example: with streakLength 3, lastDayBefore is 1, so the cards read Day 2 to Day 6 and
+          // only i = 2 matches the streak, which makes the middle card today's card.
           int lastDayBeforeOffseted = i + lastDayBefore;
           int dayForShow = lastDayBeforeOffseted + 1;
           newDay.gameObject.SetActive(true);
@@ -408,6 +408,7 @@ namespace Assets.Code.Daily
       void play()
       {
         _blockScreenEvents.value = true;
+        backing.collectSinusoidScale.enabled = false;
         backing.collect.transform.localScale = Vector3.zero;
 
         getBackForMoreCoinsSound.playIfSet();
