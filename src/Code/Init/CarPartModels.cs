@@ -57,17 +57,25 @@ namespace Assets.Code.Init {
     public override int GetHashCode() {
       unchecked {
         var hashCode = 0;
-        hashCode = (hashCode * 397) ^ (wheelPartModels == null ? 0 : wheelPartModels.GetHashCode());
-        hashCode = (hashCode * 397) ^ (accessoryPartModels == null ? 0 : accessoryPartModels.GetHashCode());
-        hashCode = (hashCode * 397) ^ (bodyPartModels == null ? 0 : bodyPartModels.GetHashCode());
+        hashCode = (hashCode * 397) ^ (wheelPartModels == null ? 0 : seqHash(wheelPartModels));
+        hashCode = (hashCode * 397) ^ (accessoryPartModels == null ? 0 : seqHash(accessoryPartModels));
+        hashCode = (hashCode * 397) ^ (bodyPartModels == null ? 0 : seqHash(bodyPartModels));
         return hashCode;
       }
     }
 
+    static int seqHash<A>(ImmutableList<A> list) {
+      unchecked {
+        var h = 0;
+        foreach (var a in list) h = h * 31 + EqualityComparer<A>.Default.GetHashCode(a);
+        return h;
+      }
+    }
+
     public bool Equals(CarPartModels other) =>
-      wheelPartModels.Equals(other.wheelPartModels) &&
-      accessoryPartModels.Equals(other.accessoryPartModels) &&
-      bodyPartModels.Equals(other.bodyPartModels);
+      wheelPartModels.SequenceEqual(other.wheelPartModels) &&
+      accessoryPartModels.SequenceEqual(other.accessoryPartModels) &&
+      bodyPartModels.SequenceEqual(other.bodyPartModels);
 
     public override bool Equals(object obj) {
       if (ReferenceEquals(null, obj)) return false;
