@@ -105,7 +105,7 @@ namespace Assets.Code.Init.LocalNotification {
       var userData = prepUserData(UD_INTENT_VALUE_WORLDUNLOCK);
       scheduleNotificationWithDebug(
         devLocalNotificationScheduleIntervalWorldUnlock.strict,
-        localNotificationRangeStart(nextRewardAvailableAt, START_HOUR_WORLD_UNLOCK, WORLDS_UNLOCKED_EVERY_N_DAYS),
+        localNotificationRangeStart(nextRewardAvailableAt, START_HOUR_WORLD_UNLOCK, 1),
         notifications, texts, log, analytics, userData, WORLD_UNLOCK
       );
     }
