@@ -90,6 +90,8 @@ namespace Code.LevelBlocks {
             (startPos == null || endPos == null) || (spawnPos == null);
 
         public void OnDrawGizmosSelected() {
+            if (startPos == null || endPos == null)
+                return;
             var startPosition = startPos.position;
             var endPosition = endPos.position;
             var fixedStartPosition = new Vector3(startPosition.x, startPosition.y + deathOffset, startPosition.z);
