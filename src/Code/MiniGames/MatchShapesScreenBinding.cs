@@ -255,6 +255,7 @@ namespace Assets.Code.MiniGames {
 				foreach (var draggable in getClickedShape(unslottedShapes, SQR_TOLERANCE, mousePos)) {
 					foreach (var returnTweener in returnTweeners.get(draggable.carTransform)) {
 						returnTweener.Kill();
+						draggable.addSortingOrder(-DraggableCar.SORTING_ORDER_CHANGE);
 					}
 					
 					draggedShapeOpt = draggable.some();
