@@ -104,6 +104,7 @@ namespace Assets.Code.Pony {
     public void apply(SkeletonAnimation ponyAnimation) {
       ponyAnimation.gameObject.EnsureComponent<PonySkinHelper>().setAnimation(ponyAnimation);
 
+      inactiveEyes.RemoveAll(slot => ponyAnimation.skeleton.slots.Contains(slot));
       resetSlots(ponyAnimation);
 
       ExposedList<Slot> slots = ponyAnimation.Skeleton.Slots;
