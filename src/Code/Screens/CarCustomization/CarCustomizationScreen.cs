@@ -634,7 +634,7 @@ namespace Assets.Code.Screens.CarCustomization {
                   .Concat(partItems);
               }
             )
-            .Concat<DynamicVerticalLayout.IElementData>(new DynamicVerticalLayout.EmptyElement(PART_LAYOUT_ITEM_HEIGHT, new Percentage(100f)))
+            .Concat<DynamicVerticalLayout.IElementData>(new DynamicVerticalLayout.EmptyElement(PART_LAYOUT_ITEM_HEIGHT, new Percentage(1f)))
             .ToImmutableArray()
           );
           return panel;
