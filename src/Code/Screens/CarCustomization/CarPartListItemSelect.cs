@@ -118,7 +118,7 @@ namespace Assets.Code.Screens.CarCustomization {
         currentLoader.value = F.none<LoaderData>();
         spritesPrefabToInitialize = Option<CarPartSpritesBase>.None;
         currentSprites = Option<CarPartSpritesBase>.None;
-        backing.baseRect.localScale = Vector2.one;
+        backing.baseRect.localScale = Vector3.one;
       }
 
 
