@@ -146,9 +146,11 @@ namespace Assets.Code.Screens.Forwarded {
       }
 
       /// <summary>
-      /// The returned future finishes one trophy-animation duration after the backward play starts.
+      /// When the box is still shown, the returned future finishes one trophy-animation duration
+      /// after the backward play starts.
       /// </summary>
       private Future<Unit> hideTrophy() {
+        if (!winningBoxRc.gameObject.activeSelf) return Future.successful(F.unit);
         winningBoxRc.trophyAnimation.DOPlayBackwards();
         return Future.delay(Duration.fromSeconds(winningBoxRc.trophyAnimation.duration), F.unit); 
       }
