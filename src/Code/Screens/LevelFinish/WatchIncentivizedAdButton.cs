@@ -99,7 +99,7 @@ namespace Assets.Code.Screens.LevelFinish {
 
       public void changeShakeState(bool enabled) {
         if (enabled) shakeAnimation.Play<Sequence>();
-        else shakeAnimation.Complete();
+        else shakeAnimation.Rewind();
       }
     }
   }
