@@ -187,6 +187,7 @@ namespace Assets.Code.Screens.Lottery {
         }
 
         for (var n = 0; n < numBox; n++) {
+          boxes[n].gameObject.SetActive(true);
           prepareBox(boxes[n]);
         }
 
