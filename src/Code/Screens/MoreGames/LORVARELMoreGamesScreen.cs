@@ -201,6 +201,7 @@ namespace Assets.Code.Screens.MoreGames {
           new WWW((string) trackingIconClickUrl).forSideEffects();
 
         // Replaces any popup held in selectedGamePopup.
+        closeSelectedGamePopup();
         selectedGamePopup = new SelectedGamePopup.Init(
           backing.selectedGamePopup, buttonSetting, iconF, backBehavior, analytics
         ).some();
