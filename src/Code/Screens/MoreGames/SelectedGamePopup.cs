@@ -89,6 +89,9 @@ namespace Assets.Code.Screens.MoreGames {
             }
           }
         }
+        else {
+          foreach (var extraImage in backing.extraImages) extraImage.gameObject.SetActive(false);
+        }
 
         backing.gameObject.SetActive(true);
       }
