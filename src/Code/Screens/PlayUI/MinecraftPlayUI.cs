@@ -122,13 +122,12 @@ public sealed class MinecraftPlayUI : StandardPlayUI {
       return false;
     }
 
-    Point2D mousePositionToGridPoint() {
-      var screenMousePosition = Input.mousePosition;
-      var worldMousePosition = (Vector2)camera.ScreenToWorldPoint(
-        screenMousePosition.withZ(-camera.transform.position.z)
+    Point2D screenPositionToGridPoint(Vector2 screenPosition) {
+      var worldPosition = (Vector2)camera.ScreenToWorldPoint(
+        screenPosition.withZ(-camera.transform.position.z)
       );
 
-      return blockGridManager.worldToGridPos(worldMousePosition);
+      return blockGridManager.worldToGridPos(worldPosition);
     }
 
     BlockActionIndicator getIndicatorGroup(BlockInteractionType type) {
@@ -274,7 +273,7 @@ public sealed class MinecraftPlayUI : StandardPlayUI {
         var indicatorInstance = lastStartedAction.data.indicatorInstance;
         indicatorInstance.transform.position = blockGridManager.gridToWorldPos(lastStartedAction.data.target);
 
-        var suggestedAction = tryConstructInteractionData(mousePositionToGridPoint());
+        var suggestedAction = tryConstructInteractionData(screenPositionToGridPoint(holdPosition));
         foreach (var data in suggestedAction)
           handleValidActions(data, lastStartedAction);
 
@@ -287,9 +286,11 @@ public sealed class MinecraftPlayUI : StandardPlayUI {
     void bpi(Option<Vector2> isHeld) {
       var holdValueNotEmpty = isHeld.isSome;
       if (holdValueNotEmpty) {
-        var inter = tryConstructInteractionData(mousePositionToGridPoint());
-        foreach (var value in inter) {
-          startBlockInteraction(new BlockInteraction(value));
+        foreach (var heldPosition in isHeld) {
+          var inter = tryConstructInteractionData(screenPositionToGridPoint(heldPosition));
+          foreach (var value in inter) {
+            startBlockInteraction(new BlockInteraction(value));
+          }
         }
       } else {
         foreach (var last in lastStartedInteractionOpt) {
