@@ -33,6 +33,8 @@ namespace DG.Tweening {
       new Color(a.r + (b.r - a.r) * f, a.g + (b.g - a.g) * f, a.b + (b.b - a.b) * f, a.a + (b.a - a.a) * f);
     static Color alpha(Color c, float a) => new Color(c.r, c.g, c.b, a);
 
+    public static int DOKill(this Component target, bool complete = false) => DOTween.Kill(target, complete);
+
     public static Tweener DOMove(this Transform target, Vector3 endValue, float duration, bool snapping = false) =>
       v3(target, () => target.position, v => target.position = v, endValue, duration, snapping);
 

@@ -266,6 +266,9 @@ namespace Assets.Code.Screens.PlayUI {
         // Activated even when animating out, so a panel hidden by a non-animated resume can still
         // play the outro.
         pausePanel.gameObject.SetActive(true);
+        // Tweens from an earlier animation are dropped unfinished so their callbacks never run.
+        pausePanel.tint.DOKill();
+        pausePanel.panel.DOKill();
         var pauseButtonPosition = backing.pauseButton.transform.position;
         pausePanel.tint.gameObject.SetActive(true);
 
