@@ -21,7 +21,9 @@ namespace Assets.Code.Spine {
 
     void refresh() {
       Material originalMaterial;
+      var previousMesh = mf.sharedMesh;
       mf.mesh = atlasAsset.GenerateMesh(atlasRegion, null, out originalMaterial);
+      if (previousMesh != null && previousMesh != mf.sharedMesh) Destroy(previousMesh);
       SpineHelpers.setMesh2Colors(mf.mesh, color1, color2);
 
       if (originalMaterial != null && materialPrototype != null) {
