@@ -24,8 +24,8 @@ namespace Assets.Code.Spine {
       var pixels = mainTexture.GetPixels32();
 
       int
-        x1 = (int)(region.u * mainTexture.width), y2 = (int)(region.v * mainTexture.height),
-        x2 = (int)(region.u2 * mainTexture.width), y1 = (int)(region.v2 * mainTexture.height);
+        x1 = (int)(region.u * mainTexture.width), y2 = (int)(Mathf.Max(region.v, region.v2) * mainTexture.height),
+        x2 = (int)(region.u2 * mainTexture.width), y1 = (int)(Mathf.Min(region.v, region.v2) * mainTexture.height);
 
       for (var x = x1; x < x2; x++) {
         for (var y = y1; y < y2; y++) {
