@@ -92,11 +92,14 @@ namespace Assets.Code.UI {
 
         backing.clickBlocker.gameObject.SetActive(false);
         backing.stateSubscribeButtons.SetActive(false);
+        var countdownStarted = false;
         expanded
           .zip(subscriptionActive)
           .subscribe(_ => {
-            if (!subscriptionActive.value)
+            if (expanded.value && !subscriptionActive.value && !countdownStarted) {
+              countdownStarted = true;
               ASync.StartCoroutine(countdownCoroutine(data.countdownTime, () => timerPassed.value = true));
+            }
           }).track(tracker);
 
         var subButtons = ImmutableArray.Create(subButton1, subButton2, subButton3);
