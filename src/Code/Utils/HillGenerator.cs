@@ -34,11 +34,13 @@ namespace Assets.Code.Utils {
       if (!Application.isPlaying) return;
       var x = 0.0f;
       while (x < size * scale.x) {
+        var prevX = x;
         x += coinInterval;
         for(var p=0;p<coinCount;p++) {
           putCoin(new Vector2(x, (float) hillFunction(x/scale.x) * scale.y + coinOffset));
           x += coinSpacing;
         }
+        if (x <= prevX) break;
       }
     }
 
