@@ -79,7 +79,7 @@ namespace Assets.Code.Utils {
         }
 
         // Set parent, no position change
-        connectorBody.transform.SetParent(body.transform.parent, false);
+        connectorBody.transform.SetParent(body.transform.parent, true);
 
         prevBody = connectorBody;
       }
