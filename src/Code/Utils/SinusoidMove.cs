@@ -16,10 +16,12 @@ namespace Assets.Code.Utils
         Vector3 from;
         float timeShift;
         bool timeshiftSet;
+        bool started;
 
         public void Start()
         {
             from = transform.localPosition;
+            started = true;
             if (!timeshiftSet) {
                 setTimeShift(Random.value);
             }
@@ -36,7 +38,7 @@ namespace Assets.Code.Utils
         {
             timeshiftSet = true;
             timeShift = t * Mathf.PI * 2;
-            Update();
+            if (started) Update();
         }
     }
 }
