@@ -11,11 +11,19 @@ namespace Assets.Code.Utils
         public Vector2 endValue;
         public float duration;
 
+        private Material material;
+        private Tween tween;
+
         void Awake() {
-            var m = GetComponent<Renderer>().material;
-            DOTween.To(() => m.mainTextureOffset,
+            var m = material = GetComponent<Renderer>().material;
+            tween = DOTween.To(() => m.mainTextureOffset,
                       v => m.mainTextureOffset = v, endValue, duration)
                 .SetEase(Ease.Linear).SetLoops(-1);
+        }
+
+        void OnDestroy() {
+            if (tween != null) tween.Kill();
+            if (material != null) Destroy(material);
         }
     }
 }
