@@ -21,7 +21,7 @@ namespace Assets.Code.Utils {
         radius = (collider as CircleCollider2D).radius;
       } else if (collider is BoxCollider2D) {
         var bsize = (collider as BoxCollider2D).size;
-        radius = Mathf.Min(bsize.x, bsize.y);
+        radius = Mathf.Min(bsize.x, bsize.y) / 2f;
       }
     }
 
