@@ -23,6 +23,7 @@ namespace UnityEngine {
     public static implicit operator bool(Object o) => alive(o);
 
     public static void Destroy(Object obj, float t = 0) => Host.destroyLater(obj, t);
+    public static void DestroyImmediate(Object obj) => Host.destroyNow(obj);
     public static void DestroyObject(Object obj, float t = 0) => Destroy(obj, t);
     public static void DontDestroyOnLoad(Object target) => Host.dontDestroyOnLoad(target);
 

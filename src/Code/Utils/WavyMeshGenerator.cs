@@ -30,7 +30,8 @@ namespace Assets.Code.Utils {
     }
 
     public void OnDisable() {
-      Object.Destroy(mesh);
+      if (Application.isPlaying) Object.Destroy(mesh);
+      else Object.DestroyImmediate(mesh);
       nodes = null;
       uvs = null;
       triangles = null;
