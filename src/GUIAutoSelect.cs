@@ -98,6 +98,9 @@ public static class CoreAutoSelect {
       else if (focusedControl == "") {
         lastFocusedControl = focusedControl;
       }
+      else if (lastFocusedControl == name) {
+        lastFocusedControl = null;
+      }
     }
   }
 }
