@@ -164,6 +164,7 @@ public class SkateboardCar : Car {
 
   void trySetNewContinuousSound(Option<ContinuousSoundPlayer> newSound) {
     if (newSound.isSome) {
+      disableRailSoundAfterFrames = 0;
       realSetNewContinuousSound(newSound);
     } else {
       disableRailSoundAfterFrames = DISABLE_RAIL_SOUND_AFTER_FRAMES;
