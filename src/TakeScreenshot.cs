@@ -129,6 +129,7 @@ public class TakeScreenshot : MonoBehaviour, IMB_Update, IMB_Start {
 		yield return null;
 		var bytes = screenShot.EncodeToPNG();
 		File.WriteAllBytes(file, bytes);
+		Destroy(screenShot);
 	}
 
 	string fileName(int w, int h) {
