@@ -97,7 +97,12 @@ namespace Assets.modules.puzzle {
         }
       }
 
-      public void Dispose() { onSlotted = null; }
+      public void Dispose() {
+        onSlotted = null;
+        backing.onBeginDrag -= onBeginDrag;
+        backing.onEndDrag -= onEndDrag;
+        backing.onDrag -= onDrag;
+      }
     }
   }
 }
