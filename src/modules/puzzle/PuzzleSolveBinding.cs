@@ -79,6 +79,7 @@ namespace Assets.modules.puzzle {
       Option<PuzzleSolveScreenTutorial.Init> tutorialOpt = F.none<PuzzleSolveScreenTutorial.Init>();
 
       readonly List<Tween> tweens = new List<Tween>();
+      readonly List<Object> slotObjects = new List<Object>();
       public readonly Dictionary<Point2D, IRxRef<PartState>> partStates;
       public readonly IRxVal<bool> puzzleCompletionRx;
       readonly float squareEdge, leftPivot, botPivot;
@@ -154,14 +155,17 @@ namespace Assets.modules.puzzle {
             var startRectPos = rect.anchoredPosition;
 
             foreach (var slotCfg in backing.partSlotsOpt.value) {
+              var slotMesh = partsGenerator.getPartContour(x, y, new Percentage(slotCfg.contourSize)).__unsafeGetValue;
               createMeshedGo(
                 x, y, "slot",
                 slotCfg.slotsContainer,
                 slotLocalPos,
-                partsGenerator.getPartContour(x, y, new Percentage(slotCfg.contourSize)).__unsafeGetValue,
+                slotMesh,
                 slotCfg.slotMaterial,
                 0
               );
+              slotObjects.Add(slotCfg.slotsContainer.GetChild(slotCfg.slotsContainer.childCount - 1).gameObject);
+              slotObjects.Add(slotMesh);
             }
 
             var init = new DraggablePuzzlePart.Init(
@@ -271,7 +275,12 @@ namespace Assets.modules.puzzle {
 
       public void Dispose() {
         dt.Dispose();
+        foreach (var tween in tweens)
+          tween.Kill();
         tweens.Clear();
+        foreach (var slotObject in slotObjects)
+          Destroy(slotObject);
+        slotObjects.Clear();
         foreach (var part in draggableParts)
           Destroy(part.backing.gameObject);
         draggableParts.Clear();
