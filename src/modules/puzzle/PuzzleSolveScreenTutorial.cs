@@ -68,6 +68,7 @@ namespace Assets.modules.puzzle
 
             public void finishTutorial()
             {
+                UnityEngine.Object.Destroy(clone.renderer.material);
                 UnityEngine.Object.Destroy(clone.gameObject);
                 backing.handTransform.gameObject.SetActive(false);
                 animationSequence.Kill();
