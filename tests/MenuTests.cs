@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using Assets.Code;
 using Assets.modules.legal_gates;
+using com.beltelor.LORVARELLib.Data;
 using Player;
 using UnityEngine;
 using UnityEngine.UI;
@@ -116,5 +117,22 @@ public class MenuTests {
     Assert.Equal("worldSelect", run.openScreen);
     var coins = Host.allObjects().Single(g => g.name == "currencyText").GetComponent<Text>();
     Assert.Equal("50", coins.text);
+  }
+
+  // Back on the fourth day of a streak, today's card stands in the middle and the two days before it are ticked.
+  [Fact]
+  public void aReturningChildOnAStreakSeesTodayInTheMiddleAndTheDaysBeforeTicked() {
+    var run = startScreen(() => {
+      racedOnce();
+      PlayerPrefs.SetInt("tlp-game-first-session", 1);
+      PrefVal.player.uinteger("daily-reward-streak", 0).value = 3;
+      PrefVal.player.dateTime("daily-reward-last-claim", DateTime.MinValue).value = DateTime.Now.AddDays(-1);
+    });
+    Assert.True(run.click("start"));
+    var days = Host.allObjects().Select(g => g.GetComponent<Assets.Code.Daily.DailyRewardBinding>())
+      .Where(d => d && d.gameObject.activeInHierarchy).OrderBy(d => d.transform.GetSiblingIndex()).ToArray();
+    Assert.Equal(new[] { "Day 2", "Day 3", "Day 4", "Day 5", "Day 6" }, days.Select(d => d.dayText.text));
+    Assert.Equal(new[] { true, true, true, false, false }, days.Select(d => d.checkmark.activeSelf));
+    Assert.True(days[2].activeBackground.activeSelf);
   }
 }

@@ -62,4 +62,19 @@ public class PlayTests {
     }
     finally { Debug.isDebugBuild = false; if (shots.Exists) shots.Delete(true); }
   }
+
+  // Pause, resume and pause again before the panel has shrunk away: the game stays paused with its panel shown.
+  [Fact]
+  public void pausingAgainWhileThePausePanelShrinksAwayKeepsTheGamePaused() {
+    play();
+    GameObject active(string name) => Host.allObjects().Last(go => go.activeInHierarchy && go.name == name);
+    Assert.True(Host.click(active("pauseButton")));
+    Host.stepSeconds(0.5f);
+    Assert.True(Host.click(active("resume")));
+    Host.stepSeconds(0.1f);
+    Assert.True(Host.click(active("pauseButton")));
+    Host.stepSeconds(0.5f);
+    Assert.Equal(0, Time.timeScale);
+    Assert.True(active("resume"));
+  }
 }
