@@ -60,12 +60,12 @@ public sealed class MinecraftPlayUI : StandardPlayUI {
       tracker.track(
         backing.blockPlacementZone
          .onHoldEveryFrame
-         .subscribe(backing.gameObject, bph)
+         .subscribe(backing.gameObject, onPlacementZoneHeld)
       );
       
       tracker.track(backing.blockPlacementZone
         .isHeldDown
-        .subscribe(backing.gameObject, bpi));
+        .subscribe(backing.gameObject, onPlacementZoneHeldChanged));
     }
 
     void handleValidActions(BlockInteractionData suggestedAction,
@@ -268,7 +268,7 @@ public sealed class MinecraftPlayUI : StandardPlayUI {
 
     public void Dispose() => tracker.Dispose();
 
-    void bph(Vector2 holdPosition) {
+    void onPlacementZoneHeld(Vector2 holdPosition) {
       foreach (var lastStartedAction in lastStartedInteractionOpt) {
         var indicatorInstance = lastStartedAction.data.indicatorInstance;
         indicatorInstance.transform.position = blockGridManager.gridToWorldPos(lastStartedAction.data.target);
@@ -283,7 +283,7 @@ public sealed class MinecraftPlayUI : StandardPlayUI {
       }
     }
 
-    void bpi(Option<Vector2> isHeld) {
+    void onPlacementZoneHeldChanged(Option<Vector2> isHeld) {
       var holdValueNotEmpty = isHeld.isSome;
       if (holdValueNotEmpty) {
         foreach (var heldPosition in isHeld) {
