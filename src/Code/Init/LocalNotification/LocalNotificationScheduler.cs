@@ -18,7 +18,6 @@ namespace Assets.Code.Init.LocalNotification {
   /// Utility class for scheduling local notifications around rewards.
   /// </summary>
   public static class LocalNotificationScheduler {
-    private const int WORLDS_UNLOCKED_EVERY_N_DAYS = 7;
     // this is the time when we want to notify our users at the earliest
     private const int START_HOUR_WORLD_UNLOCK = 9;
     private const int START_HOUR_DAILY_REWARD = 18;
