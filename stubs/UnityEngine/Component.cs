@@ -13,7 +13,6 @@ namespace UnityEngine {
     public bool CompareTag(string tag) => gameObject.tag == tag;
     public Component GetComponent(Type t) => gameObject.GetComponent(t);
     public T GetComponent<T>() => gameObject.GetComponent<T>();
-    public bool TryGetComponent<T>(out T component) => gameObject.TryGetComponent(out component);
     public Component[] GetComponents(Type t) => gameObject.GetComponents(t);
     public T[] GetComponents<T>() => gameObject.GetComponents<T>();
     public void GetComponents<T>(List<T> results) => gameObject.GetComponents(results);

@@ -18,8 +18,6 @@ namespace UnityEngine {
     public float value { get => m_Value; set => m_Value = value; }
   }
 
-  public enum WrapMode { Once = 1, Loop = 2, PingPong = 4, Default = 0, ClampForever = 8, Clamp = 1 }
-
   [Serializable] public class AnimationCurve {
     [SerializeField] Keyframe[] m_Curve;
     /// <summary>An empty curve (no keys; it evaluates to 0), as a scene holds one nobody edited.</summary>
@@ -53,7 +51,6 @@ namespace UnityEngine {
     [SerializeField] GradientColorKey[] m_ColorKeys = { new GradientColorKey(Color.white, 0), new GradientColorKey(Color.white, 1) };
     [SerializeField] GradientAlphaKey[] m_AlphaKeys = { new GradientAlphaKey(1, 0), new GradientAlphaKey(1, 1) };
     public GradientColorKey[] colorKeys { get => m_ColorKeys.ToArray(); set => m_ColorKeys = value.OrderBy(k => k.time).ToArray(); }
-    public GradientAlphaKey[] alphaKeys { get => m_AlphaKeys.ToArray(); set => m_AlphaKeys = value.OrderBy(k => k.time).ToArray(); }
     static T at<T>(IList<(float t, T v)> keys, float t, Func<T, T, float, T> lerp) {
       if (t <= keys[0].t) return keys[0].v;
       for (int i = 1; i < keys.Count; i++)

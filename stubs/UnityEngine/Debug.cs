@@ -26,7 +26,6 @@ namespace UnityEngine {
     public static bool isPlaying => true;
     public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
     public static string dataPath => Path.Combine(AppContext.BaseDirectory, "Data");
-    public static string persistentDataPath { get; set; } = Path.Combine(Path.GetTempPath(), "player-persistent");
     public static string version { get; set; } = "1.0";
     /// <summary>URLs the game asked to open, in order (nothing opens here).</summary>
     public static readonly List<string> openedUrls = new List<string>();

@@ -29,13 +29,11 @@ namespace UnityEngine.EventSystems {
     public GameObject pointerDrag { get; set; }
     public bool eligibleForClick { get; set; }
     public bool dragging { get; set; }
-    public int pointerId { get; set; }
     public Vector2 position { get; set; }
     public Vector2 delta { get; set; }
     public Vector2 pressPosition { get; set; }
     public Vector2 scrollDelta { get; set; }
     public InputButton button { get; set; }
-    public Camera enterEventCamera => camera;
     public Camera pressEventCamera => camera;
   }
 

@@ -38,7 +38,6 @@ namespace UnityEngine {
     public Component GetComponent(Type t) => components.FirstOrDefault(c => t.IsInstanceOfType(c) && c);
     public T GetComponent<T>() => (T)(object)GetComponent(typeof(T));
     public Component GetComponent(string type) => components.FirstOrDefault(c => c.GetType().Name == type);
-    public bool TryGetComponent<T>(out T component) { component = GetComponent<T>(); return component != null; }
     public Component[] GetComponents(Type t) => components.Where(c => t.IsInstanceOfType(c) && c).ToArray();
     public T[] GetComponents<T>() => GetComponents(typeof(T)).Cast<T>().ToArray();
     public void GetComponents<T>(List<T> results) { results.Clear(); results.AddRange(GetComponents<T>()); }

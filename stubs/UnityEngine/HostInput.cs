@@ -42,7 +42,6 @@ namespace UnityEngine {
       Input.mousePosition = new Vector3(position.x, position.y, 0);
       setKey(KeyCode.Mouse0, down);
     }
-    public static void setAcceleration(Vector3 acceleration) => Input.acceleration = acceleration;
 
     // --- UI pointer, as a touch on the object (its screen point is the centre of the object) ---
     static Camera eventCamera(GameObject go) {
@@ -140,7 +139,6 @@ namespace UnityEngine {
     }
     /// <summary>`a` and `b` (their first Collider2D) start touching: OnCollisionEnter2D on both, each with a Collision2D about the other.</summary>
     public static void collide(GameObject a, GameObject b) => collisionEvent(a, b, "OnCollisionEnter2D", true);
-    public static void collisionStay(GameObject a, GameObject b) => collisionEvent(a, b, "OnCollisionStay2D", null);
     public static void collisionExit(GameObject a, GameObject b) => collisionEvent(a, b, "OnCollisionExit2D", false);
     static void triggerEvent(GameObject obj, GameObject other, string message, bool? touching) {
       if (!pair(obj, other, out var ca, out var cb)) return;

@@ -79,7 +79,6 @@ namespace UnityEngine {
     public Vector3 InverseTransformPoint(Vector3 p) => worldToLocalMatrix.MultiplyPoint3x4(p);
     public Vector3 InverseTransformPoint(float x, float y, float z) => InverseTransformPoint(new Vector3(x, y, z));
     public Vector3 TransformDirection(Vector3 d) => rotation * d;
-    public Vector3 InverseTransformDirection(Vector3 d) => Quaternion.Inverse(rotation) * d;
 
     public void Translate(Vector3 t, Space relativeTo = Space.Self) {
       if (relativeTo == Space.World) position += t; else position += TransformDirection(t);
