@@ -31,7 +31,7 @@ namespace DG.Tweening {
       tween?.Kill();
       tween = null;
       var tr = target is Transform x ? x : transform;
-      var color = target ?? (Component) GetComponent<Graphic>() ?? GetComponent<SpriteRenderer>();
+      var tinted = target ?? (Component) GetComponent<Graphic>() ?? GetComponent<SpriteRenderer>();
       switch (animationType) {
         case DOTweenAnimationType.Move: tween = tr.DOMove(endValueV3, duration); break;
         case DOTweenAnimationType.LocalMove: tween = tr.DOLocalMove(endValueV3, duration); break;
@@ -41,8 +41,8 @@ namespace DG.Tweening {
         case DOTweenAnimationType.ShakeRotation: tween = tr.DOShakeRotation(duration, endValueFloat); break;
         case DOTweenAnimationType.Color:
         case DOTweenAnimationType.Fade:
-          if (color is Graphic g) tween = animationType == DOTweenAnimationType.Fade ? g.DOFade(endValueFloat, duration) : g.DOColor(endValueColor, duration);
-          else if (color is SpriteRenderer s) tween = animationType == DOTweenAnimationType.Fade
+          if (tinted is Graphic g) tween = animationType == DOTweenAnimationType.Fade ? g.DOFade(endValueFloat, duration) : g.DOColor(endValueColor, duration);
+          else if (tinted is SpriteRenderer s) tween = animationType == DOTweenAnimationType.Fade
             ? ShortcutExtensions.fade(s, () => s.color, c => s.color = c, endValueFloat, duration)
             : ShortcutExtensions.color(s, () => s.color, c => s.color = c, endValueColor, duration);
           break;

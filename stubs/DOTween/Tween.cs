@@ -46,18 +46,18 @@ namespace DG.Tweening {
       if (!startupDone) startup();
       if (!started && callbacks) { started = true; onStart?.Invoke(); }
       to = Math.Max(0, Math.Min(to, total));
-      int loop = 0, target = 0;
+      int loop = 0, targetLoop = 0;
       if (duration > 0) {
         var last = loops < 0 ? int.MaxValue : Math.Max(loops - 1, 0);
         loop = (int) Math.Min(full / duration, last);
-        target = (int) Math.Min(to / duration, last);
+        targetLoop = (int) Math.Min(to / duration, last);
       }
-      while (loop < target) {
+      while (loop < targetLoop) {
         apply(duration, loop, callbacks);
         loop++;
         if (loopType != LoopType.Yoyo) apply(0, loop, false);
       }
-      while (loop > target) {
+      while (loop > targetLoop) {
         apply(0, loop, callbacks);
         loop--;
         if (loopType != LoopType.Yoyo) apply(duration, loop, false);

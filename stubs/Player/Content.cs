@@ -38,10 +38,12 @@ namespace Player {
       if (data is DataForGameTypeAdvanced) advanced(data);
       race(data);
       level(data);
-      if (data is DataForGameTypeFKR fkr) MiniGames.add(fkr);
-      if (data is DataForGameTypeFKR f) customization(f);
-      if (data is DataForGameTypeFKR l) lottery(l);
-      if (data is DataForGameTypeFKR c) coinPacks(c);
+      if (data is DataForGameTypeFKR fkr) {
+        MiniGames.add(fkr);
+        customization(fkr);
+        lottery(fkr);
+        coinPacks(fkr);
+      }
       return data;
     }
 

@@ -80,17 +80,17 @@ namespace UnityEngine {
     }
 
     static readonly Dictionary<Type, FieldInfo[]> fieldCache = new Dictionary<Type, FieldInfo[]>();
-    static bool engineType(Type t) => t.Namespace != null && t.Namespace.StartsWith("UnityEngine") && t.Assembly == typeof(Host).Assembly;
-    static bool baseType(Type t) =>
+    static bool isEngineType(Type t) => t.Namespace != null && t.Namespace.StartsWith("UnityEngine") && t.Assembly == typeof(Host).Assembly;
+    static bool isEngineBaseType(Type t) =>
       t == typeof(Object) || t == typeof(Component) || t == typeof(Behaviour) || t == typeof(MonoBehaviour) || t == typeof(ScriptableObject) || t == typeof(Transform);
     /// <summary>Serialized fields: public or [SerializeField] (every field of the engine's own types), not static, const, readonly, [NonSerialized] or delegates.</summary>
     static FieldInfo[] serializedFields(Type type) {
       if (fieldCache.TryGetValue(type, out var r)) return r;
       var res = new List<FieldInfo>();
-      for (var t = type; t != null && t != typeof(object) && !baseType(t); t = t.BaseType)
+      for (var t = type; t != null && t != typeof(object) && !isEngineBaseType(t); t = t.BaseType)
         foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
           if (!f.IsInitOnly && !f.IsNotSerialized && !typeof(Delegate).IsAssignableFrom(f.FieldType)
-            && (f.IsPublic || f.IsDefined(typeof(SerializeField)) || engineType(t)) && serializable(f.FieldType, true))
+            && (f.IsPublic || f.IsDefined(typeof(SerializeField)) || isEngineType(t)) && serializable(f.FieldType, true))
             res.Add(f);
       return fieldCache[type] = res.ToArray();
     }
@@ -98,7 +98,7 @@ namespace UnityEngine {
       if (t.IsPrimitive || t.IsEnum || t == typeof(string) || typeof(Object).IsAssignableFrom(t)) return true;
       if (allowCollections && t.IsArray && t.GetArrayRank() == 1) return serializable(t.GetElementType(), false);
       if (allowCollections && t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return serializable(t.GetGenericArguments()[0], false);
-      return (t.IsValueType || t.IsClass && !typeof(Delegate).IsAssignableFrom(t)) && (engineType(t) && t.IsValueType
+      return (t.IsValueType || t.IsClass && !typeof(Delegate).IsAssignableFrom(t)) && (isEngineType(t) && t.IsValueType
         || t.IsDefined(typeof(SerializableAttribute), false) && t.Assembly != typeof(object).Assembly && !(t.Namespace ?? "").StartsWith("System"));
     }
     static void copyFields(object src, object dst, Dictionary<object, object> map, int depth) {
@@ -131,7 +131,7 @@ namespace UnityEngine {
         return r;
       }
       if (t.IsValueType) {
-        if (engineType(t)) return v;
+        if (isEngineType(t)) return v;
         var boxed = RuntimeHelpers.GetUninitializedObject(t);
         copyFields(v, boxed, map, depth + 1);
         return boxed;
