@@ -49,11 +49,11 @@ public class BlockTests : LevelTest {
     foreach (var name in new[] { "agree", "confirm", "start" }) Assert.True(run.click(name), $"{name} on {run.openScreen}");
     Physics2D.gravity = Vector2.zero;
     foreach (var rb in Object.FindObjectsOfType<Rigidbody2D>()) rb.velocity = Vector2.zero;
-    var car = PlayScreen.carInstance.__unsafeGetValue.body.transform.position;
+    var carPosition = PlayScreen.carInstance.__unsafeGetValue.body.transform.position;
     var g = new Gradient { colorKeys = new[] { new GradientColorKey(Color.white, 0), new GradientColorKey(Color.black, 1) } };
     var sprites = new[] { 0f, 5, 20, 40 }.Select(dx => {
       var go = new GameObject("block");
-      go.transform.position = car + new Vector3(dx, 0);
+      go.transform.position = carPosition + new Vector3(dx, 0);
       var sr = go.AddComponent<SpriteRenderer>();
       sr.color = Color.red;
       var l = add(go, "Assets.Code.Blocks.BlockLight");

@@ -39,7 +39,7 @@ public class ExtrasTests {
       PlayerPrefs.SetInt("game-free-boxes", freeBoxes);
     }, "collect");
     Assert.Equal(1, cars());
-    Assert.Equal(opens, (bool) active("lotteryButton(Clone)").transform.Find("colorBox").gameObject.activeSelf);
+    Assert.Equal(opens, active("lotteryButton(Clone)").transform.Find("colorBox").gameObject.activeSelf);
     // The box flies from the button to its place, even when the child closes the offer at once and taps again.
     Assert.True(Host.click(active("lotteryButton(Clone)")));
     Host.step(20);

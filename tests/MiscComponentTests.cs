@@ -7,7 +7,7 @@ using UnityEngine;
 using UnityEngine.Events;
 using Xunit;
 
-/// <summary>Small helpers of the first commit: rotate, reparent, shader and camera settings, touch signals, random spin.</summary>
+/// <summary>Small helpers: rotate, reparent, shader and camera settings, touch signals, random spin.</summary>
 public class MiscComponentTests : LevelTest {
   [Fact]
   public void changeRotationTurnsTheObjectToItsAnglesInTheWorld() {

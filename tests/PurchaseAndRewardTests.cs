@@ -7,8 +7,8 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Parts of the game's own jobs joined to the rest: world select's lock marks and buy-all, the daily reward's report, the subscription plans.
-public class JoinTests {
+// World select's lock marks and buy-all, the daily reward's report, the subscription plans.
+public class PurchaseAndRewardTests {
   static GameObject active(string name) => Host.allObjects().LastOrDefault(g => g.activeInHierarchy && g.name == name);
   static void tap(GameObject go) { Assert.True(Host.click(go)); Host.step(120); }
 
