@@ -606,7 +606,7 @@ namespace Assets.Code.Screens {
 
           var playUI = world.playUIPrefab.clone(parent: backing.backing.playUIParent);
           playUIInit = initializePlayUI(
-            playUI, world.tricksGraphicStyleOpt, moveGUIUp, levelId, healthOpt: car.healthOpt.map(a => a.currentHealth.asVal()), backing.pausePanelPrefab.prefab.clone(parent: ((Component)playUI).transform)
+            playUI, world.tricksGraphicStyleOpt, moveGUIUp, levelId, healthOpt: car.healthOpt.map(a => a.currentHealth.asVal()), backing.pausePanelPrefab.prefab.clone(parent: playUI.transform)
           );
 
           {
@@ -977,7 +977,7 @@ namespace Assets.Code.Screens {
             // point over one second at the initial zoom, and time stops. The player's answer then
             // revives or loses, and time resumes either way.
             car.body.gameObject.SetActive(false);
-            setChase((Vector3) revivalPosition, duration: 1f /* Duration of the animation.*/,
+            setChase((Vector3) revivalPosition, duration: REVIVE_CAMERA_TWEEN_DURATION,
               zoom: world.initialCameraZoom);
 
             stopTimeRevive.active = true;

@@ -395,7 +395,7 @@ namespace Assets.Code.Screens.Forwarded {
                     }
                 }
                 catch (System.Exception ex) {
-                    // This shouldn't happen ever (FTL-88 - NRE from here), but we want to know when it does,
+                    // This shouldn't happen ever, but we want to know when it does,
                     // since the game flow take a soft-lock otherwise
                     Log.d.error(
                         $"Error when activating/deactivating particles {nameof(winningsBox)} {(winningsBox == null)}" +
