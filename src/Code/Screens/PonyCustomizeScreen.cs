@@ -303,10 +303,10 @@ namespace Assets.Code.Screens {
 
           // go through each tab and set a random item per category
           foreach (var tabItemGroup in allTabItems) {
-            var randomTemp = tabItemGroup.Where(item => unlockables.isUnlocked(new PonyItemData(item))).ToArray() // convert to array, not to be immutable
+            var randomUnlockedItem = tabItemGroup.Where(item => unlockables.isUnlocked(new PonyItemData(item))).ToArray() // convert to array, not to be immutable
               .random();
 
-            foreach (var item in randomTemp)
+            foreach (var item in randomUnlockedItem)
               addOrRemoveItem(item);
           }
           

@@ -230,9 +230,9 @@ namespace Assets.Code.Screens {
           }
           // The clone is placed under the same parent as the start screen, at the same sibling
           // index as the additional screens.
-          var prefab = extract(world).clone(parent: backing.start.transform.parent);
-          prefab.gameObject.transform.SetSiblingIndex(1);
-          currentScreen = create(prefab, world);
+          var screenInstance = extract(world).clone(parent: backing.start.transform.parent);
+          screenInstance.gameObject.transform.SetSiblingIndex(1);
+          currentScreen = create(screenInstance, world);
           // The true argument also collects inactive children, so elements under disabled objects
           // receive the world too.
           var elements =

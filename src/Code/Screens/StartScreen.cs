@@ -82,7 +82,7 @@ namespace Assets.Code.Screens
 
                     var toInstantiate = ImmutableList.CreateBuilder<GamePlaceBinding.Init>();
                     var gridCfg = tlpXPromoCfg.apps.Where(a => !a.isInstalled).ToImmutableArray();
-                    var imState = RxVal.cached(false);
+                    var showInstallBadge = RxVal.cached(false);
 
                     for (int i = 0; i < backing.promoGamePlaces.Count && i < gridCfg.Length; i++)
                     {
@@ -95,7 +95,7 @@ namespace Assets.Code.Screens
                         foreach (var url in buttonSettings.gridButtonSettings.trackingIconView)
                             new WWW(url).forSideEffects();
 
-                        var gamePlace = LORVARELMoreGamesScreen.InitBase.prepareButton(sharedCfg, buttonSettings, gamePlaceBinding, imState);
+                        var gamePlace = LORVARELMoreGamesScreen.InitBase.prepareButton(sharedCfg, buttonSettings, gamePlaceBinding, showInstallBadge);
 
                         gamePlace.onClick.subscribe(gameObject: backing.gameObject, onNext: _ =>
                             eventStream.push(new ScreenEventMoreGamesClicked(fromScreen: this, new ScreenEventMoreGamesClicked.XPromoGameData(buttonSettings, gamePlace.gameLogo.textureFtr)))

@@ -44,10 +44,10 @@ public class BuyBoxScreen : ScreenBehaviour {
       promise.complete(true);
     });
     
-    var buyButtonData = new ModalDialog.ButtonData(
+    var closeButtonData = new ModalDialog.ButtonData(
       new ModalDialog.ButtonCommonData("Close", ModalDialog.ButtonColor.GREEN),
       action: closeAction);
-    var buttons = F.thiz<ModalDialog.ButtonData, ModalDialog.ButtonData>(buyButtonData);
+    var buttons = F.thiz<ModalDialog.ButtonData, ModalDialog.ButtonData>(closeButtonData);
 
     ModalDialog.run("Not enough coins.", buttons, dialogFactory.pool, closeAction);
 

@@ -406,9 +406,9 @@ namespace Assets.Code.Screens.Forwarded {
         carousel.AdjacentToSelectedPageItemsScale = config.carSelectCfg.adjacentToSelectedPageItemsScale;
         carousel.disableDistantElements = F.some(1300f);
         carousel.wrapCarouselAround = config.carSelectCfg.wrapCarouselAround;
-        var uniqueId = carUniqueIdToIndex(lastUniqueId.value);
+        var lastCarIndexOpt = carUniqueIdToIndex(lastUniqueId.value);
 
-        var index = uniqueId.getOrElse(carUnlocksData.currentUnlockableCar.isSome ? cars.Length - 1 : 0);
+        var index = lastCarIndexOpt.getOrElse(carUnlocksData.currentUnlockableCar.isSome ? cars.Length - 1 : 0);
         var page = indexToPage(index);
 
         foreach (var car in cars) {

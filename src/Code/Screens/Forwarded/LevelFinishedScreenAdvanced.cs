@@ -115,10 +115,10 @@ namespace Assets.Code.Screens.Forwarded {
 
       public static string timeFormat(float floatTime, bool milliseconds)
       {
-        int hundreds = Mathf.RoundToInt(floatTime*10);
+        int tenths = Mathf.RoundToInt(floatTime*10);
         // insert the tenths part into the time string
-        string hundrethsText = milliseconds ? String.Format(".{0:D1}", hundreds%10) : "";
-        return String.Format("{0}:{1:D2}{2}", hundreds / (10*60), (hundreds/10)%60, hundrethsText);
+        string tenthsText = milliseconds ? String.Format(".{0:D1}", tenths%10) : "";
+        return String.Format("{0}:{1:D2}{2}", tenths / (10*60), (tenths/10)%60, tenthsText);
       }
 
       void doStarStuff(AdvancedLevelResult.StarState starState, StarWithParticlesBinding go) {

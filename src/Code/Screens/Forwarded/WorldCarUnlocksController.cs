@@ -105,10 +105,10 @@ namespace Assets.Code.Screens.Forwarded {
         .backing.playUnlockAnimation()
         .PrependCallback(() => _isUnlockAnimating.value = true)
         .AppendCallback(() => {
-          foreach (var carOpt in currentUnlockableCar) {
-            carOpt.unlockPermanently();
+          foreach (var car in currentUnlockableCar) {
+            car.unlockPermanently();
             controller.carUnlocked();
-            onNewCarUnlocked(carOpt);
+            onNewCarUnlocked(car);
             _isUnlockAnimating.value = false;
           }
         });

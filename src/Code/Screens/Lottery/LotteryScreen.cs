@@ -85,7 +85,7 @@ namespace Assets.Code.Screens.Lottery {
           var lotteryBoxBinding = boxes[b];
           // Copies b because a for-loop variable is shared by every iteration, so each closure
           // needs its own index.
-          var carToUnlock = b;
+          var boxIndex = b;
           lotteryBoxBinding.gameObject.uiClick().subscribe(backing.gameObject, _ => {
             if (lotteryBoxBinding.opened) return;
             // Only the first click of a round charges and unlocks. Later clicks during the wave
@@ -94,25 +94,25 @@ namespace Assets.Code.Screens.Lottery {
               // A free box is used before coins.
               if (gameFreeBoxesModel.isFreeBoxAvailable) gameFreeBoxesModel.boxes--;
               else gameCoins.coins -= lotteryCfg.boxPrice;
-              randomCars[carToUnlock].unlockPermanently();
+              randomCars[boxIndex].unlockPermanently();
               gameCoinsView.setActive(true);
-              openBox(lotteryBoxBinding, randomCars[carToUnlock], true);
+              openBox(lotteryBoxBinding, randomCars[boxIndex], true);
               boxesOpened = true;
               ASync.WithDelay(1.5f, openInWave);
             }
             else {
-              openBox(lotteryBoxBinding, randomCars[carToUnlock]);
+              openBox(lotteryBoxBinding, randomCars[boxIndex]);
             }
           });
           // Buys a revealed skin for additionalCarPrice while it is still locked; otherwise asks
           // for more coins.
           lotteryBoxBinding.carButton.gameObject.uiClick().subscribe(backing.gameObject, _ => {
-            if (randomCars[carToUnlock].isUnlocked.value) return;
+            if (randomCars[boxIndex].isUnlocked.value) return;
             if (gameCoins.coins >= lotteryCfg.additionalCarPrice) {
               lotteryBoxBinding.openingFlashBang.gameObject.SetActive(true);
               lotteryBoxBinding.openingFlashBang.Play();
               gameCoins.coins -= lotteryCfg.additionalCarPrice;
-              randomCars[carToUnlock].unlockPermanently();
+              randomCars[boxIndex].unlockPermanently();
             }
             else
               eventStream.push(ScreenEventNeedMoreCoins.instance);

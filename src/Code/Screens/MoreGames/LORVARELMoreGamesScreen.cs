@@ -148,9 +148,9 @@ namespace Assets.Code.Screens.MoreGames {
       /// </summary>
       bool closeSelectedGamePopup() {
         var isClosed = selectedGamePopup.isSome;
-        foreach (var popupSettings in selectedGamePopup) {
-          isClosed = popupSettings.backBehavior == BackButtonBehavior.CLOSE_POP_UP;
-          popupSettings.Dispose();
+        foreach (var popup in selectedGamePopup) {
+          isClosed = popup.backBehavior == BackButtonBehavior.CLOSE_POP_UP;
+          popup.Dispose();
           selectedGamePopup = selectedGamePopup.none;
         }
         return isClosed;

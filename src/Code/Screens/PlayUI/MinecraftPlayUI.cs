@@ -72,7 +72,7 @@ public sealed class MinecraftPlayUI : StandardPlayUI {
       BlockInteraction lastStartedAction) {
       // If the interaction type changes from mining to placing or vice versa, cancel
       // the interaction
-      var currentlyInHoldingAction = lastStartedAction.completion.value.fold(false, c => c == BlockInteractionState.Completed);
+      var lastActionCompleted = lastStartedAction.completion.value.fold(false, c => c == BlockInteractionState.Completed);
       if (suggestedAction.actionType != lastStartedAction.data.actionType) {
         lastStartedAction.tryComplete(BlockInteractionState.Invalid);
         lastStartedInteractionOpt = Option<BlockInteraction>.None;
@@ -83,7 +83,7 @@ public sealed class MinecraftPlayUI : StandardPlayUI {
       }
       else {
         var actionType = lastStartedAction.data.actionType;
-        if (currentlyInHoldingAction) {
+        if (lastActionCompleted) {
           var mining = actionType == BlockInteractionType.Mining;
           var suggestedIsMining = suggestedAction.actionType == BlockInteractionType.Mining;
           // if the suggested action is mining, then it means the block has been broken and should be set instantly

@@ -83,7 +83,7 @@ namespace Assets.Code.Screens.PlayUI {
         var isInvulnerable = RxRef.a(false);
         var initialCarParams = new CarSpeedParameters(skateboardCar);
 
-        var goButton = new PlayUIButton(backing
+        var invulnerabilityButton = new PlayUIButton(backing
           , new[] {backing.invulnerabilityButton.gameObject}
           , new[] {playerActions.y}
           , null
@@ -91,7 +91,7 @@ namespace Assets.Code.Screens.PlayUI {
         );
 
         actionsActive.subscribe(backing.gameObject, isActive => backing.invulnerabilityContainer.SetActive(isActive));
-        goButton.onClick.subscribe(backing.gameObject, _ => {
+        invulnerabilityButton.onClick.subscribe(backing.gameObject, _ => {
           if (isInvulnerable.value) return;
           
           collectiblesCount.value = 0; 
@@ -147,14 +147,14 @@ namespace Assets.Code.Screens.PlayUI {
         ).forSideEffects();
 
         // Jump button
-        var buttonStruct = new PlayUIButton(backing
+        var jumpButton = new PlayUIButton(backing
           , new[] {backing.jumpButton.gameObject}
           , new[] {playerActions.x, playerActions.zeroKey}
           , null
           , () => actionsActive.value
         );
 
-        buttonStruct.onDown.subscribe(backing.gameObject, _ => {
+        jumpButton.onDown.subscribe(backing.gameObject, _ => {
           if (animsInit.animState.value == SkateboardAnimState.KnockedDown) return;
           if (car.wheelsInAir) return;
           if (currentJumpCooldown <= 0)

@@ -27,32 +27,32 @@ namespace Assets.Code.Screens.ScreenElements {
 
     public void init(Models.WorldModel world) {
       base.init(world);
-      var leftTofill = 0;
+      var slotsLeftOnPage = 0;
       GameObject currentGrid = null;
       carousel.editElements(ls => {
         foreach (var o in ls) Destroy(o.gameObject);
         ls.Clear();
 
-        LevelButton newButtonI() => Object.Instantiate(button, currentGrid?.transform);
+        LevelButton instantiateLevelButton() => Object.Instantiate(button, currentGrid?.transform);
 
-        void fillL(Models.LevelId lvl) {
-          if (leftTofill == 0) {
+        void addLevelButton(Models.LevelId lvl) {
+          if (slotsLeftOnPage == 0) {
             currentGrid = Object.Instantiate(grid);
             ls.Add(new CarouselGameObject(currentGrid));
-            leftTofill = levelsPerScreen;
+            slotsLeftOnPage = levelsPerScreen;
           }
 
-          var newButton = newButtonI();
+          var newButton = instantiateLevelButton();
           newButton.setWorld(world, lvl);
           buttons.Add(newButton);
           newButton.gameObject.SetActive(true);
           newButton.onClick.subscribe(newButton.gameObject, _levelButtonClick.push);
-          leftTofill--;
+          slotsLeftOnPage--;
         }
 
         var worldLastLevel = Models.WorldsModel.instance[world.id].lastLevel;
-        foreach (var i in 0.until(worldLastLevel.value + 1)) fillL(new Models.LevelId(i));
-        fillL(Models.LevelId.worldEnd);
+        foreach (var i in 0.until(worldLastLevel.value + 1)) addLevelButton(new Models.LevelId(i));
+        addLevelButton(Models.LevelId.worldEnd);
         const int worldEndScreens = 3;
         foreach (var i in 0.until(worldEndScreens)) {
           var filler = new GameObject("Filler");

@@ -35,8 +35,8 @@ namespace Assets.Code.Screens.play {
         var sickCarAudioData = world.sickCarAudioData;
         foreach (var sickData in sickCarAudioData) {
           var carIsSick = car.materialChanged;
-          var stateShouldBeSick = state.carWasSick;
-          if (stateShouldBeSick != carIsSick) {
+          var stateCarWasSick = state.carWasSick;
+          if (stateCarWasSick != carIsSick) {
             state = state.nextState(carIsSick, playerCar.carAudioPlayer, sickData);
           }
         }

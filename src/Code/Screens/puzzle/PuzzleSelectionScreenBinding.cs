@@ -92,11 +92,11 @@ namespace Assets.Code.Screens.puzzle {
         loading.startedLoading(false);
         scene.puzzleSolve.sceneRef.load(UnityEngine.SceneManagement.LoadSceneMode.Additive)
           .onComplete(binding => {
-            var bmd = new PuzzleSolveScreenBinding.Init(binding, scene.puzzles, scene.puzzleSolve.sceneRef);
-            eventStream.push(new ScreenEventChangeToScreen(bmd));
+            var puzzleSolveScreen = new PuzzleSolveScreenBinding.Init(binding, scene.puzzles, scene.puzzleSolve.sceneRef);
+            eventStream.push(new ScreenEventChangeToScreen(puzzleSolveScreen));
             loading.finishedLoading();
             setupButtonFn(
-              bmd.nextButton, true, this.analyticsScreenName(),
+              puzzleSolveScreen.nextButton, true, this.analyticsScreenName(),
               () => {
                 eventStream.push(ScreenEventBackClicked.default_);
                 var nextIdx = MathUtils.modPositive(idx + 1, backing._puzzleButtons.Length);
