@@ -64,6 +64,8 @@ namespace com.beltelor.LORVARELLib.Utilities {
     public readonly float multiplier;
     bool _active;
 
+    // A new start, as a new process, begins with none active.
+    static TimeScaleMultiplier() { Host.onReset += actives.Clear; }
     TimeScaleMultiplier(float multiplier) { this.multiplier = multiplier; }
     public static TimeScaleMultiplier a(float multiplier, bool active = true) =>
       new TimeScaleMultiplier(multiplier) { active = active };
