@@ -11,7 +11,7 @@ namespace Code.Blocks {
 
     public void setOrderInLayer() {
       foreach (var spriteRenderer in sprites) {
-        spriteRenderer.sortingOrder =(int)getRow() * 1000  +(int) getCollumn()  * 2 + (placement ? 1 : 0);
+        spriteRenderer.sortingOrder = getRow() * 1000 + getCollumn() * 2 + (placement ? 1 : 0);
       }
     }
 

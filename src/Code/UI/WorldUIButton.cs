@@ -79,7 +79,7 @@ namespace Assets.Code.UI {
         };
 
         (onlyTouch ? playUIButton.onClick : playUIButton.onDown)
-          .subscribe(gameObject, _ => buttonAction(), "Start", "Assets/Code/UI/WorldUIButton.cs", 56);
+          .subscribe(gameObject, _ => buttonAction());
         initialized = true;
       });
     }

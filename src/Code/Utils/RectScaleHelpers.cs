@@ -35,20 +35,18 @@ namespace Assets.Code.Utils {
       // axis — specific directional vector (up, left, etc...)
       // parentValue — parent rectangle border value (height, width, etc...)
       // itemValue — children rectangle border value (height, width, etc...)
-      Vector2 Extracted(Vector2 axis, float parentValue, float itemValue) {
-        var offset = axis * (parentValue / 2 - itemValue / 2 * scaleFactor);
-        return offset;
-      }
+      Vector2 edgeOffset(Vector2 axis, float parentValue, float itemValue) =>
+        axis * (parentValue / 2 - itemValue / 2 * scaleFactor);
 
       switch (alignment) {
         case Alignment.Bottom:
-          return Extracted(Vector2.down, parentRect.height, itemCalculatedRect.height);
+          return edgeOffset(Vector2.down, parentRect.height, itemCalculatedRect.height);
         case Alignment.Top:
-          return Extracted(Vector2.up, parentRect.height, itemCalculatedRect.height);
+          return edgeOffset(Vector2.up, parentRect.height, itemCalculatedRect.height);
         case Alignment.Left:
-          return Extracted(Vector2.left, parentRect.width, itemCalculatedRect.width);
+          return edgeOffset(Vector2.left, parentRect.width, itemCalculatedRect.width);
         case Alignment.Right:
-          return Extracted(Vector2.right, parentRect.width, itemCalculatedRect.width);
+          return edgeOffset(Vector2.right, parentRect.width, itemCalculatedRect.width);
         case Alignment.Center:
           return Vector2.zero;
         default:
