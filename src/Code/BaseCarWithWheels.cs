@@ -187,14 +187,14 @@ namespace Assets.Code {
 
 				// These flags are true when that wheel touched something within the last three
 				// frames.
-				bool backWheelInAir = framesSinceWheelLeftCollision <= 3;
-				bool frontWheelInAir = framesSinceWheelRightCollision <= 3;
+				bool backWheelTouching = framesSinceWheelLeftCollision <= 3;
+				bool frontWheelTouching = framesSinceWheelRightCollision <= 3;
 
 				WheelieState crntWheelieState = WheelieState.NONE;
 				// Exactly one wheel must be in contact, and the head must not have hit in the last
 				// frame. wheelieStart is set only when the previous state was NONE.
-				if (backWheelInAir ^ frontWheelInAir && framesSinceHeadCollision > 1) {
-					crntWheelieState = backWheelInAir ? WheelieState.BACK : WheelieState.FRONT;
+				if (backWheelTouching ^ frontWheelTouching && framesSinceHeadCollision > 1) {
+					crntWheelieState = backWheelTouching ? WheelieState.BACK : WheelieState.FRONT;
 					if (previousWheelie == WheelieState.NONE) {
 						wheelieStart = Time.time;
 					}

@@ -104,8 +104,8 @@ namespace Assets.Code.Cars {
       else
         evtAfterFullUpgrade.invoke();
 
-      foreach (var shape in shields) {
-        if (currentProjectileIndex.value == shape.enableFromBulletLevel - 1)
+      foreach (var shield in shields) {
+        if (currentProjectileIndex.value == shield.enableFromBulletLevel - 1)
           upgradeShield();
       }
       setActiveShields();
@@ -161,8 +161,8 @@ namespace Assets.Code.Cars {
       if (binding.particles) binding.particles.Play(withChildren: true);
 
       var tr = binding.shotPosition;
-      var carPosition = tr.right;
-      car.body.AddForce(-carPosition * binding.pushBackForce, ForceMode2D.Impulse);
+      var shotDirection = tr.right;
+      car.body.AddForce(-shotDirection * binding.pushBackForce, ForceMode2D.Impulse);
 
       var position = (carSpritesShootPosition.isSome ? carSpritesShootPosition.get : tr).position;
       foreach (var t in carSpritesShootPosition)
@@ -172,7 +172,7 @@ namespace Assets.Code.Cars {
       if (binding.inheritCarVelocity) {
         projectileInside.body.velocity = car.body.velocity;
       }
-      projectileInside.body.AddForce(carPosition * binding.fireForce, ForceMode2D.Impulse);
+      projectileInside.body.AddForce(shotDirection * binding.fireForce, ForceMode2D.Impulse);
     }
 
     [Serializable]

@@ -132,7 +132,7 @@ namespace Assets.Code.Daily
       /// Count-up timers started once coin animations finish; onUpdate ticks them each frame and
       /// removes the finished ones.
       /// </summary>
-      readonly List<TimerData> numbers = new List<TimerData>();
+      readonly List<TimerData> countUpTimers = new List<TimerData>();
 
       /// <summary>
       /// Index into days of today's card, set by reinit; currentDay depends on reinit having filled
@@ -212,7 +212,7 @@ namespace Assets.Code.Daily
         for (int i = 0, days_length = days.Count; i < days_length; ++i)
           if (days[i]) Object.Destroy(days[i].gameObject);
         days.Clear();
-        numbers.Clear();
+        countUpTimers.Clear();
 
         backing.transform.localScale = originalTransformScale;
 
@@ -313,7 +313,7 @@ namespace Assets.Code.Daily
                     );
                     // outro runs when this timer raises its done event.
                     timerData.done += outro;
-                    numbers.Add(timerData);
+                    countUpTimers.Add(timerData);
 
                     gameCoinsModel.viewCoins += coinReward.amount;
                   }
@@ -436,7 +436,7 @@ namespace Assets.Code.Daily
       {
         // RemoveAll drops every timer whose update call returns true; the check skips the work
         // when no timers are active.
-        if (numbers.nonEmpty()) numbers.RemoveAll(time => time.update());
+        if (countUpTimers.nonEmpty()) countUpTimers.RemoveAll(timer => timer.update());
       }
 
       /// <summary>

@@ -292,7 +292,7 @@ namespace Assets.Code.Init {
         var geocodingRequired = false;
         var masterGeocoding = deviceGeocoding ||  getCurrentIPGeocoding();
 
-        bool outsideCountry(ImmutableList<string> whitelist) {
+        bool isInListedCountry(ImmutableList<string> whitelist) {
           geocodingRequired = true;
           return masterGeocoding.fold(false, _ => whitelist.Contains(_.countryCode));
         }
@@ -306,7 +306,7 @@ namespace Assets.Code.Init {
             ))
             .Where(buttonSettings => {
               return (subscriberToLorvarelKids() ? !buttonSettings.gridButtonSettings.isAd : !buttonSettings.isInstalled)
-                     && buttonSettings.gridButtonSettings.countryWhitelist.fold(true, outsideCountry)
+                     && buttonSettings.gridButtonSettings.countryWhitelist.fold(true, isInListedCountry)
                      && buttonSettings.gridButtonSettings.appWhitelist.fold(true, whitelist => {
                        return whitelist.Contains(GeneratedBuildInfo.bundleIdentifier);
                      });

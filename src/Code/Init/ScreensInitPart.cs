@@ -408,12 +408,12 @@ namespace Assets.Code.Init {
       settingsButton.gameObject.uiClick().subscribe(settingsButton.gameObject, _ => {
         sc.goToNextScreen(screens.settings.strict);
       });
-      var settingsClick = screens.settings.project(_ => _.noAds);
+      var noAdsButton = screens.settings.project(_ => _.noAds);
       // True only when an IAB instance exists and its billingSupported value resolves to Some;
       // without IAB it is a constant false.
       var isBillingSupportedRx = iabOpt.map(_ => _.billingSupported.toRxVal().map(__ => Option.flatten(__).isSome))
                                        .getOrElse(RxVal.cached(false));
-      settingsClick.onComplete(btn => {
+      noAdsButton.onComplete(btn => {
         // Hidden at once, then shown only while the ads part wants the button, billing is
         // supported and nothing has ever been purchased.
         btn.gameObject.SetActive(false);

@@ -333,10 +333,10 @@ namespace Assets.Code.Init {
       }
       // This is true when at least one car outside the default cars of the selected world is still
       // not unlocked.
-      bool anyCarButDefaultUnlocked = selectedWorld.value.carsSkinModelsWithoutDefaultCars.Any(c => !c.isUnlocked.value);
+      bool anyNonDefaultCarLocked = selectedWorld.value.carsSkinModelsWithoutDefaultCars.Any(c => !c.isUnlocked.value);
       // For example, on a listed screen where every non-default car is unlocked, the button stays
       // hidden.
-      bool showBuyBoxButton = screen.isScreenNameInList(this.screensToShowBuyBoxButton) && anyCarButDefaultUnlocked;
+      bool showBuyBoxButton = screen.isScreenNameInList(this.screensToShowBuyBoxButton) && anyNonDefaultCarLocked;
       // The visibility is computed now but applied to the button through the registry entry for
       // lotteryButton.
       buyBoxButtonRegistry[lotteryButton] = btn => btn.isActive.value = showBuyBoxButton;

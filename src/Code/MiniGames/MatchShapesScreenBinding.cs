@@ -90,10 +90,10 @@ namespace Assets.Code.MiniGames {
 				}
 			}
 
-			private static CarSprites createCarSilhouette(CarSprites car, Transform position, Color silhouetteMainColor, Material silhouetteMaterial) {
+			private static CarSprites createCarSilhouette(CarSprites car, Transform parent, Color silhouetteMainColor, Material silhouetteMaterial) {
 				var instance = Instantiate(
 					car,
-					position,
+					parent,
 					worldPositionStays: false
 				);
 				instance.transform.localPosition = Vector3.zero;

@@ -82,9 +82,9 @@ namespace Assets.Code.MiniGames {
                 
                 // Car visuals are spawned into every card before any click handler exists.
                 foreach (var memoryCardPairWithCar in unflippedCardPairs) memoryCardPairWithCar.instantiate(carMaterialFactory);
-                foreach (var tuple in unflippedCardPairs) {
-                    subscribeClick(tuple.memoryCardPair.firstPart, tuple);
-                    subscribeClick(tuple.memoryCardPair.secondPart, tuple);
+                foreach (var cardPair in unflippedCardPairs) {
+                    subscribeClick(cardPair.memoryCardPair.firstPart, cardPair);
+                    subscribeClick(cardPair.memoryCardPair.secondPart, cardPair);
                 }
             }
 

@@ -31,9 +31,9 @@ namespace Assets.Code.UI {
       }
 
       public void Update() {
-        var arr = calculateAverage();
-        var r = arr >= twitchOverPercentage ? UnityEngine.Random.Range(0, twitchAngleMax) : 0;
-        var z = Mathf.Lerp(zRotationMin, zRotationMax, arr) - r;
+        var averagePercentage = calculateAverage();
+        var twitchAngle = averagePercentage >= twitchOverPercentage ? UnityEngine.Random.Range(0, twitchAngleMax) : 0;
+        var z = Mathf.Lerp(zRotationMin, zRotationMax, averagePercentage) - twitchAngle;
         arrow.localEulerAngles = new Vector3(0, 0, z);
       }
 
