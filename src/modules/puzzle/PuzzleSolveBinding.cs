@@ -162,7 +162,7 @@ namespace Assets.modules.puzzle {
                 slotLocalPos,
                 slotMesh,
                 slotCfg.slotMaterial,
-                0
+                (int) RenderOrder.Slot
               );
               slotObjects.Add(slotCfg.slotsContainer.GetChild(slotCfg.slotsContainer.childCount - 1).gameObject);
               slotObjects.Add(slotMesh);
@@ -260,7 +260,7 @@ namespace Assets.modules.puzzle {
             rect.pivot = Vector2.zero;
             rect.localScale = new Vector2(0.5f, 0.5f);
 
-            puzzlePart.setSortingOrder(2 + i);
+            puzzlePart.setSortingOrder((int) RenderOrder.DraggablePart + i);
           }
           else if (partState.value == PartState.Slotted) {
             rect.SetParent(backing.slottedPartsContainer);
@@ -268,7 +268,7 @@ namespace Assets.modules.puzzle {
               new Vector2(-leftPivot + puzzlePart.coordinate.x * squareEdge, -botPivot + puzzlePart.coordinate.y * squareEdge);
             rect.localScale = Vector3.one;
 
-            puzzlePart.setSortingOrder(1);
+            puzzlePart.setSortingOrder((int) RenderOrder.SlottedPart);
           }
         }
       }
