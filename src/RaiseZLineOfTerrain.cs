@@ -7,15 +7,15 @@ using UnityEngine;
 
 public class RaiseZLineOfTerrain : MonoBehaviour {
   private Level level;
-  private float savedZ;
+  private float savedBottomLineY;
 
   private void Awake() {
     // GameObject.Find only returns active objects; if none is found, the member access throws.
     level = GameObject.Find("Level").gameObject.GetComponent<Level>();
-    savedZ = level.bottomLineY;
+    savedBottomLineY = level.bottomLineY;
   }
 
-  public void raiseZLine(float z) => level.bottomLineY = z;
+  public void raiseZLine(float bottomLineY) => level.bottomLineY = bottomLineY;
 
-  public void ResetZLine() => level.bottomLineY = savedZ;
+  public void ResetZLine() => level.bottomLineY = savedBottomLineY;
 }

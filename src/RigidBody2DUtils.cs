@@ -10,14 +10,14 @@ public class RigidBody2DUtils {
 
     var start = Time.time;
     var end = start + breakingDuration;
-    var absForce = Mathf.Abs(body.velocity.x);
+    var startSpeed = Mathf.Abs(body.velocity.x);
     while (Time.time < end) {
       var progress = Mathf.InverseLerp(end, start, Time.time);
-      var forceToSet = absForce * progress;
-      var currForce = Mathf.Abs(body.velocity.x);
-      if (currForce > forceToSet) {
+      var allowedSpeed = startSpeed * progress;
+      var currentSpeed = Mathf.Abs(body.velocity.x);
+      if (currentSpeed > allowedSpeed) {
         body.velocity = new Vector2(
-          Mathf.Sign(body.velocity.x) * forceToSet, body.velocity.y
+          Mathf.Sign(body.velocity.x) * allowedSpeed, body.velocity.y
         );
       }
       yield return yielder;

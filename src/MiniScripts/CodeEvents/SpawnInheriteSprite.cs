@@ -32,12 +32,12 @@ namespace Assets.MiniScripts.CodeEvents {
 		public override void onEvent() {
 			// Unity's bool test on Transform falls back to the pivot when the field is unassigned
 			// or destroyed.
-			var clone = Object.Instantiate(toSpawn, position? position.position : transform.position , Quaternion.identity) as GameObject;
+			var clone = Object.Instantiate(toSpawn, position? position.position : transform.position , Quaternion.identity);
 			if (inObject) clone.transform.parent = gameObject.transform;
-			foreach (SpriteRenderer icon in _sr) {
+			foreach (SpriteRenderer sourceRenderer in _sr) {
 				SpriteRenderer[] sprites = clone.GetComponentsInChildren<SpriteRenderer>();
 				foreach (SpriteRenderer sprite in sprites) {
-					sprite.sprite = icon.sprite;
+					sprite.sprite = sourceRenderer.sprite;
 				}
 			}
 		}

@@ -36,8 +36,7 @@ namespace Assets.MiniScripts.Util {
 		 ***/
 		public abstract float SetOriginalValue();
 
-		// Colors
-		// macro to tween the color up.
+		// Tweens the value.
 		public void StartTween(float seconds) {
 			getComponent();
 			originalValue = SetOriginalValue();
@@ -45,7 +44,7 @@ namespace Assets.MiniScripts.Util {
 			// if coroutine is set stop it.
 			if (coroutine != null) StopCoroutine(coroutine);
 
-			coroutine = StartCoroutine(ColorTween(
+			coroutine = StartCoroutine(ValueTween(
 				seconds,                    // in seconds
 				SetValue() // tweened value
 			));
@@ -57,7 +56,7 @@ namespace Assets.MiniScripts.Util {
 			// if coroutine is set stop it.
 			if (coroutine != null) StopCoroutine(coroutine);
 
-			coroutine = StartCoroutine(ColorTween(
+			coroutine = StartCoroutine(ValueTween(
 				seconds,                    // in seconds
 				SetValue(), // tweened value
 				true                        // reverse
@@ -75,7 +74,7 @@ namespace Assets.MiniScripts.Util {
 		/**
 		 * Does the tween over time.
 		 ***/
-		private IEnumerator ColorTween(float seconds, float value, bool reverse = false) {
+		private IEnumerator ValueTween(float seconds, float value, bool reverse = false) {
 			// I didnt feel like making a custom coroutine interval struct so I did this
 			foreach (Percentage i in new CoroutineInterval(
 				seconds.seconds(),

@@ -37,13 +37,13 @@ namespace Assets.modules.legal_gates {
     // Completes with the first day of the year of birth the player picks.
     public Future<DateTime> ask() => Future<DateTime>.async(p => {
       gameObject.SetActive(true);
-      var now = DateTime.Now.Year;
-      var year = now;
+      var thisYear = DateTime.Now.Year;
+      var year = thisYear;
       void show() => _yearText.text = year.ToString();
       show();
       var dt = new DisposableTracker();
-      _older.onClick.subscribe(dt, _ => { year = Math.Max(now - _oldestAge, year - 1); show(); });
-      _younger.onClick.subscribe(dt, _ => { year = Math.Min(now, year + 1); show(); });
+      _older.onClick.subscribe(dt, _ => { year = Math.Max(thisYear - _oldestAge, year - 1); show(); });
+      _younger.onClick.subscribe(dt, _ => { year = Math.Min(thisYear, year + 1); show(); });
       _confirm.onClick.subscribe(dt, _ => {
         dt.Dispose();
         gameObject.SetActive(false);
