@@ -88,9 +88,9 @@ namespace Assets.Code.Init.LocalNotification {
     public static DateTime localNotificationRangeStart(
       DateTime rewardAvailableAt, int startHour, int daysToSkip
     ) {
-      var rewardTimestampA = rewardAvailableAt.Date;
-      if (rewardAvailableAt.Hour >= startHour) rewardTimestampA = rewardTimestampA.AddDays(daysToSkip);
-      return rewardTimestampA.AddHours(startHour);
+      var rangeStart = rewardAvailableAt.Date;
+      if (rewardAvailableAt.Hour >= startHour) rangeStart = rangeStart.AddDays(daysToSkip);
+      return rangeStart.AddHours(startHour);
     }
 
 
@@ -134,14 +134,14 @@ namespace Assets.Code.Init.LocalNotification {
     }
 
     private static void scheduleNotificationWithDebug(
-      PrefVal<Option<Duration>> debugPrefValue, DateTime scheduleRewardNotification,
+      PrefVal<Option<Duration>> debugPrefValue, DateTime notifyAt,
       ILocalNotifications notifications, NotificationTexts texts, ILog log,
       LORVARELAnalytics analytics, IDictionary<string, string> userData, LocalNotificationId id
     ) {
       var customTime = debugPrefValue.value;
       var scheduleAt = customTime.fold(
         () => 
-          scheduleRewardNotification.AddSeconds(
+          notifyAt.AddSeconds(
             // This is used to not spam users in the same time frame,
             // with local notifications (user does not have to be playing The Game)
             UnityEngine.Random.Range(0f, DurationExts.hour(1).seconds)
