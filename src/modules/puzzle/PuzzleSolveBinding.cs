@@ -156,15 +156,14 @@ namespace Assets.modules.puzzle {
 
             foreach (var slotCfg in backing.partSlotsOpt.value) {
               var slotMesh = partsGenerator.getPartContour(x, y, new Percentage(slotCfg.contourSize)).__unsafeGetValue;
-              createMeshedGo(
+              slotObjects.Add(createMeshedGo(
                 x, y, "slot",
                 slotCfg.slotsContainer,
                 slotLocalPos,
                 slotMesh,
                 slotCfg.slotMaterial,
                 (int) RenderOrder.Slot
-              );
-              slotObjects.Add(slotCfg.slotsContainer.GetChild(slotCfg.slotsContainer.childCount - 1).gameObject);
+              ));
               slotObjects.Add(slotMesh);
             }
 
@@ -290,7 +289,7 @@ namespace Assets.modules.puzzle {
         }
       }
 
-      static void createMeshedGo(
+      static GameObject createMeshedGo(
         int x, int y, string namePrefix, Transform parent, Vector2 localPos,
         Mesh mesh, Material material, int sortingOrder
       ) {
@@ -306,6 +305,7 @@ namespace Assets.modules.puzzle {
 
         var filter = go.AddComponent<MeshFilter>();
         filter.mesh = mesh;
+        return go;
       }
     }
   }
