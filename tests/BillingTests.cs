@@ -5,10 +5,10 @@ using Player;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static TestUtil;
 
 // What a child and a parent see of the store (billing answers unpaid) and of what one session leaves to the next.
 public class BillingTests {
-  static GameObject active(string name) => Host.allObjects().LastOrDefault(g => g.activeInHierarchy && g.name == name);
   static string text(string name) => active(name).GetComponent<Text>().text;
   static bool shows(string text) => Host.allObjects().Any(g => g.activeInHierarchy && g.GetComponent<Text>()?.text == text);
   static void tap(GameObject go) { Assert.True(Host.click(go)); Host.step(120); }

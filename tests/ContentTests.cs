@@ -5,10 +5,10 @@ using Assets.Code.Screens;
 using Player;
 using UnityEngine;
 using Xunit;
+using static TestUtil;
 
 // What the Player's content gives each job from the start, used as a child would.
 public class ContentTests {
-  static GameObject active(string name) => Host.allObjects().LastOrDefault(g => g.activeInHierarchy && g.name == name);
   static void tap(string name) { Assert.True(Host.click(active(name))); Host.step(60); }
   static bool on(string toggle) => active(toggle).transform.Find("whenEnabled").gameObject.activeSelf;
 

@@ -8,10 +8,10 @@ using Player;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static TestUtil;
 
 // The mystery box, the more-games screen and the pony customisation screen, used as a child would.
 public class ExtrasTests {
-  static GameObject active(string name) => Host.allObjects().LastOrDefault(g => g.activeInHierarchy && g.name == name);
   static T[] shown<T>() where T : Component => Host.allObjects().Where(g => g.activeInHierarchy).Select(g => g.GetComponent<T>()).Where(c => c).ToArray();
   static bool shows(string text) => Host.allObjects().Any(g => g.activeInHierarchy && g.GetComponent<Text>()?.text == text);
   static void tap(GameObject go) { Assert.True(Host.click(go)); Host.step(120); }

@@ -4,10 +4,10 @@ using Assets.Code.Screens;
 using Player;
 using UnityEngine;
 using Xunit;
+using static TestUtil;
 
 /// <summary>A level's coin, death, health, revive, brake and tilt, as a child plays them from the start screen.</summary>
 public class LevelTests {
-  static GameObject active(string name) => Host.allObjects().LastOrDefault(g => g.activeInHierarchy && g.name == name);
 
   static (Run run, BaseCar car, PlayScreen.Init.LevelInit level) play() {
     var run = Run.start();

@@ -7,6 +7,7 @@ using Player;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static TestUtil;
 
 // The menu screens reached from the start screen, used as a child (or a parent) would.
 public class MenuTests {
@@ -17,7 +18,6 @@ public class MenuTests {
     return run;
   }
 
-  static GameObject active(string name) => Host.allObjects().LastOrDefault(g => g.activeInHierarchy && g.name == name);
   static bool shows(string text) => Host.allObjects().Any(g => g.activeInHierarchy && g.GetComponent<Text>()?.text == text);
   static void tap(GameObject go) { Assert.True(Host.click(go)); Host.step(120); }
 

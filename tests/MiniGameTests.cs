@@ -4,6 +4,7 @@ using Assets.Code.MiniGames;
 using Player;
 using UnityEngine;
 using Xunit;
+using static TestUtil;
 
 // The mini-games, opened from the start screen's mini-games button and played as a child would.
 public class MiniGameTests {
@@ -15,7 +16,6 @@ public class MiniGameTests {
     return run;
   }
 
-  static GameObject active(string name) => Host.allObjects().LastOrDefault(g => g.activeInHierarchy && g.name == name);
   static void tap(string name) { Assert.True(Host.click(active(name))); Host.step(60); }
   static bool turned(string card) =>
     active(card).GetComponent<TwoStateToggleable>().state == TwoStateToggleable.State.B

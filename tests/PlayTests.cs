@@ -6,6 +6,7 @@ using Player;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
+using static TestUtil;
 
 /// <summary>A level, started from the start screen as a child starts it.</summary>
 public class PlayTests {
@@ -67,7 +68,6 @@ public class PlayTests {
   [Fact]
   public void pausingAgainWhileThePausePanelShrinksAwayKeepsTheGamePaused() {
     play();
-    GameObject active(string name) => Host.allObjects().Last(go => go.activeInHierarchy && go.name == name);
     Assert.True(Host.click(active("pauseButton")));
     Host.stepSeconds(0.5f);
     Assert.True(Host.click(active("resume")));

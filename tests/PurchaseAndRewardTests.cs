@@ -6,10 +6,10 @@ using Player;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static TestUtil;
 
 // World select's lock marks and buy-all, the daily reward's report, the subscription plans.
 public class PurchaseAndRewardTests {
-  static GameObject active(string name) => Host.allObjects().LastOrDefault(g => g.activeInHierarchy && g.name == name);
   static void tap(GameObject go) { Assert.True(Host.click(go)); Host.step(120); }
 
   // A child who has raced before presses play on the start screen (with what earlier sessions saved).

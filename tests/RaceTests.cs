@@ -7,10 +7,10 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
+using static TestUtil;
 
 // The jobs around a race: car select, car customisation, level select and the level finished screen, used as a child would.
 public class RaceTests {
-  static GameObject active(string name) => Host.allObjects().LastOrDefault(g => g.activeInHierarchy && g.name == name);
   static GameObject[] all(string name) => Host.allObjects().Where(g => g.activeInHierarchy && g.name == name).ToArray();
   static string text(string name) => active(name).GetComponent<Text>().text;
   // The carousel's arrows and page dots, shown while it has two pages or more.
