@@ -28,7 +28,7 @@ public class UnityEventOnTagEnterExit : MonoBehaviour, IMB_OnTriggerEnter2D, IMB
   [SerializeField] private UnityEvent unityEventOnExit;
 
   /// <summary>
-  /// Shared by all four handlers and set by collision exit or trigger enter; once it is true and
+  /// Shared by all four handlers and set by collision or trigger exit; once it is true and
   /// onlyOnce is set, checkTag rejects every later event of either kind.
   /// </summary>
   private bool triggered = false;
@@ -56,6 +56,7 @@ public class UnityEventOnTagEnterExit : MonoBehaviour, IMB_OnTriggerEnter2D, IMB
       codeEventsOnExit.invoke();
       codeEventCollisionOnExit.invoke(collision.gameObject);
       unityEventOnExit.Invoke();
+      triggered = true;
     }
   }
 
@@ -64,9 +65,6 @@ public class UnityEventOnTagEnterExit : MonoBehaviour, IMB_OnTriggerEnter2D, IMB
       codeEventsOnEnter.invoke();
       codeEventCollisionOnEnter.invoke(collision.gameObject);
       unityEventOnEnter.Invoke();
-      // For triggers the one-shot locks at enter, so with onlyOnce the matching trigger exit is
-      // rejected.
-      triggered = true;
     }
   }
 

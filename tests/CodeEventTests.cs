@@ -42,7 +42,7 @@ public class CodeEventTests : LevelTest {
 
   [Fact]
   public void tagEnterExitDamagesEachTaggedObjectThatEntersAndSignalsItsExit() {
-    var spikes = new GameObject("spikes");
+    GameObject spikes = new GameObject("spikes"), gate = new GameObject("gate");
     GameObject crate(string n) {
       var c = new GameObject(n) { tag = "crate" };
       var bar = new GameObject(n + " bar");
@@ -72,6 +72,11 @@ public class CodeEventTests : LevelTest {
       exit.AddListener(() => exits++);
       TestUtil.set(on, "unityEventOnEnter", new UnityEvent());
       TestUtil.set(on, "unityEventOnExit", exit);
+      gate.AddComponent<BoxCollider2D>().isTrigger = true;
+      var once = gate.AddComponent<UnityEventOnTagEnterExit>();
+      once.tagMask = "crate";
+      TestUtil.set(once, "unityEventOnEnter", new UnityEvent());
+      TestUtil.set(once, "unityEventOnExit", exit);
     });
     Host.step();
     float hp(GameObject c) => c.transform.GetChild(0).localScale.x;
@@ -85,6 +90,9 @@ public class CodeEventTests : LevelTest {
     Assert.Equal(0, exits);
     Host.triggerExit(spikes, a);
     Assert.Equal(1, exits);
+    // A one-shot trigger signals the first tagged object's exit, then nothing more.
+    foreach (var c in new[] { a, b }) { Host.trigger(gate, c); Host.triggerExit(gate, c); }
+    Assert.Equal(2, exits);
   }
 
   static Component spinner(GameObject go, float torque) {
