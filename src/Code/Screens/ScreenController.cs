@@ -227,9 +227,10 @@ namespace Assets.Code.Screens {
 
         // The old screen is popped before cleanup so its own entry does not count as a user of its
         // scenes.
+        // The new screen is pushed before cleanup so a scene it shares with the old one stays loaded.
         var oldScreen = stack.Pop();
-        cleanupScreen(oldScreen, ref loadedSceneCount, log);
         stack.Push(newScreen);
+        cleanupScreen(oldScreen, ref loadedSceneCount, log);
         setupScreen(newScreen, log);
       }
 
