@@ -215,15 +215,15 @@ namespace Assets.Code.Init {
           this.eventName, $"tries_till_first_completion {this.levelLabel}",
           label: tries.ToString()
         ));
-      
-        var fps = (int)averageFPS;
-        fps /= 5;
-        fps *= 5;
-        result = result.Add(new GAEvent(
-          this.eventName, $"avg_fps {this.levelLabel}",
-          label: $"{fps}-{fps + 5}"
-        ));
       }
+
+      var fps = (int)averageFPS;
+      fps /= 5;
+      fps *= 5;
+      result = result.Add(new GAEvent(
+        this.eventName, $"avg_fps {this.levelLabel}",
+        label: $"{fps}-{fps + 5}"
+      ));
       return result;
     }
 
