@@ -119,13 +119,27 @@ public class RaceTests {
 
   [Fact]
   public void levelSelectStartsTheLevelsWonSoFarAndTheNextOne() {
-    var run = levelSelect(() => PlayerPrefs.SetInt("world|w|levels-completed", 1));
+    Run run = null;
+    var log = logOf(() => run = levelSelect(() => PlayerPrefs.SetInt("world|w|levels-completed", 1)));
+    // The car chosen is reported with its name, for every tracker.
+    Assert.Contains("car_selected {car=", log);
     var buttons = levelButtons();
-    Assert.Equal(new[] { "1", "2", "3", "4" }, buttons.Select(b => b.GetComponentInChildren<Text>(true).text));
+    // The world's three levels, then its end.
+    Assert.Equal(new[] { 0, 1, 2, Assets.Code.Models.LevelId.worldEnd.value }, buttons.Select(b => b.levelId.value));
+    Assert.Equal(new[] { "1", "2", "3" }, buttons.Take(3).Select(b => b.GetComponentInChildren<Text>(true).text));
     Assert.Equal(new[] { false, false, true, true }, buttons.Select(b => b.transform.Find("lockImage").gameObject.activeSelf));
     tap(buttons[2].gameObject);
     Assert.StartsWith("levelSelect", run.openScreen);
     play(run, 2);
+  }
+
+  [Fact]
+  public void theEndOfAWorldWonToTheLastLevelStartsNoLevel() {
+    var run = levelSelect(() => PlayerPrefs.SetInt("world|w|levels-completed", 3));
+    var end = levelButtons().Last();
+    Assert.True(end.transform.Find("lockImage").gameObject.activeSelf);
+    tap(end.gameObject);
+    Assert.StartsWith("levelSelect", run.openScreen);
   }
 
   [Fact]

@@ -22,7 +22,7 @@ namespace Assets.Code {
     protected Image background;
 
     public IObservable<LevelId> onClick;
-    LevelId levelId;
+    public LevelId levelId { get; private set; }
 
     public void Awake() {
       onClick = this.gameObject.uiClick().map(_ => levelId);

@@ -23,7 +23,7 @@ using static UnityEngine.Object;
 
 // ReSharper disable once CheckNamespace
 namespace Assets.Code.Init {
-  public class AE_CarSelected : IConvertableToGAEvent {
+  public class AE_CarSelected : IConvertableToGAEvent, IFirebaseEvent, IFlurryEvent {
     public readonly string car;
 
     public string eventName => "car_selected";

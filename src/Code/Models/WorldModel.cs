@@ -78,10 +78,9 @@ namespace Assets.Code.Models {
     public void unlockTimed(DateTime till) => unlockedTill.value = till;
     public void unlockTimed(float seconds) => unlockTimed(DateTime.Now.AddSeconds(seconds));
 
-    // A level can be played once every level before it has been won.
+    // A level can be played once every level before it has been won; the world's end is no level.
     public bool canPlayLevel(LevelId level) =>
-      level == LevelId.worldEnd ? _levelsCompleted.value >= binding.numberOfLevels
-      : level.value >= 0 && level.value < binding.numberOfLevels && level.value <= _levelsCompleted.value;
+      level.value >= 0 && level.value < binding.numberOfLevels && level.value <= _levelsCompleted.value;
 
     public string getLevelLabel(LevelNumber level) => $"{binding.prefix}-{level.value}";
 

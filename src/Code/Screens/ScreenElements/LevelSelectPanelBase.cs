@@ -23,7 +23,7 @@ namespace Assets.Code.Screens.ScreenElements {
 
     protected void refresh() {
       for (int i = 0; i < buttons.Count; i++) {
-        buttons[i].setWorld(world, new Models.LevelId(i));
+        buttons[i].setWorld(world, buttons[i].levelId);
       }
     }
   }
