@@ -226,8 +226,7 @@ namespace Assets.Code.Screens {
                         $"{nameof(loadedSceneCount)}={loadedSceneCount}");
 
         // The old screen is popped before cleanup so its own entry does not count as a user of its
-        // scenes.
-        // The new screen is pushed before cleanup so a scene it shares with the old one stays loaded.
+        // scenes, and the new one is pushed first so a scene it shares with the old one stays loaded.
         var oldScreen = stack.Pop();
         stack.Push(newScreen);
         cleanupScreen(oldScreen, ref loadedSceneCount, log);
